@@ -1,0 +1,247 @@
+// Stand-in for the Unity player: makes the UI root every scene expects, loads the first scene, then reads
+// commands from standard input, one per line, running frames of the stand-in engine in between.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace Player
+{
+	public static class Program
+	{
+		public const string BootScene = "boot_menu";
+
+		public static int Main(string[] args)
+		{
+			Console.OutputEncoding = Encoding.UTF8;
+			string scene = BootScene, data = "playerdata";
+			bool remote = false;
+			for (int i = 0; i < args.Length; i++)
+			{
+				if (args[i] == "--scene" && i + 1 < args.Length) scene = args[++i];
+				else if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+				else if (args[i] == "--remote") remote = true;
+				else { Console.Error.WriteLine("usage: Player [--scene NAME] [--data DIR] [--remote]"); return 2; }
+			}
+			var session = new Session(data, remote);
+			session.Start(scene);
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				Console.WriteLine("> " + line);
+				if (!session.Run(line)) break;
+			}
+			session.Stop();
+			return 0;
+		}
+	}
+
+	/// One run of the game: the commands of the player, usable from tests too.
+	public class Session
+	{
+		public static readonly Dictionary<string, string> ScenesByScript = new Dictionary<string, string>
+		{
+			// Scene names whose script cannot be told from the name.
+		};
+
+		readonly bool remote;
+		public TextWriter Out = Console.Out;
+
+		public Session(string dataFolder, bool remote)
+		{
+			this.remote = remote;
+			Engine.Reset();
+			Application.DataFolder = dataFolder;
+			foreach (var kv in ScenesByScript) Engine.SceneTable[kv.Key] = kv.Value;
+		}
+
+		public void Start(string scene)
+		{
+			MakeUiRoot();
+			Application.LoadLevel(scene);
+			Engine.Step();
+			Settle();
+		}
+
+		public void Stop() { Engine.Quit(); }
+
+		static void MakeUiRoot()
+		{
+			var root = new GameObject("UI Root (2D)") { tag = "MainUI" };
+			root.AddComponent("UIRoot");
+			var camera = new GameObject("Camera") { tag = "MainCamera" };
+			camera.transform.parent = root.transform;
+			camera.AddComponent<Camera>();
+			camera.AddComponent("UICamera");
+			var anchor = new GameObject("Anchor");
+			anchor.transform.parent = camera.transform;
+			new GameObject("Panel").transform.parent = anchor.transform;
+			UnityEngine.Object.DontDestroyOnLoad(root);
+		}
+
+		/// Runs frames until the hierarchy has stayed the same for two simulated seconds (at most ten minutes).
+		public void Settle()
+		{
+			string last = Snapshot();
+			int same = 0;
+			for (int i = 0; i < 36000 && same < 120; i++)
+			{
+				Engine.Step();
+				string now = Snapshot();
+				if (now == last && !Engine.IsLoading) same++;
+				else { same = 0; last = now; }
+			}
+		}
+
+		static string Snapshot()
+		{
+			var sb = new StringBuilder();
+			foreach (GameObject root in Engine.Roots()) Describe(root, 0, sb, false);
+			return sb.ToString();
+		}
+
+		public static GameObject Find(string path)
+		{
+			path = path.Trim('/');
+			string rootName = path.Split('/')[0];
+			foreach (GameObject root in Engine.Roots().OrderBy(r => r.activeInHierarchy ? 0 : 1))
+			{
+				if (root.name != rootName) continue;
+				if (path.Length == rootName.Length) return root;
+				Transform t = FindExisting(root.transform, path.Substring(rootName.Length + 1));
+				if (t != null) return t.gameObject;
+			}
+			// Else any object whose path ends with the given one.
+			foreach (GameObject root in Engine.Roots())
+				foreach (Transform t in All(root.transform))
+					if (PathOf(t).EndsWith("/" + path)) return t.gameObject;
+			return null;
+		}
+
+		static Transform FindExisting(Transform t, string path)
+		{
+			foreach (string part in path.Split('/'))
+			{
+				Transform next = null;
+				foreach (Transform c in t) if (c.name == part) { next = c; break; }
+				if (next == null) return null;
+				t = next;
+			}
+			return t;
+		}
+
+		static IEnumerable<Transform> All(Transform t)
+		{
+			yield return t;
+			foreach (Transform c in t) foreach (Transform d in All(c)) yield return d;
+		}
+
+		static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+		static void Describe(GameObject go, int depth, StringBuilder sb, bool withTypes)
+		{
+			sb.Append(' ', depth * 2).Append(go.activeSelf ? "+ " : "- ").Append(go.name);
+			var parts = new List<string>();
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (c is Transform) continue;
+				string info = "";
+				foreach (string prop in new[] { "text", "spriteName" })
+				{
+					PropertyInfo p = c.GetType().GetProperty(prop, BindingFlags.Instance | BindingFlags.Public);
+					FieldInfo f = p == null ? c.GetType().GetField(prop, BindingFlags.Instance | BindingFlags.Public) : null;
+					object v = p != null ? SafeGet(() => p.GetValue(c)) : f?.GetValue(c);
+					if (v is string s && s.Length > 0) info = " \"" + s.Replace("\n", "\\n") + "\"";
+				}
+				parts.Add(withTypes ? c.GetType().Name + info : info);
+			}
+			if (parts.Any(p => p.Length > 0)) sb.Append(" [").Append(string.Join(", ", parts.Where(p => p.Length > 0))).Append(']');
+			sb.Append('\n');
+			foreach (Transform child in go.transform) Describe(child.gameObject, depth + 1, sb, withTypes);
+		}
+
+		static object SafeGet(Func<object> get)
+		{
+			try { return get(); } catch (Exception) { return null; }
+		}
+
+		public static string Tree(string path)
+		{
+			var sb = new StringBuilder();
+			if (string.IsNullOrEmpty(path)) foreach (GameObject root in Engine.Roots()) Describe(root, 0, sb, true);
+			else
+			{
+				GameObject go = Find(path);
+				if (go == null) return "no object at " + path + "\n";
+				Describe(go, 0, sb, true);
+			}
+			return sb.ToString();
+		}
+
+		public static string CurrentScene()
+		{
+			Type sm = Type.GetType("SceneManager, Game");
+			object instance = sm?.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(null);
+			object scene = instance == null ? null : sm.GetMethod("GetCurrentSceneName", BindingFlags.Instance | BindingFlags.Public)?.Invoke(instance, null);
+			return scene as string ?? Application.loadedLevelName;
+		}
+
+		/// Runs one command; false on quit.
+		public bool Run(string line)
+		{
+			string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			try
+			{
+				switch (w[0])
+				{
+					case "frames": Engine.Frames(int.Parse(w[1])); break;
+					case "wait": Engine.Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
+					case "send":
+					{
+						GameObject go = Find(w[1]);
+						if (go == null) { Out.WriteLine("no object at " + w[1]); break; }
+						string arg = w.Length > 3 ? string.Join(" ", w.Skip(3)) : null;
+						go.SendMessage(w[2], arg, SendMessageOptions.RequireReceiver);
+						Settle();
+						break;
+					}
+					case "tap":
+					{
+						GameObject go = Find(w[1]);
+						if (go == null) { Out.WriteLine("no object at " + w[1]); break; }
+						go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+						go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+						go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+						Settle();
+						break;
+					}
+					case "touch":
+					{
+						var phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), w[1], true);
+						var pos = new Vector2(float.Parse(w[2], CultureInfo.InvariantCulture), float.Parse(w[3], CultureInfo.InvariantCulture));
+						Input.SetTouch(phase, pos);
+						if (phase == TouchPhase.Began) Input.SetMouse(0, true);
+						if (phase == TouchPhase.Ended) Input.SetMouse(0, false);
+						Engine.Step();
+						break;
+					}
+					case "tree": Out.Write(Tree(w.Length > 1 ? w[1] : null)); break;
+					case "scene": Out.WriteLine(CurrentScene()); break;
+					case "quit": return false;
+					default: Out.WriteLine("unknown command: " + w[0]); break;
+				}
+			}
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+			{
+				Out.WriteLine("bad command: " + line + " (" + e.Message + ")");
+			}
+			return true;
+		}
+	}
+}

@@ -1,0 +1,257 @@
+// Stand-ins for WWW (real HTTP through HttpClient, honouring http_proxy; file:// reads files), asset
+// bundles (a zip archive: "<name>.prefab" entries are blank prefabs, other entries are TextAssets),
+// Caching, and prefabs loaded from Resources ("<path>.prefab": one line per object, "a/b: UILabel, UISprite").
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public sealed class WWW : IDisposable
+	{
+		static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();
+		readonly Task<(byte[] body, string error)> task;
+		readonly string cacheFile;
+		AssetBundle bundle;
+
+		public string url { get; }
+
+		public WWW(string url) : this(url, null, null) { }
+
+		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+
+		public WWW(string url, byte[] postData, Hashtable headers)
+		{
+			this.url = url;
+			task = Fetch(url, postData, headers);
+		}
+
+		WWW(string url, string cacheFile)
+		{
+			this.url = url;
+			this.cacheFile = cacheFile;
+			task = File.Exists(cacheFile)
+				? Task.FromResult((File.ReadAllBytes(cacheFile), (string)null))
+				: Fetch(url, null, null);
+		}
+
+		static HttpClient Client()
+		{
+			string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? "";
+			lock (clients)
+			{
+				if (!clients.TryGetValue(proxy, out HttpClient c))
+				{
+					var handler = new HttpClientHandler();
+					if (proxy.Length > 0) { handler.Proxy = new WebProxy(proxy) { BypassProxyOnLocal = false }; handler.UseProxy = true; }
+					else handler.UseProxy = false;
+					c = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(30) };
+					clients[proxy] = c;
+				}
+				return c;
+			}
+		}
+
+		static Task<(byte[], string)> Fetch(string url, byte[] postData, Hashtable headers)
+		{
+			if (url.StartsWith("file://"))
+			{
+				string path = Uri.UnescapeDataString(url.Substring("file://".Length));
+				return Task.FromResult(File.Exists(path)
+					? (File.ReadAllBytes(path), (string)null)
+					: (new byte[0], "Couldn't open file " + path));
+			}
+			return Task.Run(async () =>
+			{
+				try
+				{
+					var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+					if (postData != null) req.Content = new ByteArrayContent(postData);
+					if (headers != null)
+						foreach (DictionaryEntry h in headers)
+						{
+							string k = h.Key.ToString(), v = h.Value?.ToString() ?? "";
+							if (k.Equals("Content-Type", StringComparison.OrdinalIgnoreCase) && req.Content != null)
+								req.Content.Headers.TryAddWithoutValidation(k, v);
+							else req.Headers.TryAddWithoutValidation(k, v);
+						}
+					using (HttpResponseMessage resp = await Client().SendAsync(req))
+					{
+						byte[] body = await resp.Content.ReadAsByteArrayAsync();
+						string error = resp.IsSuccessStatusCode ? null : (int)resp.StatusCode + " " + resp.ReasonPhrase;
+						return (body, error);
+					}
+				}
+				catch (Exception e)
+				{
+					return (new byte[0], e.GetBaseException().Message);
+				}
+			});
+		}
+
+		/// True once the answer is there; a poll waits a little for it, so frames do not outrun the network.
+		public bool isDone { get { return task.IsCompleted || task.Wait(2000); } }
+
+		internal void Touch() { }
+
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public float uploadProgress { get { return isDone ? 1f : 0f; } }
+
+		public byte[] bytes { get { return isDone ? task.Result.body : new byte[0]; } }
+		public string text { get { return Encoding.UTF8.GetString(bytes); } }
+		public int size { get { return bytes.Length; } }
+		public string error { get { return isDone ? task.Result.error : null; } }
+
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				if (bundle == null && isDone && error == null)
+				{
+					if (cacheFile != null && !File.Exists(cacheFile)) File.WriteAllBytes(cacheFile, bytes);
+					bundle = AssetBundle.FromBytes(bytes, url);
+				}
+				return bundle;
+			}
+		}
+
+		public static WWW LoadFromCacheOrDownload(string url, int version)
+		{
+			return new WWW(url, Caching.FileFor(url, version));
+		}
+
+		public void Dispose() { }
+	}
+
+	public static class Caching
+	{
+		static string Folder { get { string p = Path.Combine(Application.persistentDataPath, "bundlecache"); Directory.CreateDirectory(p); return p; } }
+
+		internal static string FileFor(string url, int version)
+		{
+			string key = Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(url)));
+			return Path.Combine(Folder, key + "_" + version);
+		}
+
+		public static bool IsVersionCached(string url, int version) { return File.Exists(FileFor(url, version)); }
+
+		public static bool CleanCache()
+		{
+			foreach (string f in Directory.GetFiles(Folder)) File.Delete(f);
+			return true;
+		}
+	}
+
+	public sealed class AssetBundleRequest : AsyncOperation
+	{
+		public Object asset { get; internal set; }
+	}
+
+	public sealed class AssetBundle : Object
+	{
+		readonly Dictionary<string, byte[]> entries = new Dictionary<string, byte[]>();
+		readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+		internal static AssetBundle FromBytes(byte[] data, string url)
+		{
+			var b = new AssetBundle { name = Path.GetFileNameWithoutExtension(url) };
+			try
+			{
+				using (var zip = new ZipArchive(new MemoryStream(data), ZipArchiveMode.Read))
+					foreach (ZipArchiveEntry e in zip.Entries)
+					{
+						if (e.FullName.EndsWith("/")) continue;
+						using (var s = e.Open()) using (var ms = new MemoryStream()) { s.CopyTo(ms); b.entries[e.FullName] = ms.ToArray(); }
+					}
+			}
+			catch (InvalidDataException)
+			{
+				Debug.LogError("AssetBundle: " + url + " is not a bundle");
+				return null;
+			}
+			return b;
+		}
+
+		public Object mainAsset { get { return entries.Count > 0 ? Load(Path.GetFileNameWithoutExtension(entries.Keys.First())) : null; } }
+
+		public bool Contains(string name) { return Find(name, typeof(Object)) != null; }
+
+		string Find(string name, Type type)
+		{
+			if (type == typeof(GameObject)) return entries.Keys.FirstOrDefault(k => k == name + ".prefab");
+			return entries.Keys.FirstOrDefault(k => k == name || Path.GetFileNameWithoutExtension(k) == name && !k.EndsWith(".prefab"))
+				?? entries.Keys.FirstOrDefault(k => Path.GetFileNameWithoutExtension(k) == name);
+		}
+
+		public Object Load(string name) { return Load(name, typeof(Object)); }
+
+		public Object Load(string name, Type type)
+		{
+			string key = Find(name, type);
+			if (key == null) return null;
+			if (loaded.TryGetValue(key, out Object o)) return o;
+			if (key.EndsWith(".prefab")) o = Prefabs.Build(Path.GetFileNameWithoutExtension(key), Encoding.UTF8.GetString(entries[key]));
+			else o = new TextAsset(entries[key]) { name = Path.GetFileNameWithoutExtension(key) };
+			loaded[key] = o;
+			return o;
+		}
+
+		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = Load(name, type) }; }
+
+		public Object[] LoadAll(Type type)
+		{
+			return entries.Keys.Select(k => Load(Path.GetFileNameWithoutExtension(k), k.EndsWith(".prefab") ? typeof(GameObject) : typeof(TextAsset)))
+				.Where(o => o != null && type.IsInstanceOfType(o)).ToArray();
+		}
+
+		public void Unload(bool unloadAllLoadedObjects) { entries.Clear(); loaded.Clear(); destroyed = true; }
+	}
+
+	/// Prefab templates: kept out of the scene until instantiated.
+	internal static class Prefabs
+	{
+		static readonly Dictionary<string, GameObject> cache = new Dictionary<string, GameObject>();
+
+		internal static GameObject Load(string path)
+		{
+			if (cache.TryGetValue(path, out GameObject go) && go) return go;
+			string file = Path.Combine(Resources.Folder, path + ".prefab");
+			if (!File.Exists(file)) return null;
+			go = Build(Path.GetFileName(path), File.ReadAllText(file));
+			cache[path] = go;
+			return go;
+		}
+
+		/// Lines "child/path: Type, Type" (an empty path is the root itself); '#' starts a comment.
+		internal static GameObject Build(string name, string description)
+		{
+			var root = new GameObject(name);
+			root.SetActiveQuiet(false);
+			foreach (string raw in description.Split('\n'))
+			{
+				string line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				int colon = line.IndexOf(':');
+				string path = (colon < 0 ? line : line.Substring(0, colon)).Trim();
+				Transform t = path.Length == 0 ? root.transform : root.transform.Find(path);
+				if (colon < 0) continue;
+				foreach (string typeName in line.Substring(colon + 1).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0))
+				{
+					Type type = Engine.FindType(typeName);
+					if (type == null) Debug.LogError("Prefab " + name + ": unknown component " + typeName);
+					else if (t.gameObject.FindComponent(type) == null) t.gameObject.AddComponent(type);
+				}
+			}
+			Engine.Unregister(root);
+			root.SetActiveQuiet(true);
+			return root;
+		}
+	}
+}

@@ -1,0 +1,207 @@
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: component access, coroutines, Invoke.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		GameObject _gameObject;
+
+		internal void Attach(GameObject go) { _gameObject = go; }
+
+		public GameObject gameObject { get { return _gameObject; } }
+		public Transform transform { get { return _gameObject.transform; } }
+		public override string name { get { return _gameObject != null ? _gameObject.name : base.name; } set { if (_gameObject != null) _gameObject.name = value; } }
+		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
+
+		public Collider collider { get { return gameObject.GetComponent<Collider>(); } }
+		public Animation animation { get { return gameObject.GetComponent<Animation>(); } }
+		public Camera camera { get { return gameObject.GetComponent<Camera>(); } }
+
+		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
+		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
+		public Component GetComponent(string typeName) { return gameObject.GetComponent(typeName); }
+		public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
+		public Component GetComponentInChildren(Type type) { return gameObject.GetComponentInChildren(type); }
+		public T[] GetComponentsInChildren<T>() where T : class { return gameObject.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+		public T[] GetComponents<T>() where T : class { return gameObject.GetComponents<T>(); }
+
+		public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObject.SendMessage(methodName, value, options); }
+		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.BroadcastMessage(methodName, value, options); }
+	}
+
+	public class Behaviour : Component
+	{
+		bool _enabled = true;
+
+		public bool enabled
+		{
+			get { return _enabled; }
+			set
+			{
+				if (_enabled == value) return;
+				_enabled = value;
+				if (this is MonoBehaviour mb && mb.awoken && gameObject.activeInHierarchy)
+					Engine.CallMagic(mb, value ? "OnEnable" : "OnDisable");
+			}
+		}
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool awoken;
+		internal bool started;
+
+		public bool useGUILayout { get; set; } = true;
+
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			var m = Engine.FindMethod(GetType(), methodName, value == null ? 0 : 1);
+			if (m == null)
+			{
+				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				return null;
+			}
+			var routine = (IEnumerator)m.Invoke(this, value == null ? null : new[] { value });
+			return Engine.StartCoroutine(this, routine, methodName);
+		}
+
+		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
+
+		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
+		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
+
+		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1f); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
+		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
+		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+
+		public static void print(object message) { Debug.Log(message); }
+	}
+
+	public class Transform : Component, IEnumerable
+	{
+		internal Transform parentRaw;
+		internal readonly List<Transform> children = new List<Transform>();
+
+		public Vector3 localPosition { get; set; }
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		public Vector3 localScale { get; set; } = Vector3.one;
+
+		public Vector3 position
+		{
+			get { return parentRaw == null ? localPosition : parentRaw.position + localPosition; }
+			set { localPosition = parentRaw == null ? value : value - parentRaw.position; }
+		}
+
+		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
+		public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 lossyScale { get { return localScale; } }
+
+		public Transform parent
+		{
+			get { return parentRaw; }
+			set { SetParent(value); }
+		}
+
+		public void SetParent(Transform value)
+		{
+			if (parentRaw == value) return;
+			bool before = gameObject.activeInHierarchy;
+			if (parentRaw != null) parentRaw.children.Remove(this);
+			parentRaw = value;
+			if (value != null) value.children.Add(this);
+			bool after = gameObject.activeInHierarchy;
+			if (!before && after) Engine.OnActivated(gameObject);
+			else if (before && !after) Engine.OnDeactivated(gameObject);
+		}
+
+		public Transform root
+		{
+			get
+			{
+				Transform t = this;
+				while (t.parentRaw != null) t = t.parentRaw;
+				return t;
+			}
+		}
+
+		public int childCount { get { return children.Count; } }
+
+		public Transform GetChild(int index) { return children[index]; }
+
+		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them.
+		public Transform Find(string path)
+		{
+			Transform t = FindExisting(path);
+			if (t != null || string.IsNullOrEmpty(path)) return t;
+			Transform cur = this;
+			foreach (string part in path.Split('/'))
+			{
+				if (part.Length == 0) continue;
+				Transform next = cur.children.FirstOrDefault(c => IsAlive(c) && c.name == part);
+				if (next == null)
+				{
+					var go = new GameObject(part);
+					go.transform.SetParent(cur);
+					next = go.transform;
+				}
+				cur = next;
+			}
+			return cur;
+		}
+
+		public Transform FindChild(string path) { return Find(path); }
+
+		internal Transform FindExisting(string path)
+		{
+			if (string.IsNullOrEmpty(path)) return this;
+			Transform cur = this;
+			foreach (string part in path.Split('/'))
+			{
+				if (part.Length == 0) continue;
+				cur = cur.children.FirstOrDefault(c => IsAlive(c) && c.name == part);
+				if (cur == null) return null;
+			}
+			return cur;
+		}
+
+		public bool IsChildOf(Transform parent)
+		{
+			for (Transform t = this; t != null; t = t.parentRaw) if (t == parent) return true;
+			return false;
+		}
+
+		public void DetachChildren() { foreach (Transform c in children.ToList()) c.SetParent(null); }
+
+		public Vector3 TransformDirection(Vector3 direction) { return localRotation * direction; }
+		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(localRotation) * direction; }
+		public Vector3 TransformPoint(Vector3 p) { return position + p; }
+		public Vector3 InverseTransformPoint(Vector3 p) { return p - position; }
+
+		public IEnumerator GetEnumerator() { return children.Where(c => IsAlive(c)).ToList().GetEnumerator(); }
+
+		internal IEnumerable<GameObject> SelfAndDescendants()
+		{
+			yield return gameObject;
+			foreach (Transform c in children.ToList())
+			{
+				if (!IsAlive(c)) continue;
+				foreach (GameObject g in c.SelfAndDescendants()) yield return g;
+			}
+		}
+	}
+}

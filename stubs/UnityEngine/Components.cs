@@ -1,0 +1,262 @@
+// Stand-ins for the engine's built-in components (Animation, colliders, Camera, ParticleSystem), Physics,
+// Material/Shader and the immediate-mode GUI (nothing is drawn: buttons are never pressed).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+
+	public sealed class AnimationClip : Object
+	{
+		public float length { get; set; }
+	}
+
+	public sealed class AnimationState
+	{
+		public string name { get; internal set; }
+		public float length { get; set; }
+		public float speed { get; set; } = 1f;
+		public float time { get; set; }
+		public bool enabled { get; set; }
+		public WrapMode wrapMode { get; set; }
+	}
+
+	/// A legacy animation with no clips: playing a clip that it lacks finishes at once; clips added with
+	/// AddClip play for their length in simulated time.
+	public sealed class Animation : Behaviour, IEnumerable
+	{
+		readonly List<AnimationState> states = new List<AnimationState>();
+		AnimationState playing;
+		float endsAt;
+
+		public bool playAutomatically { get; set; } = true;
+		public WrapMode wrapMode { get; set; }
+		public AnimationClip clip { get; set; }
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			states.RemoveAll(s => s.name == newName);
+			states.Add(new AnimationState { name = newName, length = clip != null ? clip.length : 0f });
+		}
+
+		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
+
+		public int GetClipCount() { return states.Count; }
+
+		public bool Play() { return playing != null ? Play(playing.name) : states.Count > 0 && Play(states[0].name); }
+
+		public bool Play(string animation)
+		{
+			AnimationState s = this[animation];
+			if (s == null) { playing = null; return false; }
+			playing = s;
+			endsAt = Time.time + s.length;
+			return true;
+		}
+
+		public bool Play(string animation, PlayMode mode) { return Play(animation); }
+
+		public AnimationState PlayQueued(string animation, QueueMode queue)
+		{
+			Play(animation);
+			return this[animation];
+		}
+
+		public AnimationState PlayQueued(string animation) { return PlayQueued(animation, QueueMode.CompleteOthers); }
+
+		public void CrossFade(string animation) { Play(animation); }
+
+		public void Stop() { playing = null; }
+		public void Stop(string name) { if (playing != null && playing.name == name) playing = null; }
+
+		public bool isPlaying
+		{
+			get
+			{
+				if (playing != null && Time.time >= endsAt) playing = null;
+				return playing != null;
+			}
+		}
+
+		public bool IsPlaying(string name) { return isPlaying && playing.name == name; }
+
+		public void Sample() { }
+
+		public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
+	}
+
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+	public class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+		public bool isTrigger { get; set; }
+		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		internal virtual bool Contains(Vector3 p) { return false; }
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+		public override Bounds bounds { get { return new Bounds(transform.position + center, size); } }
+
+		internal override bool Contains(Vector3 p)
+		{
+			Bounds b = bounds;
+			return p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y;
+		}
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public override Bounds bounds { get { return new Bounds(transform.position + center, Vector3.one * radius * 2); } }
+
+		internal override bool Contains(Vector3 p)
+		{
+			Vector3 c = transform.position + center;
+			return new Vector2(p.x - c.x, p.y - c.y).magnitude <= radius;
+		}
+	}
+
+	/// An orthographic camera that maps a screen point to the same x, y in the world.
+	public class Camera : Behaviour
+	{
+		public static Camera main { get { return GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>(); } }
+		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+		public float orthographicSize { get; set; } = 1f;
+		public bool orthographic { get; set; } = true;
+		public float depth { get; set; }
+
+		public Ray ScreenPointToRay(Vector3 position) { return new Ray(new Vector3(position.x, position.y, -1000f), Vector3.forward); }
+		public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
+		public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
+	}
+
+	public static class Physics
+	{
+		/// The nearest enabled collider, on an active object, whose extent holds the ray's x, y.
+		public static bool Raycast(Ray ray, out RaycastHit hit)
+		{
+			hit = default(RaycastHit);
+			foreach (GameObject go in Engine.AllObjects())
+			{
+				if (!go.activeInHierarchy) continue;
+				foreach (Collider c in go.components.OfType<Collider>())
+				{
+					if (c.destroyed || !c.enabled || !c.Contains(ray.origin)) continue;
+					float d = c.transform.position.z - ray.origin.z;
+					if (hit.collider == null || d < hit.distance)
+						hit = new RaycastHit { collider = c, distance = d, point = new Vector3(ray.origin.x, ray.origin.y, c.transform.position.z) };
+				}
+			}
+			return hit.collider != null;
+		}
+
+		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray, out hit); }
+	}
+
+	public sealed class ParticleSystem : Component
+	{
+		bool playing;
+		public void Play() { playing = true; }
+		public void Stop() { playing = false; }
+		public void Clear() { }
+		public bool isPlaying { get { return playing; } }
+		public bool loop { get; set; }
+	}
+
+	public sealed class Shader : Object
+	{
+		public static Shader Find(string name) { return new Shader { name = name }; }
+	}
+
+	public class Material : Object
+	{
+		public Shader shader { get; set; }
+		public Color color { get; set; } = Color.white;
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled { get; set; } = true;
+		public Material material { get; set; } = new Material();
+	}
+
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+	public sealed class GUIStyle
+	{
+		public GUIStyle() { }
+		public GUIStyle(GUIStyle other) { if (other != null) { alignment = other.alignment; wordWrap = other.wordWrap; fontSize = other.fontSize; } }
+		public TextAnchor alignment { get; set; }
+		public bool wordWrap { get; set; }
+		public int fontSize { get; set; }
+	}
+
+	public sealed class GUISkin : Object
+	{
+		public GUIStyle box { get; set; } = new GUIStyle();
+		public GUIStyle button { get; set; } = new GUIStyle();
+		public GUIStyle label { get; set; } = new GUIStyle();
+	}
+
+	public sealed class GUILayoutOption { }
+
+	/// Immediate-mode GUI: nothing is drawn and no button is ever pressed.
+	public class GUI
+	{
+		public static GUISkin skin { get; set; } = new GUISkin();
+		public static bool Button(Rect position, string text) { return false; }
+		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+		public static void Label(Rect position, string text) { }
+		public static void Box(Rect position, string text) { }
+	}
+
+	public class GUILayout
+	{
+		public static void BeginArea(Rect screenRect) { }
+		public static void EndArea() { }
+		public static void BeginHorizontal(params GUILayoutOption[] options) { }
+		public static void EndHorizontal() { }
+		public static void BeginVertical(params GUILayoutOption[] options) { }
+		public static void EndVertical() { }
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
+		public static void EndScrollView() { }
+		public static void Box(string text, params GUILayoutOption[] options) { }
+		public static void Label(string text, params GUILayoutOption[] options) { }
+		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
+		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
+		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
+		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
+	}
+
+	/// JNI stand-in: there is no Android runtime, so every call fails as it would off the device.
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+		protected readonly string className;
+		public ReturnType Call<ReturnType>(string methodName, params object[] args)
+		{
+			throw new Exception("AndroidJavaObject: no Java runtime for " + className + "." + methodName);
+		}
+		public void Call(string methodName, params object[] args) { Call<object>(methodName, args); }
+		public FieldType GetStatic<FieldType>(string fieldName)
+		{
+			throw new Exception("AndroidJavaObject: no Java runtime for " + className + "." + fieldName);
+		}
+		public void Dispose() { }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className) { }
+	}
+}

@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// A fresh run of the game in the stand-in engine: a new data folder, the UI root, and the player's commands.
+	public class GameRun
+	{
+		public readonly Player.Session Session;
+		public readonly string DataFolder;
+
+		public GameRun(bool remote = false)
+		{
+			DataFolder = Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
+			Session = new Player.Session(DataFolder, remote);
+		}
+
+		public GameRun Start(string scene)
+		{
+			Session.Start(scene);
+			return this;
+		}
+
+		public GameRun Do(string command)
+		{
+			Session.Run(command);
+			return this;
+		}
+
+		public bool Logged(string text) { return Engine.Log.Any(l => l.Contains(text)); }
+
+		public int CountLogged(string text) { return Engine.Log.Count(l => l.Contains(text)); }
+
+		public string Tree(string path = null) { return Player.Session.Tree(path); }
+	}
+}

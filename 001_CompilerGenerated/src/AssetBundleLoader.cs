@@ -113,6 +113,16 @@ public class AssetBundleLoader : MonoBehaviour
 		assetBundleTable.Remove (bundleName);
 	}
 
+	/// <summary>
+	/// An asset of a bundle already loaded by LoadBundle; null if the bundle is not loaded or lacks it.
+	/// </summary>
+	public T Load<T>( string bundleName, string assetName ) where T : UnityEngine.Object
+	{
+		AssetBundle ab = null;
+		if( ! assetBundleTable.TryGetValue( bundleName, out ab ) || ab == null )	return null;
+		return ab.Load( assetName, typeof(T) ) as T;
+	}
+
 
 	private static string PrepareDownloadDirectory (AssetBundleInfo bundleInfo)
 	{

@@ -148,7 +148,7 @@ public class GadgetBase : AppBehaviour {
 	protected override void AwakeGadget() {
 	}
 
-	protected override void InitGadgetDummyScene() {
+	public override void InitGadgetDummyScene() {
 	}
 
 	protected override IEnumerator StartShow() {

@@ -8,7 +8,7 @@ using System.Linq;
 /// file.
 /// </summary>
 [Serializable]
-public class MasterData {
+public partial class MasterData {
 
 	[NonSerialized]
 	public const String FormatVersionKey = "FormatVersion";

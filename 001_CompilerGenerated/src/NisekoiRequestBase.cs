@@ -3,7 +3,7 @@ using UnityEngine;
 using Boo.Lang.Runtime;
 
 [System.Serializable]
-public class NisekoiRequestBase : RequestBase {
+public abstract class NisekoiRequestBase : RequestBase {
 	
 	// ユーザー認証セッションID
 	[JsonName("session_id")]
@@ -156,6 +156,11 @@ NisekoiRequestBase self_ = this;{
 	
 	public int HttpStatus {
 		get { return httpStatus; }
+		protected set { httpStatus = value; }
+	}
+
+	public virtual JsonBase NonTypedResponse {
+		get { return null; }
 	}
 	
 	public NisekoiRequestStatus RequestStatus {

@@ -69,7 +69,7 @@ public class PLScreen : AppBehaviour {
     }
 
     // mono
-    protected override void AwakeMain() {
+    public override void AwakeMain() {
         float targetAspect = PLScreen.targetAspect;
         float sourceAspect = PLScreen.currentAspectRatio;
         float ratio2 = sourceAspect / targetAspect;

@@ -67,7 +67,7 @@ return null; }
 	#endregion
 
 
-	protected override UnityEngine.YieldInstruction RequestInternal(RequestBase req, PLServer.CallHandlerDelegate cb) { 
+	protected override UnityEngine.YieldInstruction RequestInternal(RequestBase req, ReqCallback cb) { 
 PLServerLocal self_ = this;return self_.RequestInternalDefault(req, cb, ProcessRequestRoot); }
 
 	private NisekoiResponseBase MakeResponse(string status, System.Collections.Hashtable response) { 

@@ -280,7 +280,7 @@ public class Player : AppBehaviour
         if (item_data == null) // 所持していない
         {
             animationEnd = false;
-            gDialog2btn.Open1btnDialog(DialogTitle.Present, item_master.name + "を所持していません", (ICallable) new CompilerGenerated.aar(() => { animationEnd = true; }));
+            gDialog2btn.Open1btnDialog(DialogTitle.Present, item_master.name + "を所持していません", (ICallable) new CallbackCallable(() => { animationEnd = true; }));
             while (!animationEnd)
             {
                 yield return null;

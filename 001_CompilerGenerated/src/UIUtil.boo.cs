@@ -7,7 +7,7 @@ using UnityEngine;
 
 
 [Serializable]
-internal class CallbackCallable : ICallable
+public class CallbackCallable : ICallable
 {
 	private readonly Action callback;
 
@@ -166,6 +166,22 @@ public class UIUtil
 	}
 
 
+
+	public static void SetActive(GameObject obj)
+	{
+		if ((bool)obj && !obj.activeSelf)
+		{
+			obj.SetActive(true);
+		}
+	}
+
+	public static void SetInActive(GameObject obj)
+	{
+		if ((bool)obj && obj.activeSelf)
+		{
+			obj.SetActive(false);
+		}
+	}
 
 	public static void DoRepositionGrid(GameObject obj)
 	{

@@ -293,7 +293,7 @@ public class gAlbumList : GadgetBase {
 
 				// シーン制御
 				var on_click = new CompilerGenerated.aba(delegate(int clicked_id) {
-					return new CompilerGenerated.aar(() => {	// アルバムボタンが押された時
+					return new CallbackCallable(() => {	// アルバムボタンが押された時
 						this.OnItemClick( clicked_id );
 					});
 				});
@@ -321,7 +321,7 @@ public class gAlbumList : GadgetBase {
 	/// 表示アニメーション開始
 	/// </summary>
 	/// <returns>シーケンス</returns>
-	public override IEnumerator StartShow() {
+	protected override IEnumerator StartShow() {
 		yield return StartCoroutine( UIUtil.StartInAnimation( GetAnimationObject() ) );	// アニメーションを終了する
 	}
 	
@@ -330,7 +330,7 @@ public class gAlbumList : GadgetBase {
 	/// 非表示アニメーション開始
 	/// </summary>
 	/// <returns>シーケンス</returns>
-	public override IEnumerator StartHide() {
+	protected override IEnumerator StartHide() {
 		yield return StartCoroutine( UIUtil.StartOutAnimation( GetAnimationObject() ) );	// アニメーションを終了する
 	}
 

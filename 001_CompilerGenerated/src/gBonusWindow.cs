@@ -84,7 +84,7 @@ public class gBonusWindow : GadgetBase
 	}
 	public static void OpenWindow(int loginDays)
 	{
-		SoundPlayer.PlayJingle(Jingle.JINGLE_WINDOW_SHOW);
+		SoundPlayer.PlayJingle((int)SoundPlayer.SoundID.JINGLE_LOGIN_BONUS);
 		ShowGadget(
 			delegate(gBonusWindow gadget)
 			{
@@ -169,11 +169,11 @@ public class gBonusWindow : GadgetBase
 
 			// An unknown preset type records the master id but no sprite, so that day is later
 			// treated as an empty bonus.
-			if (lbm.heroin_item_type == LoginBonusMaster.PresetType.ITEM)
+			if (lbm.heroin_item_type == (int)LoginBonusMaster.HeroinItemType.ITEM)
 			{
 				items[lbm.login_days] = string.Format(ITEM_SPRITE_NAME_FMT, lbm.item_id);
 			}
-			else if (lbm.heroin_item_type == LoginBonusMaster.PresetType.HERO_TICKET)
+			else if (lbm.heroin_item_type == (int)LoginBonusMaster.HeroinItemType.TICKET)
 			{
 				items[lbm.login_days] = HR_TICKET_SPRITE_NAME;
 			}

@@ -800,25 +800,25 @@ public class gCardWindow : GadgetBase
 		if (mState == CardWindowState.CheckUseDialog) {
 			if (gDialog2btn.GetInstance() == null) {
 				mState = CardWindowState.DialogWait;
-				gDialog2btn.OpenDialog(DialogTitle.Caution, "このチケットを使用しますか？", CheckUse_OnYes, CheckUse_OnNo);
+				gDialog2btn.OpenDialog(DialogTitle.Caution, "このチケットを使用しますか？", new CallbackCallable(CheckUse_OnYes), new CallbackCallable(CheckUse_OnNo));
 			}
 			
 		} else if (mState == CardWindowState.ParameterLimitOverDialog) {
 			if (gDialog2btn.GetInstance() == null) {
 				mState = CardWindowState.DialogWait;
-				gDialog2btn.OpenDialog(DialogTitle.Caution, DialogMessage.TicketUseParameterLimitOver(), ParameterLimitOver_OnYes, ParameterLimitOver_OnNo);
+				gDialog2btn.OpenDialog(DialogTitle.Caution, DialogMessage.TicketUseParameterLimitOver(), new CallbackCallable(ParameterLimitOver_OnYes), new CallbackCallable(ParameterLimitOver_OnNo));
 			}
 			
 		} else if (mState == CardWindowState.CheckRecoverItemDialog) {
 			if (gDialog2btn.GetInstance() == null) {
 				mState = CardWindowState.DialogWait;
-				gDialog2btn.OpenDialog(DialogTitle.ActionPower, DialogMessage.EmptyActionPowerToPresent(mRecoverItemName), CheckRecoverItem_OnYes, CheckRecoverItem_OnNo);
+				gDialog2btn.OpenDialog(DialogTitle.ActionPower, DialogMessage.EmptyActionPowerToPresent(mRecoverItemName), new CallbackCallable(CheckRecoverItem_OnYes), new CallbackCallable(CheckRecoverItem_OnNo));
 			}
 			
 		} else if (mState == CardWindowState.EmptyActionNumDialog) {
 			if (gDialog2btn.GetInstance() == null) {
 				mState = CardWindowState.DialogWait;
-				gDialog2btn.OpenDialog(DialogTitle.ActionPower, DialogMessage.EmptyActionPowerToShop(), EmptyActionNum_OnYes, EmptyActionNum_OnNo);
+				gDialog2btn.OpenDialog(DialogTitle.ActionPower, DialogMessage.EmptyActionPowerToShop(), new CallbackCallable(EmptyActionNum_OnYes), new CallbackCallable(EmptyActionNum_OnNo));
 			}
 
 		} else if (mState == CardWindowState.CardUseAnimation) {
@@ -1175,7 +1175,7 @@ public class gCardWindow : GadgetBase
 		gCardUse.onFirstUpdate = () => {
 			if (mActCardObj) Destroy(mActCardObj);
 		};
-		gCardUse.onShiningEffect = OnShiningEffectPlay;
+		gCardUse.onShiningEffect = CompilerGenerated.ShiningEffectAdapter.Adapt(new SceneEventHandler(OnShiningEffectPlay));
 		gCardUse.onParamUpEffect = OnParamUpEffectPlay;
 		gCardUse.PlayGadget(mActCard.master.ticket_master_id);
 		
@@ -1332,7 +1332,7 @@ public class gCardWindow : GadgetBase
 
 	IEnumerator RecoverItemPresentProcess()
 	{
-		yield return StartCoroutine(Player.GetInstance().StartPresentProcess(mRecoverItemID, CardCancel));
+		yield return StartCoroutine(Player.GetInstance().StartPresentProcess(mRecoverItemID, new CallbackCallable(CardCancel)));
 	}
 	
 	void CheckRecoverItem_OnNo()

@@ -148,7 +148,7 @@ public class gCharacter : GadgetBase {
         get { return _mood_stable  && _mood_stable_count == 0; } 
     }
 
-    public override void AwakeGadget()
+    protected override void AwakeGadget()
     {
         Show();
     }
@@ -171,7 +171,7 @@ public class gCharacter : GadgetBase {
         HeroinData heroin = Player.GetInstance().current_heroin;
         if (heroin == null)
         {
-            SetMoodType((int)MasterDataDefine.HeroinMood.NORMAL);
+            SetMoodType((int)Mood.Normal);
             return;
         }
 
@@ -265,7 +265,7 @@ public class gCharacter : GadgetBase {
         int mood = (int)heroin.mood_type;
 
         //通常以上で機嫌チェック
-        if (mood > (int)MasterDataDefine.HeroinMood.BAD)
+        if (mood > (int)Mood.Anger)
         {
             // Re-reads the current heroine, so the periods and the result written below come from
             // it and not from the argument passed in.
@@ -283,7 +283,7 @@ public class gCharacter : GadgetBase {
                         // Indexed by the mood value itself, so it is sized MAX + 1. Moods with no
                         // master row for this heroine stay at 0 minutes and fall through as soon
                         // as they are reached.
-                        _mood_down_minutes_list = new int[(int)MasterDataDefine.HeroinMood.MAX + 1];
+                        _mood_down_minutes_list = new int[(int)Mood.Love + 1];
                         Dictionary<int, BasicMasterData> mood_master_dic = MasterData.GetMastersDictionary<HeroinMoodMaster>();
 
                         foreach (HeroinMoodMaster mood_data in mood_master_dic.Values)
@@ -300,7 +300,7 @@ public class gCharacter : GadgetBase {
                     // comes from the master entry of the mood being left. With NORMAL=2 at 60 and
                     // BAD=1 at 120, 90 minutes without interaction drops one step, since 90 > 60
                     // but 90 < 180. The loop never goes below BAD.
-                    while (mood > (int)MasterDataDefine.HeroinMood.BAD)
+                    while (mood > (int)Mood.Anger)
                     {
                         minutes += _mood_down_minutes_list[mood];
                         if (DateUtil.DateTimeFromServerNow > last_fureai_date.AddMinutes(minutes))
@@ -443,7 +443,7 @@ public class gCharacter : GadgetBase {
                 continue;
             }
             // The equip line is the first voice for this costume that needs no particular mood.
-            if (m.mood_need != (int)MasterDataDefine.HeroinMood.NONE)
+            if (m.mood_need != (int)Mood.None)
             {
                 continue;
             }
@@ -506,14 +506,14 @@ public class gCharacter : GadgetBase {
         ChangeMouthMode(false);
     }
 
-    public override IEnumerator StartShow()
+    protected override IEnumerator StartShow()
     {
         Initialize();
 
         yield return StartCoroutine(StartCharacterShow());
     }
 
-	public override IEnumerator StartHide()
+	protected override IEnumerator StartHide()
 	{
         yield return StartCoroutine(StartCharacterHide());
     }
@@ -550,19 +550,19 @@ public class gCharacter : GadgetBase {
         RefreshMoodType();
 
         //BGM切り替え
-        if (SoundPlayer.bgmID != SoundPlayer.BGM.PARTY)
+        if (SoundPlayer.bgmID != (int)SoundPlayer.SoundID.BGM_DRUMROLL)
         {
             if (gCardWindow.CalcComboLevel(_mood_type, heroin.combo_count, heroin.combo_enddate) == gCardWindow.ComboLevel.UltraCombo)
             {
-                SoundPlayer.PlayBGM(SoundPlayer.BGM.COMBO);
+                SoundPlayer.PlayBGM((int)SoundPlayer.SoundID.BGM_ULTRA_COMBO);
             }
-            else if (_mood_type == (int)MasterDataDefine.HeroinMood.MAX)
+            else if (_mood_type == (int)Mood.Love)
             {
-                SoundPlayer.PlayBGM(SoundPlayer.BGM.KIGENMAN);
+                SoundPlayer.PlayBGM((int)SoundPlayer.SoundID.BGM_LOVE_FEVER);
             }
             else if (gTutorial.isTutorial)
             {
-                SoundPlayer.PlayBGM(SoundPlayer.BGM.TUTORIAL);
+                SoundPlayer.PlayBGM((int)SoundPlayer.SoundID.BGM_TUTORIAL);
             }
             else
             {

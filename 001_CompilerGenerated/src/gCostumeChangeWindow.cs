@@ -176,8 +176,8 @@ public class gCostumeChangeWindow : GadgetBase
 				mState = CosChangeState.DialogWait;
 				gDialogDetails.OpenDialog(DialogTitle.CostumeChange,
 				                          mSelectCostume.costumeID,
-				                          CheckChange_OnYes,
-				                          CheckChange_OnNo);
+				                          new CallbackCallable(CheckChange_OnYes),
+				                          new CallbackCallable(CheckChange_OnNo));
 			}
 		}
 	}

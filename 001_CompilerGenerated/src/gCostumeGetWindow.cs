@@ -175,28 +175,28 @@ public class gCostumeGetWindow : GadgetBase
 			gDialogCosget.OpenDialog(DialogTitle.CostumeGet,
 				Player.GetInstance().current_heroin,
 				mSelectCostume,
-				CheckGet_OnYes,
-				CheckGet_OnNo);
+				new CallbackCallable(CheckGet_OnYes),
+				new CallbackCallable(CheckGet_OnNo));
 		}
 		if (mState == CosGetState.EmptyStatusDialog && !gDialog2btn.GetInstance())
 		{
 			mState = CosGetState.DialogWait;
 			gDialog2btn.Open1btnDialog(DialogTitle.CostumeGet,
 				DialogMessage.EmptyParameter(),
-				(arg) =>{
+				new CallbackCallable(() =>{
 					EmptyStatus_OnOk();
-				});
+				}));
 		}
 		if (mState == CosGetState.CostumeChangeDialog && !gDialogDetails.GetInstance())
 		{
 			mState = CosGetState.DialogWait;
 			gDialogDetails.OpenDialog(DialogTitle.CostumeChange, (int)mSelectCostume.costumeID,
-				(arg) =>{
+				new CallbackCallable(() =>{
 					CostumeChange_OnYes();
-				},
-				(arg) =>{
+				}),
+				new CallbackCallable(() =>{
 					CostumeChange_OnNo();
-				});
+				}));
 		}
 	}
 

@@ -148,7 +148,7 @@ public	class	gDialogCosget	: GadgetBase
 			string	strMsg	=	string.Empty;
 			// A voice get names the mood it needs. It also names the costume it leads to, when
 			// that costume is found.
-			if(cosget.getType == (int)CostumeGetType.TYPE_VOICE) {
+			if(cosget.getType == (int)CostumeConditionType.Voice) {
 				HeroinVoiceMaster	vcMaster	=	MasterData.FindMaster<HeroinVoiceMaster>( cosget.getID );
 				// If the voice master is missing, the message stays empty and the dialog still
 				// opens.
@@ -302,7 +302,7 @@ public	class	gDialogCosget	: GadgetBase
 			bm.functionName	=	"OnNoClick";
 		}
 
-		SoundPlayer.PlaySE( CommonSE.SE_100 );
+		SoundPlayer.PlaySE( (int)SoundPlayer.SoundID.SE_OPEN_DIALOG );
 	}
 
 	public	void	OnYesClick()

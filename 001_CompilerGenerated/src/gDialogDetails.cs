@@ -293,7 +293,7 @@ public class gDialogDetails : GadgetBase {
 			okButton.SetActive( false );
 		}
 
-		SoundPlayer.PlaySE( CommonSE.SE_100 );
+		SoundPlayer.PlaySE( (int)SoundPlayer.SoundID.SE_OPEN_DIALOG );
 	}
 
 	public	void	OnYesClick()

@@ -78,7 +78,7 @@ public class	gDialogDistribute	: GadgetBase
 	public static void OpenDialog(DistributeGroup[] contents, ICallable okhandler)
 	{
 		// The jingle plays at request time, before the scene has finished loading.
-		SoundPlayer.PlayJingle( JingleSE.JINGLE_06 );
+		SoundPlayer.PlayJingle( (int)SoundPlayer.SoundID.JINGLE_LOGIN_BONUS );
 
 		// A new gadget is always created here; no existing instance is reused.
 		GadgetManager.GetInstance().CreateGadget(

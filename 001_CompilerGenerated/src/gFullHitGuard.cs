@@ -73,7 +73,7 @@ public class gFullHitGuard : GadgetBase
 		}
 	}
 	
-	public override void AwakeGadget()
+	protected override void AwakeGadget()
 	{
 		Refresh();
 	}

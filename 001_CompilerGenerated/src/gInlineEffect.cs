@@ -229,7 +229,7 @@ public class gInlineEffect : GadgetBase
 	/// <summary>
 	/// Ends after one frame; the animation runs in PlayAnime, so Show does not wait for the effect.
 	/// </summary>
-	public override IEnumerator StartShow()
+	protected override IEnumerator StartShow()
 	{
 		this.IsCacheMode = true ;
 		_stop = false;

@@ -109,13 +109,13 @@ public class gLoadings : GadgetBase
 		return GADGET_SCENE_NAME ;
 	}
 
-	public override IEnumerator StartShow ()
+	protected override IEnumerator StartShow ()
 	{
 		loadingObject.SetActive(true);
 		yield return null;
 	}
 	
-	public override IEnumerator StartHide ()
+	protected override IEnumerator StartHide ()
 	{
 		loadingObject.SetActive(false);
 		yield return null;

@@ -309,7 +309,7 @@ public class gParameter : GadgetBase
 	/// <summary>
 	/// 表示
 	/// </summary>
-	public override IEnumerator StartShow ()
+	protected override IEnumerator StartShow ()
 	{
 		GetAnimation().PlayQueued(SHOW_ANIMATION_NAME, QueueMode.PlayNow);
 		while (GetAnimation().isPlaying) {
@@ -320,7 +320,7 @@ public class gParameter : GadgetBase
 	/// <summary>
 	/// 非表示
 	/// </summary>
-	public override IEnumerator StartHide ()
+	protected override IEnumerator StartHide ()
 	{
 		GetAnimation().PlayQueued(HIDE_ANIMATION_NAME, QueueMode.PlayNow);
 		while (GetAnimation().isPlaying) {

@@ -176,11 +176,11 @@ public class gPresentsUse : GadgetBase
 		int ipos = 0;
 		if( item != null )
 		{
-			if( item.item_type == ( int )ItemMaster.TYPE.FUREAI )
+			if( item.item_type == ( int )ItemType.FureaiRecover )
 			{
 				toPos[ ipos++ ] = param.fureaiParticle.gameObject.transform.position;
 			}
-			if( item.item_type == ( int )ItemMaster.TYPE.ACTION )
+			if( item.item_type == ( int )ItemType.ActionRecover )
 			{
 				toPos[ ipos++ ] = param.actionParticle.gameObject.transform.position;
 			}

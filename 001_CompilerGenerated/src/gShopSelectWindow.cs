@@ -185,7 +185,7 @@ public partial class gShopSelectWindow : GadgetBase
 		if (mState == ShopSelectState.CheckAgeDialog)
 		{
 			mState = ShopSelectState.DialogWait;
-			gBirthdaySet.OpenDialog (mSelectPackBanner.price, CheckAge_OnOK, CheckAge_OnCancel);
+			gBirthdaySet.OpenDialog (mSelectPackBanner.price, new CallbackCallable(CheckAge_OnOK), new CallbackCallable(CheckAge_OnCancel));
 		}
 	}
 	//----------------------------------------------------------------------------

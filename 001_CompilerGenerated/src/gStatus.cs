@@ -150,7 +150,7 @@ public class gStatus : GadgetBase
 	/// The view is refreshed before the show animation starts, so the panel slides in with the
 	/// current values.
 	/// </summary>
-	public override IEnumerator StartShow()
+	protected override IEnumerator StartShow()
 	{
 		//------------
 		RefreshAll();
@@ -163,7 +163,7 @@ public class gStatus : GadgetBase
 		}
 	}
 	
-	public override IEnumerator StartHide()
+	protected override IEnumerator StartHide()
 	{
 		GetAnimation().PlayQueued(HIDE_ANIMATION_NAME, QueueMode.PlayNow);
 		while(GetAnimation().isPlaying == true){
@@ -360,7 +360,7 @@ public class gStatus : GadgetBase
 
 			if (_view_level < heroin_data_next.lv) {
 				SoundPlayer.PlayJingle(7);
-				gTutorial.ActionEnd(ACTION_END_STATE.LEVELUP);
+				gTutorial.ActionEnd((int)gTutorial.TutorialAction.LEVELUP_DIALOG);
 				yield return StartCoroutine(gInlineEffect.StartEffect(gInlineEffect.EffectType.LEVELUP, 0.5f));
 
 				// Waits until the level-up dialog's OK button is pressed. The dialog text mentions
@@ -385,7 +385,7 @@ public class gStatus : GadgetBase
 					gDialog2btn.Open1btnDialog(
 						DialogTitle.LevelUp,
 						dltext,
-						dlgok
+						new CallbackCallable(dlgok)
 					);
 					while (!dlgend) {
 						yield return null;

@@ -136,7 +136,7 @@ public class gUnderButtons : GadgetBase
 	{
 		if (gTutorial.isTutorial)
 		{
-			gTutorial.ActionEnd(gTutorial.TutorialActionEnum.WatchHeroin);
+			gTutorial.ActionEnd((int)gTutorial.TutorialAction.UNDER_BUTTON_HEROIN);
 		}
 		else
 		{
@@ -169,7 +169,7 @@ public class gUnderButtons : GadgetBase
 	{
 		if (gTutorial.isTutorial)
 		{
-			gTutorial.ActionEnd(gTutorial.TutorialActionEnum.Costume);
+			gTutorial.ActionEnd((int)gTutorial.TutorialAction.UNDER_BUTTON_COSTUME);
 		}
 		else
 		{
@@ -197,7 +197,7 @@ public class gUnderButtons : GadgetBase
 	{
 		if (gTutorial.isTutorial)
 		{
-			gTutorial.ActionEnd(gTutorial.TutorialActionEnum.Friendship);
+			gTutorial.ActionEnd((int)gTutorial.TutorialAction.UNDER_BUTTON_FUREAI);
 		}
 		else
 		{
@@ -225,7 +225,7 @@ public class gUnderButtons : GadgetBase
 	{
 		if (gTutorial.isTutorial)
 		{
-			gTutorial.ActionEnd(gTutorial.TutorialActionEnum.Character);
+			gTutorial.ActionEnd((int)gTutorial.TutorialAction.UNDER_BUTTON_ACTION);
 		}
 		else
 		{
@@ -255,7 +255,7 @@ public class gUnderButtons : GadgetBase
 	{
 		if (gTutorial.isTutorial)
 		{
-			gTutorial.ActionEnd(gTutorial.TutorialActionEnum.Shop);
+			gTutorial.ActionEnd((int)gTutorial.TutorialAction.UNDER_BUTTON_SHOP);
 		}
 		else
 		{

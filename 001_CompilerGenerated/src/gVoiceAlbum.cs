@@ -129,7 +129,7 @@ public class gVoiceAlbum : GadgetBase
 		StartCoroutine(StartShow());
 	}
 
-	public override IEnumerator StartShow()
+	protected override IEnumerator StartShow()
 	{
 		Dictionary<int, BasicMasterData> voice_master = MasterData.GetMastersDictionary<HeroinVoiceMaster>();
 		Dictionary<int, PlayerDataBase> voice_datas = Player.GetInstance().voices;
@@ -209,7 +209,7 @@ public class gVoiceAlbum : GadgetBase
 		yield return StartCoroutine(UIUtil.StartInAnimation(GetAnimationObject()));
 	}
 
-	public override IEnumerator StartHide()
+	protected override IEnumerator StartHide()
 	{
 		// Stop any playing voice before the close animation.
 		NisekoiSoundDriver.Instance.StopVoice(500); // ボイス停止

@@ -44,7 +44,7 @@ public class sActionMenu : SceneBase
 		{
 			// With no tickets the card window is never shown, so Process never sees it open and
 			// the dialog buttons alone choose the next scene.
-			gDialog2btn.OpenDialog(DialogTitle.ActionTicket, DialogMessage.EmptyActionTicket(), OpenCardPackBuyScene, BackToMainScene);
+			gDialog2btn.OpenDialog(DialogTitle.ActionTicket, DialogMessage.EmptyActionTicket(), new CallbackCallable(OpenCardPackBuyScene), new CallbackCallable(BackToMainScene));
 		}
 	}
 

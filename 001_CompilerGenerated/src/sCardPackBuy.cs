@@ -94,7 +94,7 @@ public class sCardPackBuy : SceneBase
 			{
 				gUnderButtons.DecHitGuard();
 				mState = sCardPackBuy.PackBuyState.DialogWait;
-				gDialog2btn.OpenDialog(DialogTitle.TicketPack, DialogMessage.TicketPackBuyOnceMore(), OnPackBuyRestart, OnPackBuyEnd);
+				gDialog2btn.OpenDialog(DialogTitle.TicketPack, DialogMessage.TicketPackBuyOnceMore(), new CallbackCallable(OnPackBuyRestart), new CallbackCallable(OnPackBuyEnd));
 			}
 		}
 	}
@@ -124,7 +124,7 @@ public class sCardPackBuy : SceneBase
 		}
 		else
 		{
-			NisekoiPurchase.Instance.Purchase(packBanner.master.product_id, OnPurseaseEnd);
+			NisekoiPurchase.Instance.Purchase(packBanner.master.product_id, (success, request) => OnPurseaseEnd(success, (ApiBuyTicket)request));
 		}
 	}
 

@@ -12,7 +12,7 @@ public class sCostumeMenu : SceneBase
 
 	public override void StartScene()
 	{
-		gCircleMenu.OpenCircleMenu(gCircleMenu.GROUP_TYPE.COSTUME_SELECT, OnCircleMenuHit, OnCircleMenuCancel);
+		gCircleMenu.OpenCircleMenu(gCircleMenu.GROUP_TYPE.COSTUME_SELECT, OnCircleMenuHit, new CallbackCallable(OnCircleMenuCancel));
 		gTutorial.SceneEnd();
 	}
 

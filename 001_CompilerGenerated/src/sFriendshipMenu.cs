@@ -34,10 +34,10 @@ public class sFriendshipMenu : SceneBase
                 case 6: OnPresent(); break;
                 default: UnityEngine.Debug.LogWarning("Unknow Buttons id:" + id); break;
             }
-        }, delegate()
+        }, new CallbackCallable(delegate()
         {
             OnCancel();
-        });
+        }));
         gTutorial.SceneEnd();
     }
 

@@ -63,10 +63,10 @@ public class sHeroin : SceneBase
                 default: UnityEngine.Debug.LogWarning("Unknow Buttons id:" + id); break;
             }
         }
-                                          , delegate()
+                                          , new CallbackCallable(delegate()
         {
             OnCancel();
-        });
+        }));
         //---------------------------------------------------
         // チュートリアル処理
         //---------------------------------------------------

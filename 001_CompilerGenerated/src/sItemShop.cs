@@ -353,9 +353,8 @@ public class sItemShop : SceneBase
 					wq = false;
 				});
 			};
-			// The callback gets args[0] as the success flag and args[1] as the server request,
-			// which may be null.
-			yield return NisekoiPurchase.Instance.Purchase(master.product_id, new DelegateCallable(args => purchaseCallback((bool)args[0], (ApiBuyShop)args[1])));
+			// The callback gets the success flag and the server request, which may be null.
+			yield return NisekoiPurchase.Instance.Purchase(master.product_id, (success, request) => purchaseCallback(success, (ApiBuyShop)request));
 			while (wq)
 			{
 				yield return null;

@@ -487,7 +487,7 @@ public class sNaderu : SceneBase
             AppBehaviour.SafeProc on_button_yes = new AppBehaviour.SafeProc(() =>
            {
                SceneManager.GetInstance().ChangeScene("s_item_shop", SceneManager.TransitionMode.Instant);
-               enable_hit_guard_proc();
+               enable_hit_guard_proc.call();
            });
 
             string msg = DialogMessage.EmptyFureaiPowerToShop();
@@ -530,7 +530,7 @@ public class sNaderu : SceneBase
     private IEnumerator PresentProcess(ItemMaster.ItemID item_id, AppBehaviour.SafeProc on_end_proc)
     {
         yield return StartCoroutine(Player.GetInstance().StartPresentProcess((int)item_id, null));
-        on_end_proc();
+        on_end_proc.call();
     }
 
     /// <summary>

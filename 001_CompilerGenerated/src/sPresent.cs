@@ -140,7 +140,7 @@ public class sPresent : SceneBase
             };
 
             GameObject collider_obj = UIUtil.GetChildObject(cell_obj, CLLIDER_OBJ_NAME);
-            TriggerCallable.SetMessageTrigger(collider_obj, GetCallable(item_cell.itemMaster.item_master_id));
+            TriggerCallable.SetMessageTrigger(collider_obj, new CallbackCallable(GetCallable(item_cell.itemMaster.item_master_id)));
             UIUtil.SetColliderEnable(collider_obj, true);
             UIUtil.SetComponentEnable<UIButtonMessage>(collider_obj, true);
             UIUtil.SetComponentEnable<KDEUIButtonSound>(collider_obj, true);
@@ -215,7 +215,7 @@ public class sPresent : SceneBase
             this.StartCoroutine(this.StartPresentProcess(id));                                          //Presentしにいく
         };    
         
-        gDialogRecover.OpenDialog(DialogTitle.Present, id, btn, null);
+        gDialogRecover.OpenDialog(DialogTitle.Present, id, new CallbackCallable(btn), null);
     }
     
     public void OnBackButton()
@@ -255,7 +255,7 @@ public class sPresent : SceneBase
                     System.Action end_handler = delegate(){         // 演出終了時のコールバック登録    //この後の会話
                         SceneManager.GetInstance().ChangeScene("s_main", SceneManager.TransitionMode.Instant);      
                     };                        
-                    yield return StartCoroutine(Player.GetInstance().StartPresentProcess(item_master_id, end_handler));                    //プレゼントしていく
+                    yield return StartCoroutine(Player.GetInstance().StartPresentProcess(item_master_id, new CallbackCallable(end_handler)));                    //プレゼントしていく
                                                                                                                                             //その途中にこないだ宣言したイベント
                     gUnderButtons.DisableHitGuard(proc_guard);
     }

@@ -192,8 +192,8 @@ public class sRanking : SceneBase
 
 		UIUtil.SetChildActive( this.gameObject, BASE_RANKING_OBJECT_PATH, false );
 
-		TriggerCallable.SetMessageTrigger( week0_button_object, set_message_trigger_by_week( 0 ) );
-		TriggerCallable.SetMessageTrigger( week1_button_object, set_message_trigger_by_week( 1 ) );
+		TriggerCallable.SetMessageTrigger( week0_button_object, new CallbackCallable(set_message_trigger_by_week( 0 )) );
+		TriggerCallable.SetMessageTrigger( week1_button_object, new CallbackCallable(set_message_trigger_by_week( 1 )) );
 
 
 		// The ranking root stays hidden until loading succeeds; UpdateMain shows it on the next
@@ -310,7 +310,7 @@ public class sRanking : SceneBase
 			button.isEnabled = true;
 
 			button_object.SetActive( true );
-			TriggerCallable.SetMessageTrigger( button_object, set_message_trigger_by_heroin( s_idx ) );
+			TriggerCallable.SetMessageTrigger( button_object, new CallbackCallable(set_message_trigger_by_heroin( s_idx )) );
 
 			// 構成顔矢印
 			if ( this._selected_rank == s_idx )

@@ -41,9 +41,9 @@ public class sShopMenu : SceneBase
             }
         };
         // Cancelling the circle menu goes back to the main screen.
-        gCircleMenu.OpenCircleMenu(gCircleMenu.GROUP_TYPE.ITEMBUY_SELECT, id_func, delegate(){
+        gCircleMenu.OpenCircleMenu(gCircleMenu.GROUP_TYPE.ITEMBUY_SELECT, id_func, new CallbackCallable(delegate(){
             this.OnCancel();
-        });
+        }));
 
         gTutorial.SceneEnd();
     }
@@ -84,7 +84,7 @@ public class sShopMenu : SceneBase
             this.GoToCardMix();
         }else{
             // エラー
-            gDialog2btn.Open1btnDialog(DialogTitle.Error, DialogMessage.EmptyMixTicket(),delegate(){BackToMainScene();});
+            gDialog2btn.Open1btnDialog(DialogTitle.Error, DialogMessage.EmptyMixTicket(),new CallbackCallable(delegate(){BackToMainScene();}));
         }
     }
     

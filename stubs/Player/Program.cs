@@ -9,7 +9,7 @@ using System.Reflection;
 using System.Text;
 using UnityEngine;
 
-namespace Player
+namespace StandInPlayer
 {
 	public static class Program
 	{
@@ -215,6 +215,12 @@ namespace Player
 					{
 						GameObject go = Find(w[1]);
 						if (go == null) { Out.WriteLine("no object at " + w[1]); break; }
+						Collider[] colliders = go.GetComponents<Collider>();
+						if (!go.activeInHierarchy || colliders.Length > 0 && colliders.All(c => !c.enabled))
+						{
+							Out.WriteLine("not clickable: " + w[1]);
+							break;
+						}
 						go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 						go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 						go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);

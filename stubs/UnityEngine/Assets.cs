@@ -61,9 +61,10 @@ namespace UnityEngine
 
 		static Task<(byte[], string)> Fetch(string url, byte[] postData, Hashtable headers)
 		{
-			if (url.StartsWith("file://"))
+			// On the device streamingAssetsPath is read through WWW; here it is a plain folder path.
+			if (url.StartsWith("file://") || url.StartsWith("/"))
 			{
-				string path = Uri.UnescapeDataString(url.Substring("file://".Length));
+				string path = url.StartsWith("/") ? url : Uri.UnescapeDataString(url.Substring("file://".Length));
 				return Task.FromResult(File.Exists(path)
 					? (File.ReadAllBytes(path), (string)null)
 					: (new byte[0], "Couldn't open file " + path));

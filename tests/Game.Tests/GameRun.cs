@@ -11,13 +11,13 @@ namespace Game.Tests
 	/// A fresh run of the game in the stand-in engine: a new data folder, the UI root, and the player's commands.
 	public class GameRun
 	{
-		public readonly Player.Session Session;
+		public readonly StandInPlayer.Session Session;
 		public readonly string DataFolder;
 
 		public GameRun(bool remote = false)
 		{
 			DataFolder = Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
-			Session = new Player.Session(DataFolder, remote);
+			Session = new StandInPlayer.Session(DataFolder, remote);
 		}
 
 		public GameRun Start(string scene)
@@ -36,6 +36,6 @@ namespace Game.Tests
 
 		public int CountLogged(string text) { return Engine.Log.Count(l => l.Contains(text)); }
 
-		public string Tree(string path = null) { return Player.Session.Tree(path); }
+		public string Tree(string path = null) { return StandInPlayer.Session.Tree(path); }
 	}
 }

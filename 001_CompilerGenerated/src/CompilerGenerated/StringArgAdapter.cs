@@ -29,9 +29,9 @@ namespace CompilerGenerated
 			return;
 		}
 
-		public static StringHandler Adapt(SceneEventHandler from)
+		public static global::SceneManager.SceneChangeHandler Adapt(SceneEventHandler from)
 		{
-			return new StringHandler(new StringArgAdapter(from).Invoke);
+			return new global::SceneManager.SceneChangeHandler(new StringArgAdapter(from).Invoke);
 		}
 	}
 }

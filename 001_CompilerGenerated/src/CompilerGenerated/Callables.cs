@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using Boo.Lang;
+
+namespace CompilerGenerated
+{
+	// Boo's generated callable types, by the names their callers use.
+	public delegate IEnumerator CoroutineMethod();
+	public delegate IEnumerator CoroutineDelegate();
+	public delegate void StringHandler(string arg);
+	public delegate void AlbumSelectedHandler(object album_id);
+	public delegate void zi(gAlbumList gadget);
+	public delegate void zj(int album_id);
+	public delegate void zk(gBirthdaySet gadget);
+	public delegate ICallable aba(int id);
+}

@@ -1,0 +1,6 @@
+using System;
+
+public partial class PackBanner
+{
+	public delegate void OnPackBannerSelect(PackBanner packBanner);
+}

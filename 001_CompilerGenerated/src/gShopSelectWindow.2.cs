@@ -1,0 +1,6 @@
+using System;
+
+public partial class gShopSelectWindow
+{
+	public delegate void OnPackBuyStart(PackBanner packBanner);
+}

@@ -1580,6 +1580,7 @@ public class gTutorial : GadgetBase
 			if( request.IsSuccesed )
 			{
 				var result = request.Response;
+				Player.GetInstance().user.finished_step	= result.FinishedStep;
 				if( result.ItemDataUpdate != null )
 				{
 					foreach( ItemData itemData in result.ItemDataUpdate ) PlayerData.UpdateData< ItemData >( itemData );

@@ -63,7 +63,7 @@ namespace StandInPlayer
 
 		public void Start(string scene)
 		{
-			MakeUiRoot();
+			Engine.SceneSetup = MakeUiRoot;
 			Application.LoadLevel(scene);
 			Engine.Step();
 			Settle();
@@ -82,7 +82,6 @@ namespace StandInPlayer
 			var anchor = new GameObject("Anchor");
 			anchor.transform.parent = camera.transform;
 			new GameObject("Panel").transform.parent = anchor.transform;
-			UnityEngine.Object.DontDestroyOnLoad(root);
 		}
 
 		/// Runs frames until the hierarchy has stayed the same for two simulated seconds (at most ten minutes).

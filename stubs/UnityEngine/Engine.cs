@@ -24,6 +24,9 @@ namespace UnityEngine
 		/// Scene names whose script cannot be told from its name: scene name → class name (the player's short table).
 		public static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>();
 
+		/// Makes the objects every scene holds besides its own (the player's UI root); run on each LoadLevel.
+		public static Action SceneSetup;
+
 		/// Every level asked for through Application.LoadLevel / LoadLevelAdditive, in order.
 		public static readonly List<string> LevelRequests = new List<string>();
 
@@ -43,7 +46,11 @@ namespace UnityEngine
 		/// Destroys every object and forgets all state: a fresh start (tests call it between cases).
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToList()) go.destroyed = true;
+			foreach (GameObject go in objects.ToList())
+			{
+				foreach (Component c in go.components) c.destroyed = true;
+				go.destroyed = true;
+			}
 			objects.Clear();
 			coroutines.Clear();
 			destroyQueue.Clear();
@@ -170,10 +177,14 @@ namespace UnityEngine
 			{
 				foreach (GameObject root in RootObjects().ToList())
 					if (!root.keepOnLoad) DestroyNow(root);
+				SceneSetup?.Invoke();
 			}
 			Application.loadedLevelName = name;
 			Application.loadedLevel++;
+			// The scene's root, holding the object with the scene's script, both named after the scene.
+			var sceneRoot = new GameObject(name);
 			var go = new GameObject(name);
+			go.transform.SetParent(sceneRoot.transform);
 			go.AddComponent(type);
 		}
 
@@ -206,6 +217,12 @@ namespace UnityEngine
 					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
 					if (f.IsInitOnly) continue;
 					Type ft = f.FieldType;
+					// Unity's serializer never leaves an array or list field null: an empty one stands in.
+					if ((ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && f.GetValue(mb) == null)
+					{
+						f.SetValue(mb, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+						continue;
+					}
 					bool isGo = ft == typeof(GameObject);
 					bool isComp = typeof(Component).IsAssignableFrom(ft) && IsOutsideType(ft) && !ft.IsAbstract;
 					if (!isGo && !isComp) continue;

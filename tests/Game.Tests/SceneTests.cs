@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -9,7 +10,33 @@ namespace Game.Tests
 		public void LogoLoadsTheTitleOnceItsAnimationIsOver()
 		{
 			new GameRun().Start("s_garvetra_logo");
-			Assert.Equal(new[] { "s_garvetra_logo", "s_title" }, Engine.LevelRequests);
+			Assert.Equal(new[] { "s_garvetra_logo", "s_title" }, Engine.LevelRequests.Take(2));
+		}
+
+		[Fact]
+		public void BootMenuWaitsForTheSoundDriverThenHandsOverToTheLogo()
+		{
+			new GameRun().Start("boot_menu");
+			Assert.Equal(new[] { "boot_menu", "s_garvetra_logo", "s_title" }, Engine.LevelRequests.Take(3));
+			Assert.True(NisekoiSoundDriver.Instance.IsInitialized());
+		}
+
+		[Fact]
+		public void TitleLoadsTheLocalMastersAndDummyData()
+		{
+			new GameRun().Start("s_title");
+			Assert.True(DataManager.IsLocalMaserMode);
+			Assert.Equal(2, MasterData.GetMasters<HeroinMaster>().Count());
+			Assert.Equal(30, PlayerData.GetDatasToArray<TicketData>().Length);
+		}
+
+		[Fact]
+		public void TitleStartButtonPlaysAVoiceAndOpensThePolicyPage()
+		{
+			var run = new GameRun().Start("s_title").Do("wait 0.5").Do("send s_title OnStartButton");
+			Assert.True(run.Logged("VoicePlay. V"));
+			Assert.Equal("s_webview", StandInPlayer.Session.CurrentScene());
+			Assert.Equal(GameSettings.WEBVIEW_URL_USE_POLICY, sWebView.ToAccessUrl);
 		}
 	}
 }

@@ -1,0 +1,99 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Loading scene between the title and the game. With the server it fetches the masters and the
+/// player's data through game/init/ and stores them; in local master mode DataManager has loaded
+/// them already. It makes the asset bundle loader from the bundle index. Then it starts the tutorial if the player has not finished it, else goes to s_main.
+/// </summary>
+[Serializable]
+public class sLoadingL : SceneBase
+{
+	public const string SCENE_NAME = "s_loading_l";
+
+	public sLoadingL()
+	{
+	}
+
+	public override void StartScene()
+	{
+		StartCoroutine(LoadProcess());
+	}
+
+	private IEnumerator LoadProcess()
+	{
+		if (!DataManager.IsLocalMaserMode)
+		{
+			ApiInitGame request = new ApiInitGame();
+			yield return StartCoroutine(NisekoiNetworkUtil.StartReqest(request));
+			if (!request.IsSuccesed)
+			{
+				// Without the masters the game cannot go on, so every error leads back to the title.
+				gDialog2btn.OpenNetworkErrorDialog(request, null);
+				yield return StartCoroutine(gDialog2btn.StartCloseWait());
+				sTitle.ChangeScene();
+				yield break;
+			}
+			StoreInitData(request.Response);
+		}
+		else
+		{
+			// Local master mode has no server: the bundles shipped with the app are used.
+			AssetBundleLoader.SetBundleURLRoot(Application.streamingAssetsPath + "/bundles/");
+		}
+
+		// The character and icon bundles are loaded through the loader, which needs the bundle index.
+		WWW wwwIndex = new WWW(AssetBundleLoader.MakeIndexURL());
+		yield return wwwIndex;
+		AssetBundleInfoRoot root = string.IsNullOrEmpty(wwwIndex.error) ? JsonUtil.BuildFromString<AssetBundleInfoRoot>(wwwIndex.text) : null;
+		if (root != null)
+		{
+			AssetBundleLoader.Create(root);
+		}
+		else
+		{
+			Debug.LogError("bundle index not loaded: " + AssetBundleLoader.MakeIndexURL() + " " + wwwIndex.error);
+		}
+
+		UserData user = Player.GetInstance().user;
+		if (user != null && user.finished_step < gTutorial.EventUpdate.FINAL_STEP)
+		{
+			gTutorial.TutorialInit(user.finished_step);
+			// The tutorial shows itself on the home screen, which runs it.
+			while (!gTutorial.isTutorial)
+			{
+				yield return null;
+			}
+		}
+		SceneManager.GetInstance().ChangeScene("s_main", SceneManager.TransitionMode.Instant);
+	}
+
+	private static void StoreInitData(ApiInitGame.SvResponse response)
+	{
+		MasterData.SetMasters(response.HeroinMaster, null);
+		MasterData.SetMasters(response.HeroinLevelMaster, null);
+		MasterData.SetMasters(response.HeroinCostumeMaster, null);
+		MasterData.SetMasters(response.HeroinItemConditionMaster, null);
+		MasterData.SetMasters(response.HeroinVoiceMaster, null);
+		MasterData.SetMasters(response.HeroinMoodMaster, null);
+		MasterData.SetMasters(response.ItemMaster, null);
+		MasterData.SetMasters(response.TicketMaster, null);
+		MasterData.SetMasters(response.AlbumMaster, null);
+		MasterData.SetMasters(response.TicketPackMaster, null);
+		MasterData.SetMasters(response.ShopMaster, null);
+		MasterData.SetMasters(response.LoginBonusMaster, null);
+
+		PlayerData.SetData(response.PlayerData);
+		PlayerData.SetDatas(response.HeroinData);
+		PlayerData.SetDatas(response.TicketData);
+		PlayerData.SetDatas(response.ItemData);
+		PlayerData.SetDatas(response.HeroinCostumeData);
+		PlayerData.SetDatas(response.HeroinVoiceData);
+
+		UserData.MasterVersion = response.MasterVersion.ToString();
+		UserData.ResourceVersion = response.ResourceVersion.ToString();
+		UserData.ServerName = response.ServerName;
+		AssetBundleLoader.SetBundleURLRoot(response.ResourcePath);
+	}
+}

@@ -50,6 +50,14 @@ namespace StandInPlayer
 			// Scene names whose script cannot be told from the name.
 		};
 
+		/// Array fields that a scene fills with a fixed number of objects: "Class.field" → count.
+		public static readonly Dictionary<string, int> SceneArrays = new Dictionary<string, int>
+		{
+			// The login-bonus window has one item slot and one stamp per day of the longest bonus cycle.
+			{ "gBonusWindow.itemSprite", 9 },
+			{ "gBonusWindow.stampObject", 9 },
+		};
+
 		readonly bool remote;
 		public TextWriter Out = Console.Out;
 
@@ -59,6 +67,7 @@ namespace StandInPlayer
 			Engine.Reset();
 			Application.DataFolder = dataFolder;
 			foreach (var kv in ScenesByScript) Engine.SceneTable[kv.Key] = kv.Value;
+			foreach (var kv in SceneArrays) Engine.SceneArrays[kv.Key] = kv.Value;
 		}
 
 		public void Start(string scene)

@@ -30,6 +30,9 @@ namespace UnityEngine
 		/// Every level asked for through Application.LoadLevel / LoadLevelAdditive, in order.
 		public static readonly List<string> LevelRequests = new List<string>();
 
+		/// How many objects a scene wired into an array field, "Class.field" → count (the player's short table).
+		public static readonly Dictionary<string, int> SceneArrays = new Dictionary<string, int>();
+
 		/// Every line logged through Debug, in order (the tests read it).
 		public static readonly List<string> Log = new List<string>();
 
@@ -217,10 +220,12 @@ namespace UnityEngine
 					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
 					if (f.IsInitOnly) continue;
 					Type ft = f.FieldType;
-					// Unity's serializer never leaves an array or list field null: an empty one stands in.
+					// Unity's serializer never leaves an array or list field null: an empty one stands in,
+					// or as many blank objects as the player's table says the scene wired.
 					if ((ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && f.GetValue(mb) == null)
 					{
-						f.SetValue(mb, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+						if (ft.IsArray && SceneArrays.TryGetValue(t.Name + "." + f.Name, out int n)) f.SetValue(mb, BlankArray(mb, f.Name, ft.GetElementType(), n));
+						else f.SetValue(mb, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
 						continue;
 					}
 					bool isGo = ft == typeof(GameObject);
@@ -235,6 +240,18 @@ namespace UnityEngine
 					f.SetValue(mb, value);
 				}
 			}
+		}
+
+		static Array BlankArray(MonoBehaviour mb, string field, Type element, int n)
+		{
+			Array a = Array.CreateInstance(element, n);
+			for (int i = 0; i < n; i++)
+			{
+				var child = new GameObject(field + "_" + i);
+				child.transform.SetParent(mb.transform);
+				a.SetValue(element == typeof(GameObject) ? child : (object)child.GetComponent(element), i);
+			}
+			return a;
 		}
 
 		static void Awaken(MonoBehaviour mb)

@@ -58,21 +58,10 @@ namespace Game.Tests
 
 		internal static UILabel Label(string path) { return StandInPlayer.Session.Find(path).GetComponent<UILabel>(); }
 
-		/// The nine day slots of the calendar, as the gadget's scene would wire them (the stand-in's scenes are blank).
-		static void WireCalendar(gBonusWindow window)
-		{
-			window.itemSprite = Enumerable.Range(1, 9).Select(i => new GameObject("day" + i).AddComponent<UISprite>()).ToArray();
-			window.stampObject = Enumerable.Range(1, 9).Select(i => new GameObject("stamp" + i)).ToArray();
-		}
-
-		/// Closes the news page and answers the routine check's windows up to the greeting.
+		/// Closes the news page, up to the routine check's windows.
 		static GameRun ThroughRoutineCheck(GameRun run)
 		{
-			CloseWebView();
-			Assert.True(StepUntil(() => UnityEngine.Object.FindObjectOfType<gBonusWindow>() != null));
-			WireCalendar(UnityEngine.Object.FindObjectOfType<gBonusWindow>());
-			run.Session.Settle();
-			return run;
+			return run.Do("send __WebView__ CallOnURL " + Hook + "close");
 		}
 
 		/// The home screen at rest: the routine check's windows closed and the greeting tapped away.
@@ -131,7 +120,9 @@ namespace Game.Tests
 		[Fact]
 		public void LoginBonusWindowWithoutOneSlotPerDayShowsNoLabels()
 		{
-			var run = ToHome().Do("send __WebView__ CallOnURL " + Hook + "close");
+			var run = ToHome();
+			Engine.SceneArrays.Remove("gBonusWindow.itemSprite");
+			run.Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.True(run.Logged("Wrogn args."));
 			Assert.Equal("", Label("g_bonus_window/messageLabel1").text ?? "");
 		}

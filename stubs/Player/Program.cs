@@ -53,11 +53,18 @@ namespace StandInPlayer
 		readonly bool remote;
 		public TextWriter Out = Console.Out;
 
+		/// The game-server stand-in of a remote run (the engine's WWW reaches it as http_proxy).
+		public static StandInGameServer.GameServer Server;
+
 		public Session(string dataFolder, bool remote)
 		{
 			this.remote = remote;
 			Engine.Reset();
 			Application.DataFolder = dataFolder;
+			BuildConstant.isLocalMode = !remote;
+			Server?.Dispose();
+			Server = remote ? new StandInGameServer.GameServer(Application.streamingAssetsPath) : null;
+			if (remote) Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
 			foreach (var kv in ScenesByScript) Engine.SceneTable[kv.Key] = kv.Value;
 		}
 
@@ -69,7 +76,11 @@ namespace StandInPlayer
 			Settle();
 		}
 
-		public void Stop() { Engine.Quit(); }
+		public void Stop()
+		{
+			Engine.Quit();
+			Server?.Dispose();
+		}
 
 		static void MakeUiRoot()
 		{

@@ -57,6 +57,7 @@ namespace StandInGameServer
 			}
 			catch (SocketException) { }
 			catch (ObjectDisposedException) { }
+			catch (InvalidOperationException) { } // stopped
 		}
 
 		void Serve(TcpClient client)

@@ -52,7 +52,7 @@ namespace UnityEngine
 					var handler = new HttpClientHandler();
 					if (proxy.Length > 0) { handler.Proxy = new WebProxy(proxy) { BypassProxyOnLocal = false }; handler.UseProxy = true; }
 					else handler.UseProxy = false;
-					c = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(30) };
+					c = new HttpClient(handler) { Timeout = System.Threading.Timeout.InfiniteTimeSpan }; // WWW has no time limit of its own
 					clients[proxy] = c;
 				}
 				return c;
@@ -102,13 +102,14 @@ namespace UnityEngine
 
 		internal void Touch() { }
 
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
+		public float progress { get { return task.IsCompleted ? 1f : 0f; } }
+		public float uploadProgress { get { return task.IsCompleted ? 1f : 0f; } }
 
-		public byte[] bytes { get { return isDone ? task.Result.body : new byte[0]; } }
+		// Unlike isDone, reading the answer does not wait for it: empty until it is there.
+		public byte[] bytes { get { return task.IsCompleted ? task.Result.body : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public int size { get { return bytes.Length; } }
-		public string error { get { return isDone ? task.Result.error : null; } }
+		public string error { get { return task.IsCompleted ? task.Result.error : null; } }
 
 		public AssetBundle assetBundle
 		{

@@ -17,6 +17,10 @@ namespace Game.Tests
 		public GameRun(bool remote = false)
 		{
 			DataFolder = Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
+			// A fresh run starts with the game's start-up flags cleared, as a new process would.
+			foreach (var (type, field, value) in new[] { (typeof(DataManager), "_initialize", (object)false), (typeof(sMain), "_news_show", false),
+				(typeof(sMain), "_begining_voice", false), (typeof(Config), "_instance", null) })
+				type.GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, value);
 			Session = new StandInPlayer.Session(DataFolder, remote);
 		}
 

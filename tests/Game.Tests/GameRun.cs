@@ -14,9 +14,9 @@ namespace Game.Tests
 		public readonly StandInPlayer.Session Session;
 		public readonly string DataFolder;
 
-		public GameRun(bool remote = false)
+		public GameRun(bool remote = false, string dataFolder = null)
 		{
-			DataFolder = Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
+			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
 			// A fresh run starts with the game's start-up flags cleared, as a new process would.
 			foreach (var (type, field, value) in new[] { (typeof(DataManager), "_initialize", (object)false), (typeof(sMain), "_news_show", false),
 				(typeof(sMain), "_begining_voice", false), (typeof(Config), "_instance", null) })

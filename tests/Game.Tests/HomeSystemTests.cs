@@ -18,13 +18,11 @@ namespace Game.Tests
 			string data = Path.Combine(Path.GetTempPath(), package, "files");
 			try
 			{
-				HomeTests.SetStatic(typeof(Config), "_instance", null);
-				new StandInPlayer.Session(data, false).Start("s_title");
+				new GameRun(dataFolder: data).Start("s_title");
 				Player.GetInstance().current_heroin_id = 2;
 				Assert.True(File.Exists("/data/data/" + package + "/files/Config.bytes"));
 
-				HomeTests.SetStatic(typeof(Config), "_instance", null);
-				new StandInPlayer.Session(data, false).Start("s_title");
+				new GameRun(dataFolder: data).Start("s_title");
 				Assert.Equal(2, Config.instance.currentHeroinID);
 				Assert.Contains(Engine.Log, l => l.StartsWith("[log] Config.Load() {"));
 				Assert.Equal(2, Player.GetInstance().current_heroin.heroin_master_id);

@@ -52,9 +52,13 @@ int SdMemUnLoadBankAll(int bank)
 	return 0;
 }
 
+int SndQuit(void);
+
+/* Starts the driver afresh: what an earlier run in the same process loaded or played is gone. */
 int SndInit(int mode)
 {
 	(void)mode;
+	SndQuit();
 	for (int g = 0; g < GROUPS; g++) { group_volume[g] = 100; group_mute[g] = 0; }
 	master_volume = 100;
 	initialized = 1;

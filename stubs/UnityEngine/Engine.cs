@@ -43,7 +43,11 @@ namespace UnityEngine
 		/// Destroys every object and forgets all state: a fresh start (tests call it between cases).
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToList()) go.destroyed = true;
+			foreach (GameObject go in objects.ToList())
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			objects.Clear();
 			coroutines.Clear();
 			destroyQueue.Clear();

@@ -169,9 +169,8 @@ public class DemoDialog : MonoBehaviour
         else if (go == noButton.gameObject) lastResult = Result.No;
         else if (go == okButton.gameObject) lastResult = Result.Ok;
         else throw new Boo.Lang.Runtime.AssertionFailedException("知らない人からダイアログのボタンコールバック呼ばれた");
-        // The callback runs before closed is set, so a callback that opens the dialog again sets
-        // closed to false, and then this line sets it back to true.
-        if (callback != null) callback(lastResult);
+        // closed is set before the callback, so a callback that opens the dialog again keeps it open.
         closed = true;
+        if (callback != null) callback(lastResult);
     }
 }

@@ -20,15 +20,17 @@ namespace StandInPlayer
 			Console.OutputEncoding = Encoding.UTF8;
 			string scene = BootScene, data = "playerdata";
 			bool remote = false;
+			int frames = -1;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--scene" && i + 1 < args.Length) scene = args[++i];
 				else if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
 				else if (args[i] == "--remote") remote = true;
-				else { Console.Error.WriteLine("usage: Player [--scene NAME] [--data DIR] [--remote]"); return 2; }
+				else if (args[i] == "--frames" && i + 1 < args.Length) frames = int.Parse(args[++i]);
+				else { Console.Error.WriteLine("usage: Player [--scene NAME] [--data DIR] [--remote] [--frames N]"); return 2; }
 			}
 			var session = new Session(data, remote);
-			session.Start(scene);
+			session.Start(scene, frames);
 			string line;
 			while ((line = Console.ReadLine()) != null)
 			{
@@ -48,6 +50,8 @@ namespace StandInPlayer
 		public static readonly Dictionary<string, string> ScenesByScript = new Dictionary<string, string>
 		{
 			// Scene names whose script cannot be told from the name.
+			{ "NisekoiIAPTest", "NisekoiPurchaseTest" },
+			{ "DownloadTest", "LoadingTest" },
 		};
 
 		readonly bool remote;
@@ -61,12 +65,14 @@ namespace StandInPlayer
 			foreach (var kv in ScenesByScript) Engine.SceneTable[kv.Key] = kv.Value;
 		}
 
-		public void Start(string scene)
+		/// Loads the first scene, then runs that many frames, or (when negative) until it is stable.
+		public void Start(string scene, int frames = -1)
 		{
 			MakeUiRoot();
 			Application.LoadLevel(scene);
 			Engine.Step();
-			Settle();
+			if (frames >= 0) Engine.Frames(frames);
+			else Settle();
 		}
 
 		public void Stop() { Engine.Quit(); }
@@ -232,6 +238,8 @@ namespace StandInPlayer
 						var phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), w[1], true);
 						var pos = new Vector2(float.Parse(w[2], CultureInfo.InvariantCulture), float.Parse(w[3], CultureInfo.InvariantCulture));
 						Input.SetTouch(phase, pos);
+						for (int i = 4; i + 1 < w.Length; i += 2)
+							Input.AddTouch(phase, new Vector2(float.Parse(w[i], CultureInfo.InvariantCulture), float.Parse(w[i + 1], CultureInfo.InvariantCulture)));
 						if (phase == TouchPhase.Began) Input.SetMouse(0, true);
 						if (phase == TouchPhase.Ended) Input.SetMouse(0, false);
 						Engine.Step();

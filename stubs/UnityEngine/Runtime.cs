@@ -185,6 +185,12 @@ namespace UnityEngine
 			mousePosition = new Vector3(position.x, position.y, 0f);
 		}
 
+		/// One more finger in the same frame (a touch of several fingers).
+		public static void AddTouch(TouchPhase phase, Vector2 position)
+		{
+			frameTouches.Add(new Touch { fingerId = frameTouches.Count, phase = phase, position = position, tapCount = 1 });
+		}
+
 		/// A mouse button event for the next frame.
 		public static void SetMouse(int button, bool pressed)
 		{

@@ -33,11 +33,15 @@ public class UIAtlas : MonoBehaviour
 		public string name = "";
 	}
 
-	readonly List<Sprite> mSprites = new List<Sprite>();
+	List<Sprite> mSprites = new List<Sprite>();
 	UIAtlas mReplacement;
 
 	/// The atlas's sprites (a prefab's atlas would list them; a blank atlas has none).
-	public List<Sprite> spriteList { get { return mReplacement != null ? mReplacement.spriteList : mSprites; } }
+	public List<Sprite> spriteList
+	{
+		get { return mReplacement != null ? mReplacement.spriteList : mSprites; }
+		set { if (mReplacement != null) mReplacement.spriteList = value; else mSprites = value ?? new List<Sprite>(); }
+	}
 
 	/// Another atlas that this one forwards to, so every sprite using this atlas shows the other's sprites.
 	public UIAtlas replacement

@@ -1,6 +1,7 @@
 // Stand-ins for WWW (real HTTP through HttpClient, honouring http_proxy; file:// reads files), asset
 // bundles (a zip archive: "<name>.prefab" entries are blank prefabs, other entries are TextAssets),
-// Caching, and prefabs loaded from Resources ("<path>.prefab": one line per object, "a/b: UILabel, UISprite").
+// Caching, and prefabs loaded from Resources ("<path>.prefab": one line per object, "a/b: UILabel, UISprite",
+// or per serialized value, "a/b: UIAtlas.spriteList = x, y").
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -230,7 +231,9 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// Lines "child/path: Type, Type" (an empty path is the root itself); '#' starts a comment.
+		/// Lines "child/path: Type, Type" (an empty path is the root itself), or "child/path: Type.member = a, b"
+		/// for a serialized value of a component (a list member takes each value, an object by its name);
+		/// '#' starts a comment.
 		internal static GameObject Build(string name, string description)
 		{
 			var root = new GameObject(name);
@@ -243,6 +246,7 @@ namespace UnityEngine
 				string path = (colon < 0 ? line : line.Substring(0, colon)).Trim();
 				Transform t = path.Length == 0 ? root.transform : root.transform.Find(path);
 				if (colon < 0) continue;
+				if (line.IndexOf('=') > colon) { SetMember(name, t.gameObject, line.Substring(colon + 1)); continue; }
 				foreach (string typeName in line.Substring(colon + 1).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0))
 				{
 					Type type = Engine.FindType(typeName);
@@ -253,6 +257,47 @@ namespace UnityEngine
 			Engine.Unregister(root);
 			root.SetActiveQuiet(true);
 			return root;
+		}
+
+		static void SetMember(string prefab, GameObject go, string assignment)
+		{
+			string[] sides = assignment.Split(new[] { '=' }, 2);
+			string[] target = sides[0].Trim().Split('.');
+			string[] values = sides[1].Split(',').Select(v => v.Trim()).Where(v => v.Length > 0).ToArray();
+			Type type = target.Length == 2 ? Engine.FindType(target[0]) : null;
+			Component c = type == null ? null : go.FindComponent(type) ?? go.AddComponent(type);
+			var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public;
+			System.Reflection.PropertyInfo p = type?.GetProperty(target[target.Length - 1], flags);
+			System.Reflection.FieldInfo f = p == null ? type?.GetField(target[target.Length - 1], flags) : null;
+			Type memberType = p?.PropertyType ?? f?.FieldType;
+			if (memberType == null || p != null && !p.CanWrite) { Debug.LogError("Prefab " + prefab + ": no member " + sides[0].Trim()); return; }
+			object value;
+			if (memberType.IsArray)
+			{
+				var array = Array.CreateInstance(memberType.GetElementType(), values.Length);
+				for (int i = 0; i < values.Length; i++) array.SetValue(Value(values[i], memberType.GetElementType()), i);
+				value = array;
+			}
+			else if (memberType.IsGenericType && memberType.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				var list = (IList)Activator.CreateInstance(memberType);
+				foreach (string v in values) list.Add(Value(v, memberType.GetGenericArguments()[0]));
+				value = list;
+			}
+			else value = Value(string.Join(", ", values), memberType);
+			if (p != null) p.SetValue(c, value); else f.SetValue(c, value);
+		}
+
+		static object Value(string text, Type type)
+		{
+			if (type == typeof(string)) return text;
+			if (type.IsEnum) return Enum.Parse(type, text);
+			if (type.IsPrimitive) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+			object o = Activator.CreateInstance(type);
+			var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public;
+			System.Reflection.FieldInfo nf = type.GetField("name", flags);
+			if (nf != null) nf.SetValue(o, text); else type.GetProperty("name", flags)?.SetValue(o, text);
+			return o;
 		}
 	}
 }

@@ -1,0 +1,110 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// T04 and V04-V06: the bundle index and bundles shipped in StreamingAssets/bundles, and a sound bundle made here.
+	public class BundleTests
+	{
+		static string ShippedRoot { get { return "file://" + Application.streamingAssetsPath + "/bundles/"; } }
+
+		static AssetBundleInfoRoot Index(params (string name, int revision)[] bundles)
+		{
+			var root = new AssetBundleInfoRoot { revision = 1 };
+			foreach (var b in bundles) root.Set(b.name, new AssetBundleInfo { revision = b.revision });
+			return root;
+		}
+
+		[Fact]
+		public void DownloadTestFromTheBootMenuCachesTheBundlesAndShowsTheHeroine()
+		{
+			var run = new GameRun();
+			run.Session.Start("boot_menu", 0);
+			run.Do("send boot_menu Method8");
+			Assert.Equal("DownloadTest", StandInPlayer.Session.CurrentScene());
+			string idx = File.ReadAllText(Path.Combine(run.DataFolder, "localSoundTestIndex.idx"));
+			Assert.Contains("\"chr01_003\"", idx);
+			Assert.True(Caching.IsVersionCached(AssetBundleLoader.MakeBundleURL("chr01_003"), 1));
+			Assert.True(run.Logged("successed? True"));
+			Assert.NotNull(StandInPlayer.Session.Find("DownloadTest/chr01_003(Clone)"));
+			Assert.False(StandInPlayer.Session.Find("DownloadTest/loading_l").activeSelf);
+			Assert.True(run.Logged("InstallDownloadContents. "));
+		}
+
+		[Fact]
+		public void LoaderReportsAMissingBundleAndLoadsNothingFromIt()
+		{
+			new GameRun().Start("g_status");
+			AssetBundleLoader.SetBundleURLRoot(ShippedRoot);
+			AssetBundleLoader.Create(Index(("chr01_003", 1)));
+			bool? result = null;
+			AssetBundleLoader.Instance.LoadBundle("no_such_bundle", ok => result = ok);
+			Engine.Frames(3);
+			Assert.False(result);
+			Assert.Null(AssetBundleLoader.Instance.Load<GameObject>("no_such_bundle", "no_such_bundle"));
+			AssetBundleLoader.Instance.LoadBundle("chr01_003", ok => result = ok);
+			Engine.Frames(3);
+			Assert.True(result);
+			Assert.NotNull(AssetBundleLoader.Instance.Load<GameObject>("chr01_003", "chr01_003"));
+			AssetBundleLoader.Instance.DestroyBundle("chr01_003");
+			Assert.Null(AssetBundleLoader.Instance.Load<GameObject>("chr01_003", "chr01_003"));
+		}
+
+		[Fact]
+		public void SoundBundleEntriesAreWrittenWhenNewerOrMissing()
+		{
+			var run = new GameRun();
+			string zip = Path.Combine(run.DataFolder, "sound_x.unity3d");
+			Directory.CreateDirectory(run.DataFolder);
+			using (var z = ZipFile.Open(zip, ZipArchiveMode.Create))
+				using (var w = new StreamWriter(z.CreateEntry("sdinstall_x").Open())) w.Write("sd_x,B\n");
+			AssetBundle bundle = new WWW("file://" + zip).assetBundle;
+			var info = new AssetBundleInfo { revision = 1 };
+			info.Set("sdinstall_x", 1);
+			info.SetBgm();
+			var old = new AssetBundleInfo();
+			string[] parts = run.DataFolder.Split('/');
+			string file = "/data/data/" + parts[parts.Length - 2] + "/files/sound/install/sdinstall_x_1.txt";
+			File.Delete(file);
+			try
+			{
+				bool? saved = null;
+				IEnumerator save = AssetBundleLoader.SaveAudio(bundle, old, info, "sdinstall_x", ok => saved = ok);
+				while (save.MoveNext()) { }
+				Assert.True(saved);
+				Assert.Equal("sd_x,B\n", File.ReadAllText(file));
+				// Same revision and the file there: nothing is read from the bundle.
+				int warnings = run.CountLogged("exists?");
+				save = AssetBundleLoader.SaveAudio(bundle, info, info, "sdinstall_x", ok => saved = ok);
+				while (save.MoveNext()) { }
+				Assert.True(saved);
+				Assert.Equal(warnings, run.CountLogged("exists?"));
+			}
+			finally { File.Delete(file); }
+		}
+
+		[Fact]
+		public void AtlasIconTakesTheBundleAtlasAndSprite()
+		{
+			new GameRun().Start("g_status");
+			AssetBundleLoader.SetBundleURLRoot(ShippedRoot);
+			AssetBundleLoader.Create(Index(("items0_atlas", 1)));
+			var icon = new GameObject("icon");
+			UISprite sprite = icon.AddComponent<UISprite>();
+			var loader = new AssetBundleAtlasLoader();
+			AssetBundleLoader.Instance.StartCoroutine(loader.StartLoadAndSetAtlasSprite(icon, "items0_atlas/item2"));
+			Engine.Frames(5);
+			Assert.Contains("[log] AssetBundleLoad:True, name=items0_atlas", Engine.Log);
+			Assert.Equal("item2", sprite.spriteName);
+			Assert.NotNull(sprite.atlas.GetSprite("item2"));
+			AssetBundleLoader.Instance.StartCoroutine(loader.StartFinishProcess());
+			Engine.Frames(2);
+			Assert.Contains("[log] UnloadBundle. items0_atlas", Engine.Log);
+		}
+	}
+}

@@ -20,15 +20,17 @@ namespace StandInPlayer
 			Console.OutputEncoding = Encoding.UTF8;
 			string scene = BootScene, data = "playerdata";
 			bool remote = false;
+			int frames = -1;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--scene" && i + 1 < args.Length) scene = args[++i];
 				else if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
 				else if (args[i] == "--remote") remote = true;
-				else { Console.Error.WriteLine("usage: Player [--scene NAME] [--data DIR] [--remote]"); return 2; }
+				else if (args[i] == "--frames" && i + 1 < args.Length) frames = int.Parse(args[++i]);
+				else { Console.Error.WriteLine("usage: Player [--scene NAME] [--data DIR] [--remote] [--frames N]"); return 2; }
 			}
 			var session = new Session(data, remote);
-			session.Start(scene);
+			session.Start(scene, frames);
 			string line;
 			while ((line = Console.ReadLine()) != null)
 			{
@@ -48,6 +50,8 @@ namespace StandInPlayer
 		public static readonly Dictionary<string, string> ScenesByScript = new Dictionary<string, string>
 		{
 			// Scene names whose script cannot be told from the name.
+			{ "NisekoiIAPTest", "NisekoiPurchaseTest" },
+			{ "DownloadTest", "LoadingTest" },
 		};
 
 		/// Array fields that a scene fills with a fixed number of objects: "Class.field" → count.
@@ -77,12 +81,14 @@ namespace StandInPlayer
 			foreach (var kv in SceneArrays) Engine.SceneArrays[kv.Key] = kv.Value;
 		}
 
-		public void Start(string scene)
+		/// Loads the first scene, then runs that many frames, or (when negative) until it is stable.
+		public void Start(string scene, int frames = -1)
 		{
 			Engine.SceneSetup = MakeUiRoot;
 			Application.LoadLevel(scene);
 			Engine.Step();
-			Settle();
+			if (frames >= 0) Engine.Frames(frames);
+			else Settle();
 		}
 
 		public void Stop()
@@ -132,7 +138,7 @@ namespace StandInPlayer
 			foreach (GameObject root in Engine.Roots().OrderBy(r => r.activeInHierarchy ? 0 : 1))
 			{
 				if (root.name != rootName) continue;
-				if (path.Length == rootName.Length) return root;
+				if (path.Length == rootName.Length) return SceneObject(root);
 				Transform t = FindExisting(root.transform, path.Substring(rootName.Length + 1));
 				if (t != null) return t.gameObject;
 			}
@@ -141,6 +147,13 @@ namespace StandInPlayer
 				foreach (Transform t in All(root.transform))
 					if (PathOf(t).EndsWith("/" + path)) return t.gameObject;
 			return null;
+		}
+
+		/// A scene's root holds the object with the scene's script under the same name: that one is meant.
+		static GameObject SceneObject(GameObject root)
+		{
+			foreach (Transform c in root.transform) if (c.name == root.name) return c.gameObject;
+			return root;
 		}
 
 		static Transform FindExisting(Transform t, string path)
@@ -251,6 +264,8 @@ namespace StandInPlayer
 						var phase = (TouchPhase)Enum.Parse(typeof(TouchPhase), w[1], true);
 						var pos = new Vector2(float.Parse(w[2], CultureInfo.InvariantCulture), float.Parse(w[3], CultureInfo.InvariantCulture));
 						Input.SetTouch(phase, pos);
+						for (int i = 4; i + 1 < w.Length; i += 2)
+							Input.AddTouch(phase, new Vector2(float.Parse(w[i], CultureInfo.InvariantCulture), float.Parse(w[i + 1], CultureInfo.InvariantCulture)));
 						if (phase == TouchPhase.Began) Input.SetMouse(0, true);
 						if (phase == TouchPhase.Ended) Input.SetMouse(0, false);
 						Engine.Step();

@@ -16,7 +16,9 @@ namespace Game.Tests
 
 		public GameRun(bool remote = false, string dataFolder = null)
 		{
-			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
+			// The game keeps Config.bytes under /data/data/<package>/files, the package being the folder above the data
+			// folder: each run gets its own.
+			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "gametests-" + Guid.NewGuid().ToString("N"), "files");
 			// A fresh run starts with the game's start-up flags cleared, as a new process would.
 			foreach (var (type, field, value) in new[] { (typeof(DataManager), "_initialize", (object)false), (typeof(sMain), "_news_show", false),
 				(typeof(sMain), "_begining_voice", false), (typeof(Config), "_instance", null) })

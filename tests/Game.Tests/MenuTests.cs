@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// The menu scene s_menu from the under buttons, and the ranking, credits and serial-input scenes it opens (S19-S22).
+	public class MenuTests
+	{
+		static string Current { get { return StandInPlayer.Session.CurrentScene(); } }
+
+		static GameObject Find(string path) { return StandInPlayer.Session.Find(path); }
+
+		static GameRun ToMenu()
+		{
+			var run = HomeTests.AtRest().Do("send g_under_buttons OnMenu");
+			Assert.Equal("s_menu", Current);
+			return run;
+		}
+
+		/// A remote run whose server answers ranking/get/ with the given reply (the other replies as shipped),
+		/// from the title to the home screen and the menu.
+		static GameRun RemoteToMenu(string rankingReply = null)
+		{
+			var run = new GameRun(remote: true);
+			if (rankingReply != null)
+			{
+				string folder = Path.Combine(run.DataFolder, "replies");
+				Directory.CreateDirectory(folder);
+				foreach (string f in Directory.GetFiles(StandInPlayer.Session.Server.RepliesFolder)) File.Copy(f, Path.Combine(folder, Path.GetFileName(f)));
+				File.WriteAllText(Path.Combine(folder, "ranking_get.json"), rankingReply);
+				StandInPlayer.Session.Server.RepliesFolder = folder;
+			}
+			run.Start("s_title").Do("wait 0.5").Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + HomeTests.Hook + "close")
+				.Do("send __WebView__ CallFromJS close").Do("touch began 10 10").Do("touch ended 10 10").Do("frames 60");
+			return run.Do("send g_under_buttons OnMenu");
+		}
+
+		[Fact]
+		public void UnderButtonsMenuOpensTheMenuAndPressedThereGoesBackHome()
+		{
+			var run = ToMenu();
+			Assert.NotNull(Find("s_menu").GetComponent<sMenu>());
+			run.Do("send g_under_buttons OnMenu");
+			Assert.Equal("s_main", Current);
+		}
+
+		[Fact]
+		public void LocalRankingShowsTheBareScreenAndClosesToTheMenu()
+		{
+			var run = ToMenu().Do("send s_menu OnRanking");
+			Assert.Equal("s_ranking", Current);
+			Assert.True(Find("s_ranking/ranking").activeSelf);
+			Assert.Null(Find("s_ranking/ranking/anchor"));
+			run.Do("send s_ranking OnCloseClick");
+			Assert.Equal("s_menu", Current);
+		}
+
+		[Fact]
+		public void CreditsShowTheStaffListFromTheTopAndCloseToTheMenu()
+		{
+			var run = ToMenu().Do("send s_menu OnCredit");
+			Assert.Equal("s_credit", Current);
+			Assert.StartsWith("\n◇原作◇\n", HomeTests.Label("s_credit/scroll_text/Label").text);
+			Assert.Equal(0f, Find("s_credit/scroll_bar").GetComponent<UIScrollBar>().scrollValue);
+			run.Do("send s_credit OnCloseClick");
+			Assert.Equal("s_menu", Current);
+		}
+
+		[Fact]
+		public void SerialInputClosesBackToTheMenu()
+		{
+			var run = ToMenu().Do("send s_menu OnSerialInput");
+			Assert.Equal("s_serial_input_window", Current);
+			run.Do("send s_serial_input_window OnCloseClick");
+			Assert.Equal("s_menu", Current);
+		}
+
+		[Fact]
+		public void BuyCardMenuLoadsAndDoesNothing()
+		{
+			new GameRun().Start("s_buy_card_menu").Do("frames 30");
+			Assert.IsType<sBuyCardMenu>(SceneManager.GetInstance().GetCurrentScene());
+			Assert.Equal(0, Find("s_buy_card_menu").transform.childCount);
+			Assert.Equal(0, Engine.ErrorCount);
+		}
+
+		/// The rows (grid cells with tied ranks and the top-three bars) are not built here: the grid's GridItemControl
+		/// is a game script the scene would have held, and the stand-in supplies none.
+		[Fact]
+		public void RemoteRankingReplyGivesTheSortedHeroineTabsYourRankAndTheWeekButtons()
+		{
+			RemoteToMenu().Do("send s_menu OnRanking");
+			Assert.Equal("s_ranking", Current);
+			Assert.True(Find("s_ranking/ranking").activeSelf);
+			// Only the open heroines (the masters hold two), the higher total first.
+			Assert.Equal("ranking_face_02_01", Find("s_ranking/ranking/anchor/offset/C/1").GetComponent<UIImageButton>().normalSprite);
+			Assert.Equal("ranking_face_01_01", Find("s_ranking/ranking/anchor/offset/C/2").GetComponent<UIImageButton>().normalSprite);
+			Assert.False(Find("s_ranking/ranking/anchor/offset/C/3").activeSelf);
+			Assert.True(Find("s_ranking/ranking/anchor/offset/D/1").activeSelf);
+			Assert.Equal("全体合計 PT: 190\nあなたの順位: 3位\nあなたの PT: 40", HomeTests.Label("s_ranking/ranking/anchor/offset/D/label_").text);
+			// This week is shown, so only last week's button takes a click; last week has entries, so it is shown.
+			Assert.False(Find("s_ranking/ranking/anchor/offset/B/btn_0").GetComponent<Collider>().enabled);
+			Assert.True(Find("s_ranking/ranking/anchor/offset/B/btn_1").GetComponent<Collider>().enabled);
+			Assert.True(Find("s_ranking/ranking/anchor/offset/B/btn_1").activeSelf);
+		}
+
+		[Fact]
+		public void RankingHidesTheLastWeekButtonWhenLastWeekIsEmpty()
+		{
+			string empty = "{\"ranking\": [], \"total_point\": 0, \"your_point\": 0, \"your_rank\": 0}";
+			string week = "{" + string.Join(", ", Enumerable.Range(1, 5).Select(i => "\"heroin" + i + "\": " + empty)) + "}";
+			RemoteToMenu("{\"this_week\": " + week + ", \"last_week\": " + week + "}").Do("send s_menu OnRanking");
+			Assert.False(Find("s_ranking/ranking/anchor/offset/B/btn_1").activeSelf);
+			Assert.Equal("全体合計 PT: 0\nあなたの順位: - 位\nあなたの PT: 0", HomeTests.Label("s_ranking/ranking/anchor/offset/D/label_").text);
+		}
+
+		[Fact]
+		public void RankingErrorShowsTheDialogThenGoesBackToTheMenu()
+		{
+			var run = RemoteToMenu("{\"status\": 1234}").Do("send s_menu OnRanking");
+			Assert.Equal("通信エラーが発生しました。\n(ResultCode:1234)", HomeTests.Label("g_dialog_2btn/_contentsLabel").text);
+			Assert.False(Find("s_ranking/ranking").activeSelf);
+			run.Do("send g_dialog_2btn OnOk");
+			Assert.Equal("s_menu", Current);
+		}
+	}
+}

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -96,6 +97,8 @@ namespace UnityEngine
 		internal Transform parentRaw;
 		internal readonly List<Transform> children = new List<Transform>();
 
+		public const int BlankFamilySize = 20;
+
 		public Vector3 localPosition { get; set; }
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
@@ -143,7 +146,9 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return children[index]; }
 
-		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them.
+		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them;
+		/// of a numbered family ("slot_0000", "slot_0001" …) at most BlankFamilySize, so a search that runs until
+		/// a number is missing ends.
 		public Transform Find(string path)
 		{
 			Transform t = FindExisting(path);
@@ -155,7 +160,9 @@ namespace UnityEngine
 				Transform next = cur.children.FirstOrDefault(c => IsAlive(c) && c.name == part);
 				if (next == null)
 				{
-					var go = new GameObject(part);
+					string family = Regex.Replace(part, "[0-9]+", "#");
+					if (family != part && cur.children.Count(c => IsAlive(c) && c.gameObject.blank && Regex.Replace(c.name, "[0-9]+", "#") == family) >= BlankFamilySize) return null;
+					var go = new GameObject(part) { blank = true };
 					go.transform.SetParent(cur);
 					next = go.transform;
 				}

@@ -143,7 +143,8 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return children[index]; }
 
-		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them.
+		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them;
+		/// but a name numbered like a child the game renamed is one of the game's own numbered copies: missing.
 		public Transform Find(string path)
 		{
 			Transform t = FindExisting(path);
@@ -155,6 +156,7 @@ namespace UnityEngine
 				Transform next = cur.children.FirstOrDefault(c => IsAlive(c) && c.name == part);
 				if (next == null)
 				{
+					if (cur.children.Any(c => IsAlive(c) && c.gameObject.renamed && NumberedAlike(c.name, part))) return null;
 					var go = new GameObject(part);
 					go.transform.SetParent(cur);
 					next = go.transform;
@@ -165,6 +167,14 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild(string path) { return Find(path); }
+
+		static bool NumberedAlike(string a, string b)
+		{
+			if (a.Length != b.Length || !a.Any(char.IsDigit)) return false;
+			for (int i = 0; i < a.Length; i++)
+				if (a[i] != b[i] && !(char.IsDigit(a[i]) && char.IsDigit(b[i]))) return false;
+			return true;
+		}
 
 		internal Transform FindExisting(string path)
 		{

@@ -383,6 +383,7 @@ namespace UnityEngine
 			var map = new Dictionary<Object, Object>();
 			GameObject root = CloneTree(source, map);
 			root.name = source.name + "(Clone)";
+			root.renamed = false;
 			foreach (Object clone in map.Values)
 			{
 				if (!(clone is Component c) || c is Transform) continue;

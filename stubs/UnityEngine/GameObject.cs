@@ -11,6 +11,10 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool keepOnLoad;
+		/// Renamed after it was made: the game named it (e.g. its numbered copies "slot_0000", "slot_0001").
+		internal bool renamed;
+
+		public override string name { get { return base.name; } set { if (base.name.Length > 0 && base.name != value) renamed = true; base.name = value; } }
 		bool _activeSelf = true;
 		Transform _transform;
 

@@ -56,6 +56,10 @@ public class sLoadingL : SceneBase
 			Debug.LogError("bundle index not loaded: " + AssetBundleLoader.MakeIndexURL() + " " + wwwIndex.error);
 		}
 
+		// The store is connected once the masters are there (their product ids); purchases left from an
+		// earlier start are finished before the store reports ready, so the shops find it ready.
+		yield return NisekoiPurchase.Instance.WaitInit();
+
 		UserData user = Player.GetInstance().user;
 		if (user != null && user.finished_step < gTutorial.EventUpdate.FINAL_STEP)
 		{

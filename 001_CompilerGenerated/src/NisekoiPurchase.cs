@@ -218,7 +218,7 @@ public class NisekoiPurchase : MonoBehaviour, PLPurchaseHandler
 				index += step;
 				response.ItemDataUpdate[i] = new ItemData();
 				response.ItemDataUpdate[i].item_master_id = shop_master.item_master_id;
-				response.ItemDataUpdate[i].item_data_id = Player.GetInstance().GetItemDataNewDataId();
+				response.ItemDataUpdate[i].item_data_id = Player.GetInstance().GetItemDataNewDataId() + i;
 				response.ItemDataUpdate[i].status = 1;
 				response.ItemDataUpdate[i].getdate = DateTime.Now;
 			}
@@ -362,7 +362,7 @@ public class NisekoiPurchase : MonoBehaviour, PLPurchaseHandler
 				int slot = index;
 				index += step;
 				response.TicketDataUpdate[slot] = new TicketData();
-				response.TicketDataUpdate[slot].ticket_data_id = Player.GetInstance().GetActionCardNewId();
+				response.TicketDataUpdate[slot].ticket_data_id = Player.GetInstance().GetActionCardNewId() + slot;
 				response.TicketDataUpdate[slot].ticket_master_id = RuntimeServices.UnboxInt32(ticketList[slot]);
 				response.TicketDataUpdate[slot].status = 1;
 			}

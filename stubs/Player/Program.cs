@@ -48,6 +48,7 @@ namespace StandInPlayer
 		public static readonly Dictionary<string, string> ScenesByScript = new Dictionary<string, string>
 		{
 			// Scene names whose script cannot be told from the name.
+			{"NisekoiIAPTest","NisekoiPurchaseTest"},
 		};
 
 		readonly bool remote;

@@ -105,7 +105,8 @@ namespace OnePF
 			OpenIABEventManager.Post(() => OpenIABEventManager.RaiseConsumePurchaseSucceeded(purchase));
 		}
 
-		/// For tests: forgets the store's state (owned purchases, mappings, init, queued answers, the switch).
+		/// For tests: forgets the store's state (owned purchases, mappings, init, queued answers, the switch)
+		/// and the plug-in's listeners, as a fresh start of the program would.
 		public static void TestReset()
 		{
 			TestMakePurchasesSucceed = false;
@@ -113,6 +114,7 @@ namespace OnePF
 			owned.Clear();
 			initialized = false;
 			OpenIABEventManager.ClearPending();
+			OpenIABEventManager.ClearListeners();
 		}
 
 		static string StoreSku(string sku)
@@ -171,6 +173,14 @@ namespace OnePF
 
 		internal static void Post(Action answer) { pending.Enqueue(answer); }
 		internal static void ClearPending() { pending.Clear(); }
+
+		internal static void ClearListeners()
+		{
+			billingSupportedEvent = null; billingNotSupportedEvent = null;
+			queryInventorySucceededEvent = null; queryInventoryFailedEvent = null;
+			purchaseSucceededEvent = null; purchaseFailedEvent = null;
+			consumePurchaseSucceededEvent = null; consumePurchaseFailedEvent = null;
+		}
 
 		void Update()
 		{

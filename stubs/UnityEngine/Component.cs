@@ -148,7 +148,8 @@ namespace UnityEngine
 
 		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them;
 		/// of a numbered family ("slot_0000", "slot_0001" …) at most BlankFamilySize, so a search that runs until
-		/// a number is missing ends.
+		/// a number is missing ends; and a name numbered like a child the game renamed is one of the
+		/// game's own numbered copies: missing.
 		public Transform Find(string path)
 		{
 			Transform t = FindExisting(path);
@@ -162,6 +163,7 @@ namespace UnityEngine
 				{
 					string family = Regex.Replace(part, "[0-9]+", "#");
 					if (family != part && cur.children.Count(c => IsAlive(c) && c.gameObject.blank && Regex.Replace(c.name, "[0-9]+", "#") == family) >= BlankFamilySize) return null;
+					if (cur.children.Any(c => IsAlive(c) && c.gameObject.renamed && NumberedAlike(c.name, part))) return null;
 					var go = new GameObject(part) { blank = true };
 					go.transform.SetParent(cur);
 					next = go.transform;
@@ -172,6 +174,14 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild(string path) { return Find(path); }
+
+		static bool NumberedAlike(string a, string b)
+		{
+			if (a.Length != b.Length || !a.Any(char.IsDigit)) return false;
+			for (int i = 0; i < a.Length; i++)
+				if (a[i] != b[i] && !(char.IsDigit(a[i]) && char.IsDigit(b[i]))) return false;
+			return true;
+		}
 
 		internal Transform FindExisting(string path)
 		{

@@ -73,7 +73,18 @@ namespace UnityEngine
 			set { dataPath = Path.GetFullPath(value); PlayerPrefs.Reload(); }
 		}
 
-		public static string persistentDataPath { get { Directory.CreateDirectory(dataPath); return dataPath; } }
+		public static string persistentDataPath
+		{
+			get
+			{
+				Directory.CreateDirectory(dataPath);
+				// On the device the app's own files folder, /data/data/<package>/files, always exists; the package is
+				// the folder above the data folder.
+				try { Directory.CreateDirectory("/data/data/" + Path.GetFileName(Path.GetDirectoryName(dataPath)) + "/files"); }
+				catch (UnauthorizedAccessException) { }
+				return dataPath;
+			}
+		}
 		public static string temporaryCachePath { get { string p = Path.Combine(dataPath, "cache"); Directory.CreateDirectory(p); return p; } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static string dataPathOfApp { get { return AppContext.BaseDirectory; } }

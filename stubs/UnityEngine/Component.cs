@@ -143,7 +143,9 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return children[index]; }
 
-		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them.
+		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them;
+		/// but a name that differs only in its digits from a child the game has named itself (a numbered list
+		/// cell) is one the game makes itself, so it is not made up: null, as Unity gives for a cell not made yet.
 		public Transform Find(string path)
 		{
 			Transform t = FindExisting(path);
@@ -155,6 +157,9 @@ namespace UnityEngine
 				Transform next = cur.children.FirstOrDefault(c => IsAlive(c) && c.name == part);
 				if (next == null)
 				{
+					string cell = System.Text.RegularExpressions.Regex.Replace(part, "[0-9]+", "#");
+					if (cur.children.Any(c => IsAlive(c) && c.gameObject.renamed
+						&& System.Text.RegularExpressions.Regex.Replace(c.name, "[0-9]+", "#") == cell)) return null;
 					var go = new GameObject(part);
 					go.transform.SetParent(cur);
 					next = go.transform;

@@ -383,6 +383,7 @@ namespace UnityEngine
 			var map = new Dictionary<Object, Object>();
 			GameObject root = CloneTree(source, map);
 			root.name = source.name + "(Clone)";
+			root.renamed = false;
 			foreach (Object clone in map.Values)
 			{
 				if (!(clone is Component c) || c is Transform) continue;
@@ -390,7 +391,16 @@ namespace UnityEngine
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
 						if (f.IsInitOnly) continue;
-						if (f.GetValue(c) is Object o && map.TryGetValue(o, out Object mapped)) f.SetValue(c, mapped);
+						object v = f.GetValue(c);
+						if (v is Object o && map.TryGetValue(o, out Object mapped)) f.SetValue(c, mapped);
+						// An array of objects is the copy's own, pointing at the copy's objects too.
+						else if (v is Array a && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
+						{
+							var own = (Array)a.Clone();
+							for (int i = 0; i < own.Length; i++)
+								if (own.GetValue(i) is Object e && map.TryGetValue(e, out Object m)) own.SetValue(m, i);
+							f.SetValue(c, own);
+						}
 					}
 			}
 			if (parent != null) root.transform.SetParent(parent);

@@ -22,6 +22,7 @@ namespace UnityEngine
 		public GameObject(string name)
 		{
 			this.name = name;
+			renamed = false;
 			_transform = new Transform();
 			_transform.Attach(this);
 			components.Add(_transform);

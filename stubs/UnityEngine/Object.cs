@@ -21,8 +21,10 @@ namespace UnityEngine
 		int id = nextId++;
 		string _name = "";
 		internal bool destroyed;
+		/// The game has set this name itself (not the scene, nor the engine on creating or cloning).
+		internal bool renamed;
 
-		public virtual string name { get { return _name; } set { _name = value ?? ""; } }
+		public virtual string name { get { return _name; } set { _name = value ?? ""; renamed = true; } }
 		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() { return id; }

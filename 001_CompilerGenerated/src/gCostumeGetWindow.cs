@@ -816,7 +816,7 @@ public class gCostumeGetWindow : GadgetBase
 		apiResponse.HeroinDataUpdate.study_value        = currentHeroinData.study_value  - mSelectCostume.needStudy;
 		apiResponse.HeroinDataUpdate.girls_value        = currentHeroinData.girls_value  - mSelectCostume.needGirls;
 
-		return null;	// 何もしないので返信なし.
+		return apiResponse;
 	}
 
 	//----------------------------------------------------------------------------------------
@@ -828,7 +828,7 @@ public class gCostumeGetWindow : GadgetBase
 		apiResponse.HeroinData = null;
 		apiResponse.HeroinDataUpdate = JsonUtil.BuildFromString<HeroinDataUpdate>("{}");
 
-		apiResponse.HeroinDataUpdate.heroin_master_id = request.HeroinCostumeMasterId;
+		apiResponse.HeroinDataUpdate.heroin_master_id = request.HeroinMasterId;
 		apiResponse.HeroinDataUpdate.costume_id       = request.HeroinCostumeMasterId;
 		apiResponse.FirstEquip = false;
 		HeroinCostumeData costumeData = PlayerData.FindData<HeroinCostumeData>(request.HeroinCostumeMasterId);
@@ -836,5 +836,5 @@ public class gCostumeGetWindow : GadgetBase
 			apiResponse.FirstEquip = true;
 		}
 
-		return null;	// 何もしないので返信なし.
+		return apiResponse;
 	}}

@@ -1,0 +1,341 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// Costume menu, change, get, chart, favourites and the voice album, from the home screen in local mode.
+	public class CostumeTests
+	{
+		/// The home screen of a fresh run, the tutorial counted as done (the tests' own setup).
+		static CostumeRun Home()
+		{
+			// The player's data as a new process has it: the title loads it again.
+			typeof(DataManager).GetField("_initialize", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			var run = new CostumeRun();
+			run.Start("s_title");
+			Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
+			run.Do("wait 0.5").Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + CostumeRun.Hook + "close");
+			return run.ClearHome();
+		}
+
+		static HeroinData Heroine { get { return Player.GetInstance().current_heroin; } }
+
+		static string Label(string path) { return StandInPlayer.Session.Find(path).GetComponent<UILabel>().text; }
+
+		static bool Active(string path) { return StandInPlayer.Session.Find(path).activeSelf; }
+
+		[Fact]
+		public void CostumeMenuLeadsToEachOfItsFourWindowsAndCancelsHome()
+		{
+			var run = Home();
+			foreach (var pick in new[] { ("btn_5", "s_costume_change_window", "g_costume_change_window"),
+				("btn_6", "s_costume_get_window", "g_costume_get_window"), ("btn_7", "s_voice_album", "g_album_list"),
+				("btn_8", "s_costume_chart_window", "g_costume_chart_window") })
+			{
+				run.Menu(pick.Item1);
+				Assert.Equal(pick.Item2, StandInPlayer.Session.CurrentScene());
+				run.Press(pick.Item3, "OnWindowClose");
+				Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
+			}
+			run.ClearHome().Do("send g_under_buttons OnCostume").Do("send g_circle_menu OnOutCircleClick");
+			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
+		}
+
+		[Fact]
+		public void GettingACostumeAsksForStatsSpendsThemAndOffersToWearIt()
+		{
+			var run = Home().Menu("btn_6");
+			// Three exchanges: costumes 1 and 4 under the first tab (制服), costume 2 under the second (私服).
+			Assert.True(Active("gridObject/cos_1_0001") && Active("gridObject/cos_1_0004") && !Active("gridObject/cos_1_0002"));
+			run.Press("g_costume_get_window", "OnChangeTab", run.Scenes.Tabs[1]);
+			Assert.True(!Active("gridObject/cos_1_0001") && !Active("gridObject/cos_1_0004") && Active("gridObject/cos_1_0002"));
+			run.Press("g_costume_get_window", "OnChangeTab", run.Scenes.Tabs[0]);
+
+			// Costume 4 needs 2 move; the heroine has none.
+			run.Press("gridObject/cos_1_0004", "OnGetClick");
+			Assert.Equal(DialogMessage.EmptyParameter(), gDialog2btn.GetInstance()._contentsLabel.GetComponent<UILabel>().text);
+			run.Press("g_dialog_2btn", "OnOk");
+			Assert.Null(PlayerData.FindData<HeroinCostumeData>(4));
+
+			Heroine.move_value = 5; // as if raised by action tickets
+			run.Press("gridObject/cos_1_0004", "OnGetClick");
+			Assert.Equal("5", gDialogCosget.GetInstance().beforeMoveLabel.text);
+			Assert.Equal("3", gDialogCosget.GetInstance().afterMoveLabel.text);
+			run.Press("g_costume_get_window", "OnWindowClose"); // not while a dialog is open
+			Assert.NotNull(gCostumeGetWindow.GetInstance());
+			run.Press("g_dialog_cosget", "OnYesClick");
+			Assert.NotNull(PlayerData.FindData<HeroinCostumeData>(4));
+			Assert.Equal(3, Heroine.move_value);
+
+			// The equip offer: yes wears it, and the character is reloaded in it.
+			Assert.True(gDialogDetails.GetInstance().yesButton.activeSelf);
+			run.Press("g_dialog_details", "OnYesClick");
+			Assert.Equal(4, Heroine.costume_id);
+			Assert.True(run.Logged("AssetBundleLoad:True, name=chr01_004"));
+			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
+		}
+
+		[Fact]
+		public void GettingAVoiceOfAnOwnedCostumeKeepsItAndClosesTheWindow()
+		{
+			var run = Home();
+			PlayerData.SetData(new HeroinCostumeData { heroin_costume_master_id = 4 }); // owned, as after the exchange
+			run.Menu("btn_6").Press("gridObject/cos_1_0004", "OnGetClick");
+			Assert.StartsWith("costume4の", gDialogCosget.GetInstance().contentsLabel.text); // its first voice, 100
+			Assert.Contains("ボイスを", gDialogCosget.GetInstance().contentsLabel.text);
+			run.Press("g_dialog_cosget", "OnYesClick");
+			Assert.NotNull(PlayerData.FindData<HeroinVoiceData>(100));
+			Assert.Null(gDialogDetails.GetInstance());
+			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
+		}
+
+		[Fact]
+		public void ChangingCostumeAsksThenWearsItAndMovesTheEquippedMark()
+		{
+			var run = Home();
+			// Costume 1 got through the get window; its equip offer declined.
+			run.Menu("btn_6").Press("gridObject/cos_1_0001", "OnGetClick").Press("g_dialog_cosget", "OnYesClick");
+			run.Press("g_dialog_details", "OnNoClick");
+			Assert.Equal(3, Heroine.costume_id);
+
+			run.Menu("btn_5");
+			Assert.True(Active("gridObject/cos_0003/equipObject") && !Active("gridObject/cos_0001/equipObject"));
+			Assert.False(StandInPlayer.Session.Find("gridObject/cos_0004").GetComponent<Collider>().enabled); // not owned
+			run.Press("gridObject/cos_0003", "OnChangeClick"); // worn already: nothing
+			Assert.Null(gDialogDetails.GetInstance());
+			run.Press("gridObject/cos_0001", "OnChangeClick").Press("g_dialog_details", "OnNoClick");
+			Assert.Equal(3, Heroine.costume_id);
+			run.Press("gridObject/cos_0001", "OnChangeClick").Press("g_dialog_details", "OnYesClick");
+			Assert.Equal(1, Heroine.costume_id);
+			Assert.True(run.Logged("AssetBundleLoad:True, name=chr01_001"));
+			Assert.Equal("00/28", Label("g_status/_voiceLabel")); // the voices of costume 1
+			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
+
+			run.Menu("btn_5");
+			Assert.True(Active("gridObject/cos_0001/equipObject") && !Active("gridObject/cos_0003/equipObject"));
+			Assert.Null(StandInPlayer.Session.Find("gridObject/cos_0005")); // neither owned nor on sale
+		}
+
+		[Fact]
+		public void FavouriteCostumeIsSavedSortedFirstAndReadBack()
+		{
+			var run = Home().Menu("btn_6");
+			Assert.True(Position("cos_1_0001") < Position("cos_1_0004"));
+			run.Tap("gridObject/cos_1_0004/favoriteCheckBox");
+			string file = Path.Combine(Application.persistentDataPath, "CostumeFavorite.bytes");
+			Assert.True(File.Exists(file));
+			Assert.True(Position("cos_0_0004") < Position("cos_1_0001"));
+
+			// A new start reads the file (the table in memory emptied, as in a new process).
+			typeof(CostumeFavorite).GetField("favohash", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Hashtable());
+			run.Press("g_costume_get_window", "OnWindowClose").Menu("btn_6");
+			Assert.True(StandInPlayer.Session.Find("gridObject/cos_0_0004/favoriteCheckBox").GetComponent<UICheckbox>().isChecked);
+			run.Tap("gridObject/cos_0_0004/favoriteCheckBox");
+			Assert.NotNull(StandInPlayer.Session.Find("gridObject/cos_1_0004"));
+			Assert.False(CostumeFavorite.GetFavo(2)); // the exchange row of costume 4
+		}
+
+		static float Position(string cell) { return StandInPlayer.Session.Find("gridObject/" + cell).transform.localPosition.x; }
+
+		[Fact]
+		public void CostumeChartShowsTheStudyChartAndACostumesDetails()
+		{
+			var run = Home().Menu("btn_8");
+			Assert.Null(run.Chart()); // the first tab has no chart for this heroine
+			run.Press("g_costume_chart_window", "OnChangeTab", run.Scenes.Tabs[1]);
+			ChartCostume[] nodes = run.Chart().GetComponentsInChildren<ChartCostume>();
+			ChartCostume owned = nodes.Single(n => n.costumeID == 3), next = nodes.Single(n => n.costumeID == 4);
+			Assert.True(owned.transform.Find("foot1").gameObject.activeSelf);
+			Assert.True(next.transform.Find("cos_get").gameObject.activeSelf && !next.transform.Find("cos_lock").gameObject.activeSelf);
+
+			run.Press(next.gameObject, "OnCostumeClick");
+			gDialogDetails details = gDialogDetails.GetInstance();
+			Assert.Equal("costume4", details.subtitleLabel.text);
+			Assert.True(details.okButton.activeSelf && !details.yesButton.activeSelf && !details.noButton.activeSelf);
+			run.Press("g_dialog_details", "OnOkClick").Press("g_costume_chart_window", "OnWindowClose");
+			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
+		}
+
+		[Fact]
+		public void VoiceAlbumCountsVoicesPerAlbumAndPlaysAGotOne()
+		{
+			var run = Home();
+			PlayerData.SetData(new HeroinVoiceData { heroin_voice_master_id = 100 }); // got, as through the get window
+			run.Menu("btn_7");
+			Assert.Equal("00/30", Label("voice_group_0000/label_num"));
+			Assert.Equal("01/02", Label("voice_group_0001/label_num"));
+			Assert.Null(StandInPlayer.Session.Find("grid/voice_group_0002")); // album4: its costume neither owned nor on sale
+			Assert.Equal("獲得数 01/32", Label("system_voice_window/anchor/offset/label_got_num"));
+
+			run.Tap("voice_group_0001");
+			Assert.Equal("voice100 text", Label("voice_cell_00000/label_b"));
+			Assert.Equal(new string('？', "voice102 text".Length), Label("voice_cell_00001/label_b"));
+			Assert.False(StandInPlayer.Session.Find("voice_cell_00001/voice_btn").GetComponent<BoxCollider>().enabled);
+			run.Tap("voice_cell_00000/voice_btn");
+			Assert.True(run.Logged("VoicePlay. voice100"));
+
+			run.Do("send g_voice_album OnWindowClose");
+			Assert.NotNull(gAlbumList.GetInstance());
+			run.Do("send g_album_list OnWindowClose");
+			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
+		}
+	}
+
+	/// A run whose costume windows get what their scenes hold: the scenes are not written, so the engine gives a
+	/// window's prefab fields blank objects and its arrays no entries. Each window is given them after it is loaded,
+	/// before it starts, as the scene's own data would be; so actions that may open one run their frames here.
+	public class CostumeRun : GameRun
+	{
+		public readonly CostumeScenes Scenes;
+
+		public CostumeRun() { Scenes = new CostumeScenes(); } // after the engine's reset in GameRun()
+
+		public static string Hook
+		{
+			get { return (string)typeof(sWebView).GetField("HookScheme", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+		}
+
+		/// Closes what the home screen shows on entry (the news page, the login bonus, the received items, the
+		/// greeting), whichever of them this entry shows.
+		public CostumeRun ClearHome()
+		{
+			if (StandInPlayer.Session.CurrentScene() == "s_webview") Do("send __WebView__ CallOnURL " + Hook + "close");
+			if (gBonusWindow.GetInstance()) Do("send g_bonus_window OnWindowClose");
+			if (gDialogDistribute.IsValidGadget) Do("send g_dialog_distribute OnOk");
+			if (gTalkBalloon.IsPlaying()) Do("wait 1").Do("touch began 10 10").Do("touch ended 10 10").Do("wait 1");
+			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
+			return this;
+		}
+
+		/// A costume-menu button (btn_5 change, btn_6 get, btn_7 album, btn_8 chart) from the home screen.
+		public CostumeRun Menu(string button)
+		{
+			ClearHome().Do("send g_under_buttons OnCostume");
+			return Tap(button);
+		}
+
+		public new CostumeRun Do(string command)
+		{
+			base.Do(command);
+			return this;
+		}
+
+		public CostumeRun Press(string path, string method, object arg = null)
+		{
+			GameObject go = StandInPlayer.Session.Find(path);
+			Assert.True(go != null, "no object at " + path);
+			return Press(go, method, arg);
+		}
+
+		public CostumeRun Press(GameObject go, string method, object arg = null)
+		{
+			go.SendMessage(method, arg, SendMessageOptions.RequireReceiver);
+			for (int i = 0; i < 240; i++)
+			{
+				Engine.Step();
+				Scenes.Wire();
+			}
+			return this;
+		}
+
+		/// The NGUI click; refused when every collider of the object is off.
+		public CostumeRun Tap(string path)
+		{
+			GameObject go = StandInPlayer.Session.Find(path);
+			Collider[] colliders = go.GetComponents<Collider>();
+			Assert.False(colliders.Length > 0 && colliders.All(c => !c.enabled), "not clickable: " + path);
+			return Press(go, "OnClick");
+		}
+
+		public GameObject Chart()
+		{
+			Transform scroll = gCostumeChartWindow.GetInstance().scrollObject.transform;
+			return scroll.childCount > 0 ? scroll.GetChild(0).gameObject : null;
+		}
+	}
+
+	/// The costume windows' scene data: the cell prefabs (kept on an inactive shelf, out of the scene, as prefabs
+	/// are), four tabs, one atlas per heroine, and a study chart for heroine 1.
+	public class CostumeScenes
+	{
+		readonly GameObject shelf = new GameObject("prefabs");
+		public readonly GameObject[] Tabs = new GameObject[4];
+		GameObject getCell, changeCell, studyChart;
+
+		public CostumeScenes()
+		{
+			shelf.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(shelf);
+			for (int i = 0; i < Tabs.Length; i++) Tabs[i] = Child(shelf, "tab" + i);
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.parent = parent.transform;
+			return go;
+		}
+
+		static UIAtlas[] Atlases() { return new UIAtlas[2]; }
+
+		public void Wire()
+		{
+			gCostumeGetWindow get = gCostumeGetWindow.GetInstance();
+			if (get && get.tabObject.Length == 0)
+			{
+				get.tabObject = Tabs;
+				get.costumePrefab = getCell ?? (getCell = GetCell());
+			}
+			gCostumeChangeWindow change = gCostumeChangeWindow.GetInstance();
+			if (change && change.costumePrefab.transform.parent != shelf.transform)
+				change.costumePrefab = changeCell ?? (changeCell = ChangeCell());
+			gCostumeChartWindow chart = gCostumeChartWindow.GetInstance();
+			if (chart && chart.tabObject.Length == 0)
+			{
+				chart.tabObject = Tabs;
+				chart.studyChartPrefab = new[] { studyChart ?? (studyChart = StudyChart()) };
+			}
+			gDialogDetails details = gDialogDetails.GetInstance();
+			if (details && details.costumeAtlas.Length == 0) details.costumeAtlas = Atlases();
+		}
+
+		GameObject GetCell()
+		{
+			GameObject cell = Child(shelf, "cos_get");
+			var get = cell.AddComponent<CostumeGet>();
+			get.costumeAtlas = Atlases();
+			get.voiceObject = new[] { Child(cell, "voice0"), Child(cell, "voice1"), Child(cell, "voice2") };
+			return cell;
+		}
+
+		GameObject ChangeCell()
+		{
+			GameObject cell = Child(shelf, "cos");
+			cell.AddComponent<Costume>().costumeAtlas = Atlases();
+			cell.AddComponent<BoxCollider>();
+			return cell;
+		}
+
+		/// Costume 3, a line, then costume 4.
+		GameObject StudyChart()
+		{
+			GameObject root = Child(shelf, "chart_study");
+			var chart = root.AddComponent<Chart>();
+			chart.chartType = Chart.ChartType.Study;
+			chart.heroinID = 1;
+			GameObject first = Child(root, "cos3"), line = Child(root, "line"), second = Child(root, "cos4");
+			first.AddComponent<ChartCostume>().costumeID = 3;
+			second.AddComponent<ChartCostume>().costumeID = 4;
+			var chain = line.AddComponent<ChartLine>();
+			chain.parent = first;
+			chain.child = second;
+			chart.rootCostume = new[] { first };
+			return root;
+		}
+	}
+}

@@ -12,10 +12,6 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool keepOnLoad;
 		internal bool blank;
-		/// Renamed after it was made: the game named it (e.g. its numbered copies "slot_0000", "slot_0001").
-		internal bool renamed;
-
-		public override string name { get { return base.name; } set { if (base.name.Length > 0 && base.name != value) renamed = true; base.name = value; } }
 		bool _activeSelf = true;
 		Transform _transform;
 
@@ -27,6 +23,7 @@ namespace UnityEngine
 		public GameObject(string name)
 		{
 			this.name = name;
+			renamed = false;
 			_transform = new Transform();
 			_transform.Attach(this);
 			components.Add(_transform);

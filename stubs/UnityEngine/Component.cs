@@ -143,7 +143,9 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return children[index]; }
 
-		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them.
+		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them,
+		/// but not one of the game's own numbered objects: a name that differs only in its trailing number from
+		/// a sibling the game has named itself (e.g. "cell_0002" beside a renamed "cell_0000") is not there.
 		public Transform Find(string path)
 		{
 			Transform t = FindExisting(path);
@@ -155,6 +157,7 @@ namespace UnityEngine
 				Transform next = cur.children.FirstOrDefault(c => IsAlive(c) && c.name == part);
 				if (next == null)
 				{
+					if (cur.children.Any(c => IsAlive(c) && c.gameObject.renamed && SameNumbering(c.name, part))) return null;
 					var go = new GameObject(part);
 					go.transform.SetParent(cur);
 					next = go.transform;
@@ -165,6 +168,13 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild(string path) { return Find(path); }
+
+		static bool SameNumbering(string a, string b)
+		{
+			int da = a.Length - a.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9').Length;
+			int db = b.Length - b.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9').Length;
+			return da > 0 && da == db && a.Length == b.Length && string.CompareOrdinal(a, 0, b, 0, a.Length - da) == 0;
+		}
 
 		internal Transform FindExisting(string path)
 		{

@@ -14,6 +14,11 @@ namespace UnityEngine
 		bool _activeSelf = true;
 		Transform _transform;
 
+		/// True once the game has given the object a name after making it (renamed templates and clones).
+		internal bool renamed;
+
+		public override string name { get { return base.name; } set { base.name = value; if (_transform != null) renamed = true; } }
+
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 

@@ -167,10 +167,10 @@ namespace Game.Tests
 			var run = Home();
 			PlayerData.SetData(new HeroinVoiceData { heroin_voice_master_id = 100 }); // got, as through the get window
 			run.Menu("btn_7");
-			Assert.Equal("00/30", Label("voice_group_0000/label_num"));
+			Assert.Equal("00/34", Label("voice_group_0000/label_num"));
 			Assert.Equal("01/02", Label("voice_group_0001/label_num"));
 			Assert.Null(StandInPlayer.Session.Find("grid/voice_group_0002")); // album4: its costume neither owned nor on sale
-			Assert.Equal("獲得数 01/32", Label("system_voice_window/anchor/offset/label_got_num"));
+			Assert.Equal("獲得数 01/36", Label("system_voice_window/anchor/offset/label_got_num"));
 
 			run.Tap("voice_group_0001");
 			Assert.Equal("voice100 text", Label("voice_cell_00000/label_b"));

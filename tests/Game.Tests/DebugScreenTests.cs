@@ -125,9 +125,9 @@ namespace Game.Tests
 			run.Do("send g_debug OnSoundTestPlay");
 			Assert.False(run.Logged("VoicePlay."));
 			run.Do("send g_debug OnSoundTest").Do("send g_debug OnSoundTestLeft");
-			Assert.Equal("voice505", Label("g_debug/soundLabel"));
+			Assert.Equal("voice509", Label("g_debug/soundLabel"));
 			run.Do("send g_debug OnSoundTestPlay");
-			Assert.True(run.Logged("VoicePlay. voice505"));
+			Assert.True(run.Logged("VoicePlay. voice509"));
 			run.Do("touch began 100 100 200 100 300 100").Do("frames 1");
 			Assert.False(StandInPlayer.Session.Find("g_debug/debugWindow").activeSelf);
 		}

@@ -62,6 +62,13 @@ namespace StandInPlayer
 			{ "gBonusWindow.stampObject", 9 },
 		};
 
+		/// Engine components a scene put on an object it wired into a field: "Class.field" → prefab description lines.
+		public static readonly Dictionary<string, string> SceneContent = new Dictionary<string, string>
+		{
+			// The petting scene's touch target: a collider over the whole screen.
+			{ "sNaderu._target", ": BoxCollider.size = 640, 960, 1" },
+		};
+
 		readonly bool remote;
 		public TextWriter Out = Console.Out;
 
@@ -79,6 +86,7 @@ namespace StandInPlayer
 			if (remote) Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
 			foreach (var kv in ScenesByScript) Engine.SceneTable[kv.Key] = kv.Value;
 			foreach (var kv in SceneArrays) Engine.SceneArrays[kv.Key] = kv.Value;
+			foreach (var kv in SceneContent) Engine.SceneContent[kv.Key] = kv.Value;
 		}
 
 		/// Loads the first scene, then runs that many frames, or (when negative) until it is stable.

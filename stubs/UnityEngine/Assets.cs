@@ -239,6 +239,16 @@ namespace UnityEngine
 		{
 			var root = new GameObject(name);
 			root.SetActiveQuiet(false);
+			Apply(root, description);
+			Engine.Unregister(root);
+			root.SetActiveQuiet(true);
+			return root;
+		}
+
+		/// Gives an object the children, components and values a description lists.
+		internal static void Apply(GameObject root, string description)
+		{
+			string name = root.name;
 			foreach (string raw in description.Split('\n'))
 			{
 				string line = raw.Trim();
@@ -255,9 +265,6 @@ namespace UnityEngine
 					else if (t.gameObject.FindComponent(type) == null) t.gameObject.AddComponent(type);
 				}
 			}
-			Engine.Unregister(root);
-			root.SetActiveQuiet(true);
-			return root;
 		}
 
 		static void SetMember(string prefab, GameObject go, string assignment)
@@ -294,6 +301,11 @@ namespace UnityEngine
 			if (type == typeof(string)) return text;
 			if (type.IsEnum) return Enum.Parse(type, text);
 			if (type.IsPrimitive) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+			if (type == typeof(Vector3))
+			{
+				float[] xyz = text.Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+				return new Vector3(xyz[0], xyz[1], xyz[2]);
+			}
 			object o = Activator.CreateInstance(type);
 			var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public;
 			System.Reflection.FieldInfo nf = type.GetField("name", flags);

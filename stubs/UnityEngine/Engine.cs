@@ -33,6 +33,10 @@ namespace UnityEngine
 		/// How many objects a scene wired into an array field, "Class.field" → count (the player's short table).
 		public static readonly Dictionary<string, int> SceneArrays = new Dictionary<string, int>();
 
+		/// Engine components and values a scene gave an object it wired into a field, "Class.field" → lines in the
+		/// prefab description format (the player's short table).
+		public static readonly Dictionary<string, string> SceneContent = new Dictionary<string, string>();
+
 		/// Every line logged through Debug, in order (the tests read it).
 		public static readonly List<string> Log = new List<string>();
 
@@ -237,6 +241,7 @@ namespace UnityEngine
 					object value = child;
 					if (ft == typeof(Transform)) value = child.transform;
 					else if (isComp) value = child.AddComponent(ft);
+					if (SceneContent.TryGetValue(t.Name + "." + f.Name, out string content)) Prefabs.Apply(child, content);
 					f.SetValue(mb, value);
 				}
 			}

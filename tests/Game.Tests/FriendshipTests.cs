@@ -54,21 +54,20 @@ namespace Game.Tests
 
 		static HeroinVoiceMaster Voice(int id) { return MasterData.GetMaster<HeroinVoiceMaster>(id); }
 
-		/// The petting scene, with the touch area the scene holds around the heroine (scene content is not
-		/// written, so the blank target gets its collider here).
+		/// The petting scene (its touch target covers the screen, as the player's scene table gives it).
 		GameRun Naderu()
 		{
 			var run = Home().Do("send g_under_buttons OnFriendship").Do("tap a/btn_2");
 			Assert.Equal("s_naderu", StandInPlayer.Session.CurrentScene());
-			StandInPlayer.Session.Find("s_naderu/_target").AddComponent<BoxCollider>().size = new Vector3(4000, 4000, 1);
 			return run;
 		}
 
+		/// Five drags of 250 px back and forth on the target, then the release.
 		static void Stroke(GameRun run)
 		{
-			run.Do("touch began 100 100");
-			for (int i = 1; i <= 5; i++) run.Do("touch moved " + (100 + 250 * i) + " 100");
-			run.Do("touch ended 1350 100").Do("wait 2");
+			run.Do("touch began -300 0");
+			for (int i = 1; i <= 5; i++) run.Do("touch moved " + (i % 2 == 1 ? -50 : 200) + " 0");
+			run.Do("touch ended -50 0").Do("wait 2");
 		}
 
 		static int ItemCount(int id) { return Player.GetInstance().GetItemCount(id); }

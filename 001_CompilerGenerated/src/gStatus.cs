@@ -360,7 +360,9 @@ public class gStatus : GadgetBase
 
 			if (_view_level < heroin_data_next.lv) {
 				SoundPlayer.PlayJingle(7);
-				gTutorial.ActionEnd((int)gTutorial.TutorialAction.LEVELUP_DIALOG);
+				// The level-up ends the tutorial's petting step, so its level-up dialog step is waiting
+				// when the dialog opens; sNaderu's ActionEnd() after the dialog ends that one.
+				gTutorial.ActionEnd((int)gTutorial.TutorialAction.FUREAI_NADERU);
 				yield return StartCoroutine(gInlineEffect.StartEffect(gInlineEffect.EffectType.LEVELUP, 0.5f));
 
 				// Waits until the level-up dialog's OK button is pressed. The dialog text mentions

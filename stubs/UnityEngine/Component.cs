@@ -143,11 +143,18 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return children[index]; }
 
-		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them.
+		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them,
+		/// except under an object whose description says it holds only the children named (see Engine.Wiring),
+		/// and except a child named like a scene: that object only comes from loading its scene.
 		public Transform Find(string path)
 		{
 			Transform t = FindExisting(path);
 			if (t != null || string.IsNullOrEmpty(path)) return t;
+			return Make(path, true);
+		}
+
+		internal Transform Make(string path, bool stopAtDescribed)
+		{
 			Transform cur = this;
 			foreach (string part in path.Split('/'))
 			{
@@ -155,6 +162,7 @@ namespace UnityEngine
 				Transform next = cur.children.FirstOrDefault(c => IsAlive(c) && c.name == part);
 				if (next == null)
 				{
+					if (stopAtDescribed && (cur.gameObject.childrenDescribed || Engine.IsSceneName(part))) return null;
 					var go = new GameObject(part);
 					go.transform.SetParent(cur);
 					next = go.transform;

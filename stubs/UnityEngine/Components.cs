@@ -13,6 +13,8 @@ namespace UnityEngine
 	public sealed class AnimationClip : Object
 	{
 		public float length { get; set; }
+		/// Animation events: at that time the function is sent to the animation's object with the int.
+		internal readonly List<(float at, string function, int arg)> events = new List<(float, string, int)>();
 	}
 
 	public sealed class AnimationState
@@ -26,7 +28,7 @@ namespace UnityEngine
 	}
 
 	/// A legacy animation with no clips: playing a clip that it lacks finishes at once; clips added with
-	/// AddClip play for their length in simulated time.
+	/// AddClip, and a default clip, play for their length in simulated time.
 	public sealed class Animation : Behaviour, IEnumerable
 	{
 		readonly List<AnimationState> states = new List<AnimationState>();
@@ -87,6 +89,30 @@ namespace UnityEngine
 		public void Sample() { }
 
 		public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
+
+		/// Unity plays the default clip when the object becomes active, if playAutomatically.
+		internal void AutoPlay()
+		{
+			if (!playAutomatically || clip == null || !gameObject.activeInHierarchy) return;
+			if (this[clip.name] == null) AddClip(clip, clip.name);
+			Play(clip.name);
+			eventsFrom = Time.time;
+			eventsFired = 0;
+		}
+
+		float eventsFrom;
+		int eventsFired;
+
+		/// Each frame: the default clip's events whose time has come, in order.
+		internal void FireEvents()
+		{
+			if (clip == null || playing == null || playing.name != clip.name) return;
+			while (eventsFired < clip.events.Count && eventsFrom + clip.events[eventsFired].at <= Time.time)
+			{
+				var e = clip.events[eventsFired++];
+				gameObject.SendMessage(e.function, e.arg, SendMessageOptions.DontRequireReceiver);
+			}
+		}
 	}
 
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
@@ -151,7 +177,7 @@ namespace UnityEngine
 				foreach (Collider c in go.components.OfType<Collider>())
 				{
 					if (c.destroyed || !c.enabled || !c.Contains(ray.origin)) continue;
-					float d = c.transform.position.z - ray.origin.z;
+					float d = c.bounds.center.z - ray.origin.z;
 					if (hit.collider == null || d < hit.distance)
 						hit = new RaycastHit { collider = c, distance = d, point = new Vector3(ray.origin.x, ray.origin.y, c.transform.position.z) };
 				}

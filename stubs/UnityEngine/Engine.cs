@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -20,9 +21,20 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
 		static Dictionary<string, Type> typesByName;
 		static Dictionary<string, Type> scenesByName;
+		static HashSet<string> declaredScenes;
 
 		/// Scene names whose script cannot be told from its name: scene name → class name (the player's short table).
 		public static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>();
+
+		/// What scenes held that the engine cannot tell (the player's short table). By "Class.field": for an array,
+		/// the number of blank elements ("7"); for an object, its path under the script's object and the components
+		/// it held ("hit_box: BoxCollider 400 600", a box of that width and height). By "Class": objects under the
+		/// script's object ("a/b: Animation 0.3", several joined by ';'). "Animation N" is an animation whose default
+		/// clip of N seconds plays automatically, with events "Function@time(int)" after N. An empty path is the
+		/// script's own object; any other object so described holds only the components named (GetComponent adds no
+		/// blank one), and with a path ending in '/' only the children named or made at run time (Transform.Find
+		/// makes no blank ones under it). Other arrays are empty, other objects blank.
+		public static readonly Dictionary<string, string> Wiring = new Dictionary<string, string>();
 
 		/// Makes the objects every scene holds besides its own (the player's UI root); run on each LoadLevel.
 		public static Action SceneSetup;
@@ -139,6 +151,7 @@ namespace UnityEngine
 			if (scenesByName == null)
 			{
 				scenesByName = new Dictionary<string, Type>();
+				declaredScenes = new HashSet<string>();
 				var bySnake = new Dictionary<string, Type>();
 				foreach (Type t in AllTypes())
 				{
@@ -146,7 +159,7 @@ namespace UnityEngine
 					foreach (string field in new[] { "SCENE_NAME", "GADGET_SCENE_NAME" })
 					{
 						FieldInfo f = t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly);
-						if (f != null && f.FieldType == typeof(string) && f.GetValue(null) is string s && !scenesByName.ContainsKey(s)) scenesByName[s] = t;
+						if (f != null && f.FieldType == typeof(string) && f.GetValue(null) is string s && declaredScenes.Add(s)) scenesByName[s] = t;
 					}
 					bySnake[SnakeCase(t.Name)] = t;
 				}
@@ -155,6 +168,13 @@ namespace UnityEngine
 			if (scenesByName.TryGetValue(sceneName, out Type type)) return type;
 			if (SceneTable.TryGetValue(sceneName, out string className)) return FindType(className);
 			return null;
+		}
+
+		/// True for a name that a scene class declares (SCENE_NAME / GADGET_SCENE_NAME).
+		public static bool IsSceneName(string name)
+		{
+			FindSceneType(name);
+			return declaredScenes.Contains(name);
 		}
 
 		internal static void QueueLoad(string name, bool additive)
@@ -196,7 +216,7 @@ namespace UnityEngine
 		{
 			Component found = go.FindComponent(type);
 			if (found != null) return found;
-			if (IsOutsideType(type) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !go.destroyed)
+			if (IsOutsideType(type) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !go.destroyed && !go.described)
 				return go.AddComponent(type);
 			return null;
 		}
@@ -210,6 +230,8 @@ namespace UnityEngine
 
 		static void FillBlankFields(MonoBehaviour mb)
 		{
+			if (Wiring.TryGetValue(mb.GetType().Name, out string held))
+				foreach (string part in held.Split(';')) Wired(mb, part);
 			for (Type t = mb.GetType(); t != null && !IsOutsideType(t); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -218,23 +240,68 @@ namespace UnityEngine
 					if (f.IsInitOnly) continue;
 					Type ft = f.FieldType;
 					// Unity's serializer never leaves an array or list field null: an empty one stands in.
-					if ((ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && f.GetValue(mb) == null)
+					if ((ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && (f.GetValue(mb) == null || ft.IsArray && Wiring.ContainsKey(t.Name + "." + f.Name)))
 					{
-						f.SetValue(mb, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+						f.SetValue(mb, ft.IsArray ? BlankArray(mb, t.Name, f.Name, ft.GetElementType()) : Activator.CreateInstance(ft));
 						continue;
 					}
 					bool isGo = ft == typeof(GameObject);
-					bool isComp = typeof(Component).IsAssignableFrom(ft) && IsOutsideType(ft) && !ft.IsAbstract;
+					bool isComp = typeof(Component).IsAssignableFrom(ft) && (IsOutsideType(ft) || Wiring.ContainsKey(t.Name + "." + f.Name)) && !ft.IsAbstract;
 					if (!isGo && !isComp) continue;
 					if (f.GetValue(mb) is Object existing && existing) continue;
-					var child = new GameObject(f.Name);
-					child.transform.SetParent(mb.transform);
+					GameObject child = Wiring.TryGetValue(t.Name + "." + f.Name, out string wired) ? Wired(mb, wired) : null;
+					if (child == null)
+					{
+						child = new GameObject(f.Name);
+						child.transform.SetParent(mb.transform);
+					}
 					object value = child;
 					if (ft == typeof(Transform)) value = child.transform;
-					else if (isComp) value = child.AddComponent(ft);
+					else if (isComp) value = child.FindComponent(ft) ?? child.AddComponent(ft);
 					f.SetValue(mb, value);
 				}
 			}
+		}
+
+		static Array BlankArray(MonoBehaviour mb, string className, string field, Type et)
+		{
+			int n = Wiring.TryGetValue(className + "." + field, out string count) ? int.Parse(count) : 0;
+			Array a = Array.CreateInstance(et, n);
+			for (int i = 0; i < n; i++)
+			{
+				var child = new GameObject(field + i);
+				child.transform.SetParent(mb.transform);
+				a.SetValue(et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : (object)child.AddComponent(et), i);
+			}
+			return a;
+		}
+
+		static GameObject Wired(MonoBehaviour mb, string description)
+		{
+			string[] parts = description.Split(':');
+			string path = parts[0].Trim();
+			GameObject go = mb.transform.Make(path.TrimEnd('/'), false).gameObject;
+			go.described = path.Length > 0;
+			go.childrenDescribed = path.EndsWith("/");
+			if (parts.Length > 1)
+				foreach (string[] type in parts[1].Split(',').Select(x => x.Trim().Split(' ')).Where(x => x[0].Length > 0))
+				{
+					Component c = go.FindComponent(FindType(type[0])) ?? go.AddComponent(type[0]);
+					float[] args = type.Skip(1).TakeWhile(x => !x.Contains('@')).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+					if (c is Animation anim && args.Length > 0)
+					{
+						anim.clip = new AnimationClip { name = "default", length = args[0] };
+						foreach (string e in type.Where(x => x.Contains('@')))
+						{
+							// "Function@time(int)"
+							string[] ev = e.Split('@', '(', ')');
+							anim.clip.events.Add((float.Parse(ev[1], CultureInfo.InvariantCulture), ev[0], int.Parse(ev[2])));
+						}
+						anim.AutoPlay();
+					}
+					if (c is BoxCollider box && args.Length > 1) box.size = new Vector3(args[0], args[1], 1f);
+				}
+			return go;
 		}
 
 		static void Awaken(MonoBehaviour mb)
@@ -250,6 +317,7 @@ namespace UnityEngine
 			foreach (GameObject g in go.transform.SelfAndDescendants().ToList())
 			{
 				if (!g.activeInHierarchy) continue;
+				foreach (Animation anim in g.components.OfType<Animation>()) anim.AutoPlay();
 				foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToList())
 				{
 					if (!mb.awoken) Awaken(mb);
@@ -403,6 +471,8 @@ namespace UnityEngine
 			var copy = new GameObject(source.name);
 			copy.SetActiveQuiet(source.activeSelf);
 			copy.tag = source.tag;
+			copy.described = source.described;
+			copy.childrenDescribed = source.childrenDescribed;
 			copy.layer = source.layer;
 			map[source] = copy;
 			map[source.transform] = copy.transform;
@@ -573,6 +643,8 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour mb in LiveBehaviours().ToList())
 				if (mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) CallMagic(mb, "Update");
+			foreach (GameObject go in AllObjects())
+				if (go.activeInHierarchy) foreach (Animation anim in go.components.OfType<Animation>().ToList()) anim.FireEvents();
 			RunInvokes();
 			RunCoroutines(false);
 			foreach (MonoBehaviour mb in LiveBehaviours().ToList())

@@ -11,6 +11,7 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool keepOnLoad;
+		internal bool described, childrenDescribed;
 		bool _activeSelf = true;
 		Transform _transform;
 

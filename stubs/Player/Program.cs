@@ -50,6 +50,33 @@ namespace StandInPlayer
 			// Scene names whose script cannot be told from the name.
 		};
 
+		public static readonly Dictionary<string, string> Wiring = new Dictionary<string, string>
+		{
+			// What the scenes held that the game's code tells (see Engine.Wiring): array lengths by the highest index
+			// it reads, objects by the paths it finds them under, the scripts it gets from them.
+			["gTutorial.naviAtlas"] = "7",
+			["sNaderu._target"] = "hit_box: BoxCollider 640 960",
+			["gCardWindow.cardPrefab"] = "cardPrefab: Card, CardTrigger, BoxCollider, UISprite, UIDragPanelContents",
+			["gCardWindow.gridObject"] = "card_window/Anchor/offset/scroll_area/scroll_card/grid: UIGrid",
+			["gCostumeGetWindow.costumePrefab"] = "costumePrefab: CostumeGet",
+			["gCostumeGetWindow.gridObject"] = "costume_get_window/anchor/offset/scroll_area/scroll_costume/grid: UIGrid",
+			["CostumeGet.voiceObject"] = "3",
+			["CostumeGet.costumeAtlas"] = "5",
+			["gDialogDetails.costumeAtlas"] = "5",
+			["sPresent"] = "present_window/anchor/offset/scroll_area/scroll_item/grid/: GridItemControl, UIGrid;"
+				+ "present_window/anchor/offset/scroll_area/scroll_item/grid2/: UIGrid; present_window/anchor/offset/scroll_area/scroll_item/grid2/pre_back_tana1:",
+			["GridItemControl.sourceItemObjects"] = "1",
+			// Opening animations the code waits for (placeholder lengths).
+			["gCircleMenu"] = "circle_menu/anchor/offset: Animation 0.3",
+			["gDialogDetails"] = "dialog_details/anchor/offset: Animation 0.3",
+			["gDialogRecover"] = "dialog_recover/anchor/offset: Animation 0.3",
+			["gDialog2btn"] = "dialog_2btn/anchor/offset: Animation 0.3",
+			["gCardUse.animationObject"] = "animationObject: Animation 1",
+			// The present animation: its sparkle (1) and gauge-rise (0) events go to the gadget.
+			["gPresentsUse.animationObject"] = ": Animation 1 OnAnimationEvent@0.3(1) OnAnimationEvent@0.5(0)",
+			["sCardMix.mixPrefab"] = "mixPrefab: CardMix, Animation 1",
+		};
+
 		readonly bool remote;
 		public TextWriter Out = Console.Out;
 
@@ -59,6 +86,7 @@ namespace StandInPlayer
 			Engine.Reset();
 			Application.DataFolder = dataFolder;
 			foreach (var kv in ScenesByScript) Engine.SceneTable[kv.Key] = kv.Value;
+			foreach (var kv in Wiring) Engine.Wiring[kv.Key] = kv.Value;
 		}
 
 		public void Start(string scene)

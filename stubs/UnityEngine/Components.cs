@@ -98,6 +98,7 @@ namespace UnityEngine
 			Play(clip.name);
 			eventsFrom = Time.time;
 			eventsFired = 0;
+			if (clip.events.Count > 0) Engine.Timed(this);
 		}
 
 		float eventsFrom;

@@ -18,6 +18,7 @@ namespace UnityEngine
 		static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
 		static readonly List<(string name, bool additive)> pendingLoads = new List<(string, bool)>();
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
+		static readonly List<Animation> timedAnimations = new List<Animation>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
 		static Dictionary<string, Type> typesByName;
 		static Dictionary<string, Type> scenesByName;
@@ -68,6 +69,7 @@ namespace UnityEngine
 			destroyQueue.Clear();
 			pendingLoads.Clear();
 			invokes.Clear();
+			timedAnimations.Clear();
 			Log.Clear();
 			LevelRequests.Clear();
 			ErrorCount = 0;
@@ -303,6 +305,9 @@ namespace UnityEngine
 				}
 			return go;
 		}
+
+		/// An animation playing a clip with events: its events are fired each frame (Animation.FireEvents).
+		internal static void Timed(Animation anim) { if (!timedAnimations.Contains(anim)) timedAnimations.Add(anim); }
 
 		static void Awaken(MonoBehaviour mb)
 		{
@@ -643,8 +648,8 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour mb in LiveBehaviours().ToList())
 				if (mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) CallMagic(mb, "Update");
-			foreach (GameObject go in AllObjects())
-				if (go.activeInHierarchy) foreach (Animation anim in go.components.OfType<Animation>().ToList()) anim.FireEvents();
+			timedAnimations.RemoveAll(a => !Object.IsAlive(a));
+			foreach (Animation anim in timedAnimations.ToList()) if (anim.gameObject.activeInHierarchy) anim.FireEvents();
 			RunInvokes();
 			RunCoroutines(false);
 			foreach (MonoBehaviour mb in LiveBehaviours().ToList())

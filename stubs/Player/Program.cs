@@ -54,19 +54,34 @@ namespace StandInPlayer
 			{ "DownloadTest", "LoadingTest" },
 		};
 
-		/// Array fields that a scene fills with a fixed number of objects: "Class.field" → count.
-		public static readonly Dictionary<string, int> SceneArrays = new Dictionary<string, int>
+		public static readonly Dictionary<string, string> Wiring = new Dictionary<string, string>
 		{
-			// The login-bonus window has one item slot and one stamp per day of the longest bonus cycle.
-			{ "gBonusWindow.itemSprite", 9 },
-			{ "gBonusWindow.stampObject", 9 },
-		};
-
-		/// Engine components a scene put on an object it wired into a field: "Class.field" → prefab description lines.
-		public static readonly Dictionary<string, string> SceneContent = new Dictionary<string, string>
-		{
-			// The petting scene's touch target: a collider over the whole screen.
-			{ "sNaderu._target", ": BoxCollider.size = 640, 960, 1" },
+			// What the scenes held that the game's code tells (see Engine.Wiring): array lengths by the highest index
+			// it reads, objects by the paths it finds them under, the scripts it gets from them.
+			["gTutorial.naviAtlas"] = "7",
+			// The login-bonus window: one item slot and one stamp per day of the longest bonus cycle.
+			["gBonusWindow.itemSprite"] = "9",
+			["gBonusWindow.stampObject"] = "9",
+			["sNaderu._target"] = "hit_box: BoxCollider 640 960",
+			["gCardWindow.cardPrefab"] = "cardPrefab: Card, CardTrigger, BoxCollider, UISprite, UIDragPanelContents",
+			["gCardWindow.gridObject"] = "card_window/Anchor/offset/scroll_area/scroll_card/grid: UIGrid",
+			["gCostumeGetWindow.costumePrefab"] = "costumePrefab: CostumeGet",
+			["gCostumeGetWindow.gridObject"] = "costume_get_window/anchor/offset/scroll_area/scroll_costume/grid: UIGrid",
+			["CostumeGet.voiceObject"] = "3",
+			["CostumeGet.costumeAtlas"] = "5",
+			["gDialogDetails.costumeAtlas"] = "5",
+			["sPresent"] = "present_window/anchor/offset/scroll_area/scroll_item/grid/: GridItemControl, UIGrid;"
+				+ "present_window/anchor/offset/scroll_area/scroll_item/grid2/: UIGrid; present_window/anchor/offset/scroll_area/scroll_item/grid2/pre_back_tana1:",
+			["GridItemControl.sourceItemObjects"] = "1",
+			// Opening animations the code waits for (placeholder lengths).
+			["gCircleMenu"] = "circle_menu/anchor/offset: Animation 0.3",
+			["gDialogDetails"] = "dialog_details/anchor/offset: Animation 0.3",
+			["gDialogRecover"] = "dialog_recover/anchor/offset: Animation 0.3",
+			["gDialog2btn"] = "dialog_2btn/anchor/offset: Animation 0.3",
+			["gCardUse.animationObject"] = "animationObject: Animation 1",
+			// The present animation: its sparkle (1) and gauge-rise (0) events go to the gadget.
+			["gPresentsUse.animationObject"] = ": Animation 1 OnAnimationEvent@0.3(1) OnAnimationEvent@0.5(0)",
+			["sCardMix.mixPrefab"] = "mixPrefab: CardMix, Animation 1",
 		};
 
 		readonly bool remote;
@@ -85,8 +100,7 @@ namespace StandInPlayer
 			Server = remote ? new StandInGameServer.GameServer(Application.streamingAssetsPath) : null;
 			if (remote) Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
 			foreach (var kv in ScenesByScript) Engine.SceneTable[kv.Key] = kv.Value;
-			foreach (var kv in SceneArrays) Engine.SceneArrays[kv.Key] = kv.Value;
-			foreach (var kv in SceneContent) Engine.SceneContent[kv.Key] = kv.Value;
+			foreach (var kv in Wiring) Engine.Wiring[kv.Key] = kv.Value;
 		}
 
 		/// Loads the first scene, then runs that many frames, or (when negative) until it is stable.

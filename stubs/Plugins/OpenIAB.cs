@@ -174,7 +174,8 @@ namespace OnePF
 		internal static void Post(Action answer) { pending.Enqueue(answer); }
 		internal static void ClearPending() { pending.Clear(); }
 
-		internal static void ClearListeners()
+		/// The listeners end with the app's process (a test starting the app afresh calls this).
+		public static void ClearListeners()
 		{
 			billingSupportedEvent = null; billingNotSupportedEvent = null;
 			queryInventorySucceededEvent = null; queryInventoryFailedEvent = null;

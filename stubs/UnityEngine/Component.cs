@@ -146,14 +146,20 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return children[index]; }
 
-		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them;
-		/// of a numbered family ("slot_0000", "slot_0001" …) at most BlankFamilySize, so a search that runs until
-		/// a number is missing ends; and a name numbered like a child the game renamed is one of the
-		/// game's own numbered copies: missing.
+		/// Finds a child by path "a/b". A missing path makes blank children, as the scene would have held them,
+		/// except under an object whose description says it holds only the children named (see Engine.Wiring),
+		/// and except a child named like a scene: that object only comes from loading its scene. Of a numbered
+		/// family ("slot_0000", "slot_0001" …) at most BlankFamilySize are made, and none numbered like a child the
+		/// game renamed (one of the game's own numbered copies), so a search that runs until a number is missing ends.
 		public Transform Find(string path)
 		{
 			Transform t = FindExisting(path);
 			if (t != null || string.IsNullOrEmpty(path)) return t;
+			return Make(path, true);
+		}
+
+		internal Transform Make(string path, bool stopAtDescribed)
+		{
 			Transform cur = this;
 			foreach (string part in path.Split('/'))
 			{
@@ -161,6 +167,7 @@ namespace UnityEngine
 				Transform next = cur.children.FirstOrDefault(c => IsAlive(c) && c.name == part);
 				if (next == null)
 				{
+					if (stopAtDescribed && (cur.gameObject.childrenDescribed || Engine.IsSceneName(part))) return null;
 					string family = Regex.Replace(part, "[0-9]+", "#");
 					if (family != part && cur.children.Count(c => IsAlive(c) && c.gameObject.blank && Regex.Replace(c.name, "[0-9]+", "#") == family) >= BlankFamilySize) return null;
 					if (cur.children.Any(c => IsAlive(c) && c.gameObject.renamed && NumberedAlike(c.name, part))) return null;

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -17,25 +18,30 @@ namespace UnityEngine
 		static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
 		static readonly List<(string name, bool additive)> pendingLoads = new List<(string, bool)>();
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
+		static readonly List<Animation> timedAnimations = new List<Animation>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
 		static Dictionary<string, Type> typesByName;
 		static Dictionary<string, Type> scenesByName;
+		static HashSet<string> declaredScenes;
 
 		/// Scene names whose script cannot be told from its name: scene name → class name (the player's short table).
 		public static readonly Dictionary<string, string> SceneTable = new Dictionary<string, string>();
+
+		/// What scenes held that the engine cannot tell (the player's short table). By "Class.field": for an array,
+		/// the number of blank elements ("7"); for an object, its path under the script's object and the components
+		/// it held ("hit_box: BoxCollider 400 600", a box of that width and height). By "Class": objects under the
+		/// script's object ("a/b: Animation 0.3", several joined by ';'). "Animation N" is an animation whose default
+		/// clip of N seconds plays automatically, with events "Function@time(int)" after N. An empty path is the
+		/// script's own object; any other object so described holds only the components named (GetComponent adds no
+		/// blank one), and with a path ending in '/' only the children named or made at run time (Transform.Find
+		/// makes no blank ones under it). Other arrays are empty, other objects blank.
+		public static readonly Dictionary<string, string> Wiring = new Dictionary<string, string>();
 
 		/// Makes the objects every scene holds besides its own (the player's UI root); run on each LoadLevel.
 		public static Action SceneSetup;
 
 		/// Every level asked for through Application.LoadLevel / LoadLevelAdditive, in order.
 		public static readonly List<string> LevelRequests = new List<string>();
-
-		/// How many objects a scene wired into an array field, "Class.field" → count (the player's short table).
-		public static readonly Dictionary<string, int> SceneArrays = new Dictionary<string, int>();
-
-		/// Engine components and values a scene gave an object it wired into a field, "Class.field" → lines in the
-		/// prefab description format (the player's short table).
-		public static readonly Dictionary<string, string> SceneContent = new Dictionary<string, string>();
 
 		/// Every line logged through Debug, in order (the tests read it).
 		public static readonly List<string> Log = new List<string>();
@@ -63,6 +69,7 @@ namespace UnityEngine
 			destroyQueue.Clear();
 			pendingLoads.Clear();
 			invokes.Clear();
+			timedAnimations.Clear();
 			Log.Clear();
 			LevelRequests.Clear();
 			ErrorCount = 0;
@@ -146,6 +153,7 @@ namespace UnityEngine
 			if (scenesByName == null)
 			{
 				scenesByName = new Dictionary<string, Type>();
+				declaredScenes = new HashSet<string>();
 				var bySnake = new Dictionary<string, Type>();
 				foreach (Type t in AllTypes())
 				{
@@ -153,7 +161,7 @@ namespace UnityEngine
 					foreach (string field in new[] { "SCENE_NAME", "GADGET_SCENE_NAME" })
 					{
 						FieldInfo f = t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly);
-						if (f != null && f.FieldType == typeof(string) && f.GetValue(null) is string s && !scenesByName.ContainsKey(s)) scenesByName[s] = t;
+						if (f != null && f.FieldType == typeof(string) && f.GetValue(null) is string s && declaredScenes.Add(s)) scenesByName[s] = t;
 					}
 					bySnake[SnakeCase(t.Name)] = t;
 				}
@@ -162,6 +170,13 @@ namespace UnityEngine
 			if (scenesByName.TryGetValue(sceneName, out Type type)) return type;
 			if (SceneTable.TryGetValue(sceneName, out string className)) return FindType(className);
 			return null;
+		}
+
+		/// True for a name that a scene class declares (SCENE_NAME / GADGET_SCENE_NAME).
+		public static bool IsSceneName(string name)
+		{
+			FindSceneType(name);
+			return declaredScenes.Contains(name);
 		}
 
 		internal static void QueueLoad(string name, bool additive)
@@ -203,7 +218,7 @@ namespace UnityEngine
 		{
 			Component found = go.FindComponent(type);
 			if (found != null) return found;
-			if (IsOutsideType(type) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !go.destroyed)
+			if (IsOutsideType(type) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !go.destroyed && !go.described)
 				return go.AddComponent(type);
 			return null;
 		}
@@ -217,6 +232,8 @@ namespace UnityEngine
 
 		static void FillBlankFields(MonoBehaviour mb)
 		{
+			if (Wiring.TryGetValue(mb.GetType().Name, out string held))
+				foreach (string part in held.Split(';')) Wired(mb, part);
 			for (Type t = mb.GetType(); t != null && !IsOutsideType(t); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -224,40 +241,73 @@ namespace UnityEngine
 					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
 					if (f.IsInitOnly) continue;
 					Type ft = f.FieldType;
-					// Unity's serializer never leaves an array or list field null: an empty one stands in,
-					// or as many blank objects as the player's table says the scene wired.
-					if ((ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && f.GetValue(mb) == null)
+					// Unity's serializer never leaves an array or list field null: an empty one stands in.
+					if ((ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && (f.GetValue(mb) == null || ft.IsArray && Wiring.ContainsKey(t.Name + "." + f.Name)))
 					{
-						if (ft.IsArray && SceneArrays.TryGetValue(t.Name + "." + f.Name, out int n)) f.SetValue(mb, BlankArray(mb, f.Name, ft.GetElementType(), n));
-						else f.SetValue(mb, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+						f.SetValue(mb, ft.IsArray ? BlankArray(mb, t.Name, f.Name, ft.GetElementType()) : Activator.CreateInstance(ft));
 						continue;
 					}
 					bool isGo = ft == typeof(GameObject);
-					bool isComp = typeof(Component).IsAssignableFrom(ft) && IsOutsideType(ft) && !ft.IsAbstract;
+					bool isComp = typeof(Component).IsAssignableFrom(ft) && (IsOutsideType(ft) || Wiring.ContainsKey(t.Name + "." + f.Name)) && !ft.IsAbstract;
 					if (!isGo && !isComp) continue;
 					if (f.GetValue(mb) is Object existing && existing) continue;
-					var child = new GameObject(f.Name);
-					child.transform.SetParent(mb.transform);
+					GameObject child = Wiring.TryGetValue(t.Name + "." + f.Name, out string wired) ? Wired(mb, wired) : null;
+					if (child == null)
+					{
+						child = new GameObject(f.Name);
+						child.transform.SetParent(mb.transform);
+					}
 					object value = child;
 					if (ft == typeof(Transform)) value = child.transform;
-					else if (isComp) value = child.AddComponent(ft);
-					if (SceneContent.TryGetValue(t.Name + "." + f.Name, out string content)) Prefabs.Apply(child, content);
+					else if (isComp) value = child.FindComponent(ft) ?? child.AddComponent(ft);
 					f.SetValue(mb, value);
 				}
 			}
 		}
 
-		static Array BlankArray(MonoBehaviour mb, string field, Type element, int n)
+		static Array BlankArray(MonoBehaviour mb, string className, string field, Type et)
 		{
-			Array a = Array.CreateInstance(element, n);
+			int n = Wiring.TryGetValue(className + "." + field, out string count) ? int.Parse(count) : 0;
+			Array a = Array.CreateInstance(et, n);
 			for (int i = 0; i < n; i++)
 			{
-				var child = new GameObject(field + "_" + i);
+				var child = new GameObject(field + i);
 				child.transform.SetParent(mb.transform);
-				a.SetValue(element == typeof(GameObject) ? child : (object)child.GetComponent(element), i);
+				a.SetValue(et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : (object)child.AddComponent(et), i);
 			}
 			return a;
 		}
+
+		static GameObject Wired(MonoBehaviour mb, string description)
+		{
+			string[] parts = description.Split(':');
+			string path = parts[0].Trim();
+			GameObject go = mb.transform.Make(path.TrimEnd('/'), false).gameObject;
+			go.described = path.Length > 0;
+			go.childrenDescribed = path.EndsWith("/");
+			if (parts.Length > 1)
+				foreach (string[] type in parts[1].Split(',').Select(x => x.Trim().Split(' ')).Where(x => x[0].Length > 0))
+				{
+					Component c = go.FindComponent(FindType(type[0])) ?? go.AddComponent(type[0]);
+					float[] args = type.Skip(1).TakeWhile(x => !x.Contains('@')).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+					if (c is Animation anim && args.Length > 0)
+					{
+						anim.clip = new AnimationClip { name = "default", length = args[0] };
+						foreach (string e in type.Where(x => x.Contains('@')))
+						{
+							// "Function@time(int)"
+							string[] ev = e.Split('@', '(', ')');
+							anim.clip.events.Add((float.Parse(ev[1], CultureInfo.InvariantCulture), ev[0], int.Parse(ev[2])));
+						}
+						anim.AutoPlay();
+					}
+					if (c is BoxCollider box && args.Length > 1) box.size = new Vector3(args[0], args[1], 1f);
+				}
+			return go;
+		}
+
+		/// An animation playing a clip with events: its events are fired each frame (Animation.FireEvents).
+		internal static void Timed(Animation anim) { if (!timedAnimations.Contains(anim)) timedAnimations.Add(anim); }
 
 		static void Awaken(MonoBehaviour mb)
 		{
@@ -272,6 +322,7 @@ namespace UnityEngine
 			foreach (GameObject g in go.transform.SelfAndDescendants().ToList())
 			{
 				if (!g.activeInHierarchy) continue;
+				foreach (Animation anim in g.components.OfType<Animation>()) anim.AutoPlay();
 				foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToList())
 				{
 					if (!mb.awoken) Awaken(mb);
@@ -435,6 +486,8 @@ namespace UnityEngine
 			var copy = new GameObject(source.name);
 			copy.SetActiveQuiet(source.activeSelf);
 			copy.tag = source.tag;
+			copy.described = source.described;
+			copy.childrenDescribed = source.childrenDescribed;
 			copy.layer = source.layer;
 			map[source] = copy;
 			map[source.transform] = copy.transform;
@@ -468,7 +521,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (!owner.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive! (" + owner.GetType().Name + ")");
 				return null;
 			}
 			var co = new Coroutine { owner = owner, methodName = methodName };
@@ -605,6 +658,8 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour mb in LiveBehaviours().ToList())
 				if (mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) CallMagic(mb, "Update");
+			timedAnimations.RemoveAll(a => !Object.IsAlive(a));
+			foreach (Animation anim in timedAnimations.ToList()) if (anim.gameObject.activeInHierarchy) anim.FireEvents();
 			RunInvokes();
 			RunCoroutines(false);
 			foreach (MonoBehaviour mb in LiveBehaviours().ToList())

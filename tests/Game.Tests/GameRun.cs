@@ -23,6 +23,8 @@ namespace Game.Tests
 			foreach (var (type, field, value) in new[] { (typeof(DataManager), "_initialize", (object)false), (typeof(sMain), "_news_show", false),
 				(typeof(sMain), "_begining_voice", false), (typeof(Config), "_instance", null) })
 				type.GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, value);
+			// The billing plug-in's listeners end with the process too.
+			OnePF.OpenIABEventManager.ClearListeners();
 			Session = new StandInPlayer.Session(DataFolder, remote);
 		}
 

@@ -121,7 +121,7 @@ namespace Game.Tests
 		public void LoginBonusWindowWithoutOneSlotPerDayShowsNoLabels()
 		{
 			var run = ToHome();
-			Engine.SceneArrays.Remove("gBonusWindow.itemSprite");
+			Engine.Wiring.Remove("gBonusWindow.itemSprite");
 			run.Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.True(run.Logged("Wrogn args."));
 			Assert.Equal("", Label("g_bonus_window/messageLabel1").text ?? "");

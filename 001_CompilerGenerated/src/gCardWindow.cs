@@ -1027,14 +1027,14 @@ public class gCardWindow : GadgetBase
 		mBonusRate = (100 + incRate[(int)mComboLevel][(int)mSuccessLevel]) / 100.0f;
 		
 		var heroin = PlayerData.FindData<HeroinData>(request.HeroinMasterId);
-		var ticket = MasterData.FindMaster<TicketMaster>(request.TicketDataId);
+		var ticket = MasterData.FindMaster<TicketMaster>(PlayerData.FindData<TicketData>(request.TicketDataId).ticket_master_id);
 		var now = DateUtil.DateTimeFromServerNow;
 		
 		var response = new ApiDoTicket.SvResponse();
 		response.Result = true;
 		response.LevelUpFlag = false;
 		response.GreateSuccessFlg = false;
-		response.HeroinData = null;
+		response.HeroinData = heroin;
 		response.HeroinDataUpdate = JsonUtil.BuildFromString<HeroinDataUpdate>("{}");
 		
 		// APを消費して、フレを1上げる
@@ -1047,6 +1047,7 @@ public class gCardWindow : GadgetBase
 		// action points to that level's action_max.
 		if (female_boost && response.HeroinDataUpdate.friendship_value.HasValue && nextLevelMaster.need_friendship_value <= response.HeroinDataUpdate.friendship_value.Value) {
 			response.LevelUpFlag = true;
+			response.HeroinDataUpdate.lv = nextLevelMaster.heroin_lv;
 			response.HeroinDataUpdate.fureai_value = 10;
 			response.HeroinDataUpdate.action_value = nextLevelMaster.action_max; // レベルアップで回復
 		}

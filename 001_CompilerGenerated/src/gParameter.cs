@@ -721,8 +721,9 @@ public class gParameter : GadgetBase
 	/// </summary>
 	public void IncMoveNum (int incnum)
 	{
-		// The rise marker gets incnum as given, even when the stored value was clamped.
-		this.SetMoveNum(player.current_heroin.move_value + incnum);
+		// The reply has already stored the gain, so the stored value is only clamped here; the rise
+		// marker gets incnum as given, even when the stored value was clamped.
+		this.SetMoveNum(player.current_heroin.move_value);
 		this.UpNumActive (moveUpNum, moveParticle, incnum);
 	}
 
@@ -791,7 +792,7 @@ public class gParameter : GadgetBase
 	/// </summary>
 	public void IncStudyNum (int incnum)
 	{
-		this.SetStudyNum(player.current_heroin.study_value + incnum);
+		this.SetStudyNum(player.current_heroin.study_value);
 		this.UpNumActive (studyUpNum, studyParticle, incnum);
 	}
 
@@ -856,7 +857,7 @@ public class gParameter : GadgetBase
 	/// </summary>
 	public void IncGirlsNum (int incnum)
 	{
-		this.SetGirlsNum(player.current_heroin.girls_value + incnum);
+		this.SetGirlsNum(player.current_heroin.girls_value);
 		this.UpNumActive (girlsUpNum, girlsParticle, incnum);
 	}
 

@@ -24,6 +24,7 @@ public class Card : MonoBehaviour
 	public CardTrigger trigger;
 
 	private bool mVisible = true;
+	private bool mCanSelect = true;
 
 	public static Card Get(GameObject obj)
 	{
@@ -95,11 +96,14 @@ public class Card : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A card that cannot be selected stays without touch when the list is enabled again.
+	/// </summary>
 	public void SetEnabled(bool value)
 	{
 		if (collider != null)
 		{
-			collider.enabled = value;
+			collider.enabled = value && mCanSelect;
 		}
 	}
 
@@ -108,6 +112,7 @@ public class Card : MonoBehaviour
 	/// </summary>
 	public void CanSelect(bool value)
 	{
+		mCanSelect = value;
 		SetEnabled(value);
 		float c = value ? 1f : 0.5f;
 		foreach (UISprite sprite in GetComponentsInChildren<UISprite>(true))

@@ -63,9 +63,9 @@ namespace StandInPlayer
 			["gBonusWindow.itemSprite"] = "9",
 			["gBonusWindow.stampObject"] = "9",
 			["sNaderu._target"] = "hit_box: BoxCollider 640 960",
-			["gCardWindow.cardPrefab"] = "cardPrefab: Card, CardTrigger, BoxCollider, UISprite, UIDragPanelContents",
+			["gCardWindow.cardPrefab"] = "card.prefab: Card, CardTrigger, BoxCollider, UISprite, UIDragPanelContents",
 			["gCardWindow.gridObject"] = "card_window/Anchor/offset/scroll_area/scroll_card/grid: UIGrid",
-			["gCostumeGetWindow.costumePrefab"] = "costumePrefab: CostumeGet",
+			["gCostumeGetWindow.costumePrefab"] = "cos_get.prefab: CostumeGet",
 			["gCostumeGetWindow.gridObject"] = "costume_get_window/anchor/offset/scroll_area/scroll_costume/grid: UIGrid",
 			["CostumeGet.voiceObject"] = "3",
 			["CostumeGet.costumeAtlas"] = "5",
@@ -81,7 +81,7 @@ namespace StandInPlayer
 			["gCardUse.animationObject"] = "animationObject: Animation 1",
 			// The present animation: its sparkle (1) and gauge-rise (0) events go to the gadget.
 			["gPresentsUse.animationObject"] = ": Animation 1 OnAnimationEvent@0.3(1) OnAnimationEvent@0.5(0)",
-			["sCardMix.mixPrefab"] = "mixPrefab: CardMix, Animation 1",
+			["sCardMix.mixPrefab"] = "mix.prefab: CardMix, Animation 1",
 		};
 
 		readonly bool remote;

@@ -267,7 +267,8 @@ namespace UnityEngine
 			}
 		}
 
-		static void SetMember(string prefab, GameObject go, string assignment)
+		/// A serialized value; an object value is found by its path under the root, when one is given.
+		internal static void SetMember(string prefab, GameObject go, string assignment, GameObject root = null)
 		{
 			string[] sides = assignment.Split(new[] { '=' }, 2);
 			string[] target = sides[0].Trim().Split('.');
@@ -283,22 +284,27 @@ namespace UnityEngine
 			if (memberType.IsArray)
 			{
 				var array = Array.CreateInstance(memberType.GetElementType(), values.Length);
-				for (int i = 0; i < values.Length; i++) array.SetValue(Value(values[i], memberType.GetElementType()), i);
+				for (int i = 0; i < values.Length; i++) array.SetValue(Value(values[i], memberType.GetElementType(), root), i);
 				value = array;
 			}
 			else if (memberType.IsGenericType && memberType.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				var list = (IList)Activator.CreateInstance(memberType);
-				foreach (string v in values) list.Add(Value(v, memberType.GetGenericArguments()[0]));
+				foreach (string v in values) list.Add(Value(v, memberType.GetGenericArguments()[0], root));
 				value = list;
 			}
-			else value = Value(string.Join(", ", values), memberType);
+			else value = Value(string.Join(", ", values), memberType, root);
 			if (p != null) p.SetValue(c, value); else f.SetValue(c, value);
 		}
 
-		static object Value(string text, Type type)
+		static object Value(string text, Type type, GameObject root)
 		{
 			if (type == typeof(string)) return text;
+			if (root != null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+			{
+				GameObject go = root.transform.FindExisting(text)?.gameObject;
+				return go == null || type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : (object)go.FindComponent(type);
+			}
 			if (type.IsEnum) return Enum.Parse(type, text);
 			if (type.IsPrimitive) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
 			if (type == typeof(Vector3))

@@ -34,7 +34,11 @@ namespace UnityEngine
 		/// clip of N seconds plays automatically, with events "Function@time(int)" after N. An empty path is the
 		/// script's own object; any other object so described holds only the components named (GetComponent adds no
 		/// blank one), and with a path ending in '/' only the children named or made at run time (Transform.Find
-		/// makes no blank ones under it). Other arrays are empty, other objects blank.
+		/// makes no blank ones under it). A field's object whose path ends in ".prefab" ("card.prefab: Card") is a
+		/// prefab, kept out of the scene (its scripts wake only in the copies made by Instantiate); further objects
+		/// under it follow after ';' ("card.prefab: Card; move: UISprite"). "Type.member = a, b" after a path sets a
+		/// serialized value (an object by its path under the prefab). An array whose entry is not a count holds the
+		/// objects so described, separated by '|'. Other arrays are empty, other objects blank.
 		public static readonly Dictionary<string, string> Wiring = new Dictionary<string, string>();
 
 		/// Makes the objects every scene holds besides its own (the player's UI root); run on each LoadLevel.
@@ -267,25 +271,43 @@ namespace UnityEngine
 
 		static Array BlankArray(MonoBehaviour mb, string className, string field, Type et)
 		{
-			int n = Wiring.TryGetValue(className + "." + field, out string count) ? int.Parse(count) : 0;
+			Wiring.TryGetValue(className + "." + field, out string count);
+			string[] described = count == null || int.TryParse(count, out _) ? null : count.Split('|');
+			int n = described?.Length ?? (count == null ? 0 : int.Parse(count));
 			Array a = Array.CreateInstance(et, n);
 			for (int i = 0; i < n; i++)
 			{
-				var child = new GameObject(field + i);
-				child.transform.SetParent(mb.transform);
-				a.SetValue(et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : (object)child.AddComponent(et), i);
+				GameObject child = described != null ? Wired(mb, described[i]) : new GameObject(field + i);
+				if (described == null) child.transform.SetParent(mb.transform);
+				a.SetValue(et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : (object)(child.FindComponent(et) ?? child.AddComponent(et)), i);
 			}
 			return a;
 		}
 
 		static GameObject Wired(MonoBehaviour mb, string description)
 		{
-			string[] parts = description.Split(':');
+			string[] objects = description.Split(';');
+			string head = objects[0].Split(':')[0].Trim();
+			if (!head.EndsWith(".prefab")) return Wired(mb.transform, description, null);
+			// A prefab: built inactive, then taken out of the scene, as Prefabs.Build does.
+			var prefab = new GameObject(head.Substring(0, head.Length - ".prefab".Length));
+			prefab.SetActiveQuiet(false);
+			foreach (string part in objects) Wired(prefab.transform, part == objects[0] ? part.Substring(part.IndexOf(head) + head.Length) : part, prefab);
+			prefab.described = true;
+			Unregister(prefab);
+			prefab.SetActiveQuiet(true);
+			return prefab;
+		}
+
+		static GameObject Wired(Transform under, string description, GameObject prefab)
+		{
+			string[] parts = description.Split(new[] { ':' }, 2);
 			string path = parts[0].Trim();
-			GameObject go = mb.transform.Make(path.TrimEnd('/'), false).gameObject;
+			GameObject go = under.Make(path.TrimEnd('/'), false).gameObject;
 			go.described = path.Length > 0;
 			go.childrenDescribed = path.EndsWith("/");
-			if (parts.Length > 1)
+			if (parts.Length > 1 && parts[1].Contains('=')) Prefabs.SetMember(prefab?.name, go, parts[1], prefab);
+			else if (parts.Length > 1)
 				foreach (string[] type in parts[1].Split(',').Select(x => x.Trim().Split(' ')).Where(x => x[0].Length > 0))
 				{
 					Component c = go.FindComponent(FindType(type[0])) ?? go.AddComponent(type[0]);

@@ -57,7 +57,9 @@ public class gParameter : GadgetBase
 	public UILabel moveLabel;
 	public GameObject moveUpIcon;
 	private float moveViewValue = 0;
-	private float moveMaxValue = 0;
+	// The move, study and girls maxima start at the fixed 9999 that StartMain sets: the tutorial starts with no
+	// heroine, so StartMain set none, and in local master mode the first rise clamped the stored value to 0.
+	private float moveMaxValue = 9999;
 	public GameObject moveUpNum;
 	public ParticleSystem moveParticle;
 	public GameObject moveBoost;
@@ -70,7 +72,7 @@ public class gParameter : GadgetBase
 	public UILabel studyLabel;
 	public GameObject studyUpIcon;
 	private float studyViewValue = 0;
-	private float studyMaxValue = 0;
+	private float studyMaxValue = 9999;
 	public GameObject studyUpNum;
 	public ParticleSystem studyParticle;
 	public GameObject studyBoost;
@@ -83,7 +85,7 @@ public class gParameter : GadgetBase
 	public UILabel girlsLabel;
 	public GameObject girlsUpIcon;
 	private float girlsViewValue = 0;
-	private float girlsMaxValue = 0;
+	private float girlsMaxValue = 9999;
 	public GameObject girlsUpNum;
 	public ParticleSystem girlsParticle;
 	public GameObject girlsBoost;

@@ -65,6 +65,8 @@ namespace StandInPlayer
 			["sNaderu._target"] = "hit_box: BoxCollider 640 960",
 			["gCardWindow.cardPrefab"] = "card.prefab: Card, CardTrigger, BoxCollider, UISprite, UIDragPanelContents",
 			["gCardWindow.gridObject"] = "card_window/Anchor/offset/scroll_area/scroll_card/grid: UIGrid",
+			// One sort button per Card.SortType (move, study, girls): OnChangeSort cycles through them.
+			["gCardWindow.sortObject"] = "3",
 			["gCostumeGetWindow.costumePrefab"] = "cos_get.prefab: CostumeGet",
 			["gCostumeGetWindow.gridObject"] = "costume_get_window/anchor/offset/scroll_area/scroll_costume/grid: UIGrid",
 			["CostumeGet.voiceObject"] = "3",
@@ -78,7 +80,10 @@ namespace StandInPlayer
 			["gDialogDetails"] = "dialog_details/anchor/offset: Animation 0.3",
 			["gDialogRecover"] = "dialog_recover/anchor/offset: Animation 0.3",
 			["gDialog2btn"] = "dialog_2btn/anchor/offset: Animation 0.3",
-			["gCardUse.animationObject"] = "animationObject: Animation 1",
+			// The card-use animation is on the gadget's object: its sparkle (1) and stats-rise (0) events go to the
+			// gadget; the card it shows gets its ticket master on show.
+			["gCardUse.animationObject"] = ": Animation 1 OnAnimationEvent@0.3(1) OnAnimationEvent@0.5(0)",
+			["gCardUse.card"] = "card: Card, UISprite",
 			// The present animation: its sparkle (1) and gauge-rise (0) events go to the gadget.
 			["gPresentsUse.animationObject"] = ": Animation 1 OnAnimationEvent@0.3(1) OnAnimationEvent@0.5(0)",
 			["sCardMix.mixPrefab"] = "mix.prefab: CardMix, Animation 1",

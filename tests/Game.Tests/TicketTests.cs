@@ -9,12 +9,11 @@ namespace Game.Tests
 {
 	/// Action tickets (s_action_menu, g_card_window, g_card_use, ticket/do/), the shop menu and ticket mixing
 	/// (s_shop_menu, s_card_mix, g_mix_set, ticket/mix/), in local mode.
-	/// The gadget scenes wire parts that the stand-in engine leaves blank and never gives game scripts: the card
-	/// prefab (Card, CardTrigger, collider), the three sort buttons, the card-use animation (a clip that plays on
-	/// show, with its events) and the mix animation prefab (CardMix). The tests supply them as the scenes would.
+	/// What the gadget scenes held (the card prefab, the sort buttons, the card-use animation with its events, the
+	/// mix animation prefab) comes from the player's scene wiring table.
 	public class TicketTests : IDisposable
 	{
-		/// Puts back the game's statics that Home() changed, so a later test starts as a fresh run would.
+		/// Puts back the game's statics that Home() and the sort button changed, so a later test starts as a fresh run would.
 		public void Dispose()
 		{
 			SetStatic(typeof(DataManager), "_initialize", false);
@@ -22,6 +21,7 @@ namespace Game.Tests
 			SetStatic(typeof(sMain), "_news_show", false);
 			SetStatic(typeof(sMain), "_begining_voice", false);
 			SetStatic(typeof(sMain), "_next_check_tikcs", DateTime.Now);
+			SetStatic(typeof(gCardWindow), "defaultSortType", Card.SortType.Move);
 		}
 
 		static void SetStatic(Type t, string name, object value)
@@ -58,16 +58,11 @@ namespace Game.Tests
 			return run;
 		}
 
-		/// Sends a message that opens the card window, and wires the window's scene parts before it shows.
+		/// Sends a message that opens the card window, and waits until it is shown.
 		static gCardWindow OpenCardWindow(GameRun run, string path, string message)
 		{
 			GameObject.Find(path).SendMessage(message);
 			var w = StepUntil<gCardWindow>();
-			w.cardPrefab.AddComponent<BoxCollider>();
-			w.cardPrefab.AddComponent<CardTrigger>();
-			w.cardPrefab.AddComponent<Card>();
-			w.sortObject = new[] { "sort_move", "sort_study", "sort_girls" }.Select(n => new GameObject(n)).ToArray();
-			foreach (GameObject b in w.sortObject) b.transform.parent = w.transform;
 			run.Session.Settle();
 			return w;
 		}
@@ -82,25 +77,18 @@ namespace Game.Tests
 			return Cards(w).First(c => c.master.ticket_master_id == ticketMasterId);
 		}
 
-		/// The card-use gadget as its scene has it: the card it shows, and a clip that plays on show and calls
-		/// OnAnimationEvent(1) (sparkles) then OnAnimationEvent(0) (stats rise) while it plays.
+		/// The card-use gadget: its clip plays on show and calls OnAnimationEvent(1) (sparkles) then
+		/// OnAnimationEvent(0) (stats rise) while it plays.
 		static gCardUse PlayCardUse(bool[] seenPlaying)
 		{
 			var use = StepUntil<gCardUse>();
-			use.card = use.animationObject.AddComponent<Card>();
-			var anim = use.animationObject.GetComponent<Animation>();
-			anim.AddClip(new AnimationClip { length = 2f }, "card_use");
-			anim.Play("card_use");
-			Engine.Wait(0.5f);
+			Engine.Wait(0.2f);
 			seenPlaying[0] = gCardUse.IsPlaying();
-			use.SendMessage("OnAnimationEvent", 1);
-			Engine.Wait(0.5f);
-			use.SendMessage("OnAnimationEvent", 0);
 			return use;
 		}
 
-		/// The player's tap on a card; returns what the player printed.
-		static string Tap(GameRun run, Card card) { return Tap(run, "gridObject/" + card.name); }
+		/// The player's tap on a card (it runs frames until the card use has ended); returns what the player printed.
+		static string Tap(GameRun run, Card card) { return Tap(run, "grid/" + card.name); }
 
 		static string Tap(GameRun run, string path)
 		{
@@ -163,12 +151,10 @@ namespace Game.Tests
 			Assert.Equal("s_card_pack_buy", StandInPlayer.Session.CurrentScene());
 		}
 
-		/// Taps a card and plays the card use to its end.
+		/// Taps a card; the player's tap runs the card use to its end.
 		static void Use(GameRun run, gCardWindow w, int ticketMasterId)
 		{
 			Tap(run, CardOf(w, ticketMasterId));
-			PlayCardUse(new bool[1]);
-			run.Session.Settle();
 		}
 
 		[Fact]
@@ -189,8 +175,6 @@ namespace Game.Tests
 			Assert.Null(gCardUse.GetInstance());
 			Tap(run, CardOf(w, 4));
 			Dialog(run, DialogMessage.TicketUseParameterLimitOver(), "OnYes");
-			PlayCardUse(new bool[1]);
-			run.Session.Settle();
 			Assert.Equal(27, Player.GetInstance().GetTicketCount());
 			Assert.Equal(move, Heroine().move_value);
 			Assert.Equal(friendship + 1, Heroine().friendship_value);
@@ -207,7 +191,6 @@ namespace Game.Tests
 			Assert.Equal(1, item4);
 			Tap(run, CardOf(w, 1));
 			Dialog(run, DialogMessage.EmptyActionPowerToPresent("item4"), "OnYes");
-			run.Do("send g_presents_use OnAnimationEvent 1").Do("send g_presents_use OnAnimationEvent 0");
 			// The heroine's thanks in a balloon, closed by a touch.
 			run.Do("touch began 10 10").Do("touch ended 10 10");
 			run.Session.Settle();
@@ -241,8 +224,6 @@ namespace Game.Tests
 			foreach (int level in new[] { 2, 3 })
 			{
 				Tap(run, CardOf(w, level == 2 ? 1 : 2));
-				PlayCardUse(new bool[1]);
-				run.Session.Settle();
 				Assert.Equal(level, Heroine().lv);
 				Assert.Contains("_heroinLvLabel [UILabel \"" + (level - 1) + "\"]", run.Tree("g_status"));
 				string text = level == 2 ? DialogMessage.LevelUpAndActionPoint(2, 24) : DialogMessage.LevelUpAndActionPoint(3, 36);
@@ -282,7 +263,6 @@ namespace Game.Tests
 			Assert.Equal(30, Player.GetInstance().GetTicketCount());
 			// Pushed up past the top of the window: used.
 			Slide(card.gameObject, new Vector2(0, 0), new Vector2(0, 10), new Vector2(0, 400));
-			PlayCardUse(new bool[1]);
 			run.Session.Settle();
 			Assert.Null(PlayerData.FindData<TicketData>(1));
 			Assert.Equal(29, Player.GetInstance().GetTicketCount());
@@ -329,8 +309,6 @@ namespace Game.Tests
 			var w = OpenCardWindow(run, "btn_9", "OnClick");
 			Assert.Equal("s_card_mix", StandInPlayer.Session.CurrentScene());
 			var scene = UnityEngine.Object.FindObjectOfType<sCardMix>();
-			scene.mixPrefab.AddComponent<CardMix>();
-			scene.mixPrefab.GetComponent<Animation>().AddClip(new AnimationClip { length = 3f }, "mix");
 			var mixSet = gMixSet.GetInstance();
 			for (int round = 1; round <= 2; round++)
 			{
@@ -353,7 +331,9 @@ namespace Game.Tests
 				Assert.Equal(cards[0].data, Card.Get(SlotCard(0)).data);
 				Assert.Equal(cards[1].data, Card.Get(SlotCard(1)).data);
 				int a = cards[0].data.ticket_data_id, b = cards[1].data.ticket_data_id, count = Player.GetInstance().GetTicketCount();
-				run.Do("send g_mix_set OnMixClick");
+				// Mix, with the frames run here until the mix animation shows its skip button.
+				GameObject.Find("g_mix_set").SendMessage("OnMixClick");
+				for (int i = 0; i < 600 && !scene.skipObject.activeSelf; i++) Engine.Step();
 				Assert.Null(PlayerData.FindData<TicketData>(a));
 				Assert.Null(PlayerData.FindData<TicketData>(b));
 				Assert.Equal(count - 1, Player.GetInstance().GetTicketCount());
@@ -362,6 +342,7 @@ namespace Game.Tests
 				// The mix animation plays until skipped, then a touch goes on.
 				Assert.True(scene.skipObject.activeSelf);
 				run.Do("send s_card_mix OnSkipClick");
+				Assert.False(scene.skipObject.activeSelf);
 				Assert.True(scene.touchScreenObject.activeSelf);
 				if (round == 2) run.Do("send s_card_mix OnTouchScreen");
 				else
@@ -397,15 +378,16 @@ namespace Game.Tests
 			{
 				Card card = CardOf(w, step.master);
 				int id = card.data.ticket_data_id, move = Heroine().move_value, girls = Heroine().girls_value;
-				Tap(run, card);
+				// The NGUI click, with the frames run here so that the use can be watched while it plays.
+				foreach (var (message, arg) in new[] { ("OnPress", (object)true), ("OnPress", false), ("OnClick", null) })
+					card.gameObject.SendMessage(message, arg);
+				var seen = new bool[1];
+				PlayCardUse(seen);
 				// The other cards take no tap, and the sort button nothing, while one is being used.
-				Assert.Equal("not clickable: gridObject/" + Cards(w).First(c => c != card).name, Tap(run, Cards(w).First(c => c != card)));
+				Assert.Equal("not clickable: grid/" + Cards(w).First(c => c != card).name, Tap(run, Cards(w).First(c => c != card)));
 				int sort = Array.FindIndex(w.sortObject, b => b.activeSelf);
 				run.Do("send g_card_window OnChangeSort");
 				Assert.True(w.sortObject[sort].activeSelf);
-				var seen = new bool[1];
-				PlayCardUse(seen);
-				run.Session.Settle();
 				Assert.True(seen[0]);
 				Assert.False(gCardUse.IsPlaying());
 				Assert.Null(PlayerData.FindData<TicketData>(id));

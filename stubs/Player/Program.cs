@@ -69,6 +69,17 @@ namespace StandInPlayer
 			["gCardWindow.sortObject"] = "3",
 			["gCostumeGetWindow.costumePrefab"] = "cos_get.prefab: CostumeGet",
 			["gCostumeGetWindow.gridObject"] = "costume_get_window/anchor/offset/scroll_area/scroll_costume/grid: UIGrid",
+			// The category tabs: costume groups 1-4 (制服, 私服, 水着, メガネ) in the get window; move, study, girls,
+			// limited in the chart window.
+			["gCostumeGetWindow.tabObject"] = "4",
+			["gCostumeChartWindow.tabObject"] = "4",
+			// The change window's cell: a Costume, whose collider it turns on for a costume that can be worn.
+			["gCostumeChangeWindow.costumePrefab"] = "cos.prefab: Costume, BoxCollider",
+			["Costume.costumeAtlas"] = "5",
+			// The charts, by heroin_master_id - 1: heroine 1's study chart, costume 3 then (a line) costume 4.
+			["gCostumeChartWindow.studyChartPrefab"] = "chart_study.prefab: Chart; : Chart.chartType = Study; : Chart.heroinID = 1;"
+				+ "cos3: ChartCostume.costumeID = 3; cos4: ChartCostume.costumeID = 4; line: ChartLine.parent = cos3; line: ChartLine.child = cos4;"
+				+ ": Chart.rootCostume = cos3",
 			["CostumeGet.voiceObject"] = "3",
 			["CostumeGet.costumeAtlas"] = "5",
 			["gDialogDetails.costumeAtlas"] = "5",

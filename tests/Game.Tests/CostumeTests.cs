@@ -51,19 +51,19 @@ namespace Game.Tests
 		{
 			var run = Home().Menu("btn_6");
 			// Three exchanges: costumes 1 and 4 under the first tab (制服), costume 2 under the second (私服).
-			Assert.True(Active("gridObject/cos_1_0001") && Active("gridObject/cos_1_0004") && !Active("gridObject/cos_1_0002"));
-			run.Press("g_costume_get_window", "OnChangeTab", run.Scenes.Tabs[1]);
-			Assert.True(!Active("gridObject/cos_1_0001") && !Active("gridObject/cos_1_0004") && Active("gridObject/cos_1_0002"));
-			run.Press("g_costume_get_window", "OnChangeTab", run.Scenes.Tabs[0]);
+			Assert.True(Active("grid/cos_1_0001") && Active("grid/cos_1_0004") && !Active("grid/cos_1_0002"));
+			run.Press("g_costume_get_window", "OnChangeTab", gCostumeGetWindow.GetInstance().tabObject[1]);
+			Assert.True(!Active("grid/cos_1_0001") && !Active("grid/cos_1_0004") && Active("grid/cos_1_0002"));
+			run.Press("g_costume_get_window", "OnChangeTab", gCostumeGetWindow.GetInstance().tabObject[0]);
 
 			// Costume 4 needs 2 move; the heroine has none.
-			run.Press("gridObject/cos_1_0004", "OnGetClick");
+			run.Press("grid/cos_1_0004", "OnGetClick");
 			Assert.Equal(DialogMessage.EmptyParameter(), gDialog2btn.GetInstance()._contentsLabel.GetComponent<UILabel>().text);
 			run.Press("g_dialog_2btn", "OnOk");
 			Assert.Null(PlayerData.FindData<HeroinCostumeData>(4));
 
 			Heroine.move_value = 5; // as if raised by action tickets
-			run.Press("gridObject/cos_1_0004", "OnGetClick");
+			run.Press("grid/cos_1_0004", "OnGetClick");
 			Assert.Equal("5", gDialogCosget.GetInstance().beforeMoveLabel.text);
 			Assert.Equal("3", gDialogCosget.GetInstance().afterMoveLabel.text);
 			run.Press("g_costume_get_window", "OnWindowClose"); // not while a dialog is open
@@ -85,7 +85,7 @@ namespace Game.Tests
 		{
 			var run = Home();
 			PlayerData.SetData(new HeroinCostumeData { heroin_costume_master_id = 4 }); // owned, as after the exchange
-			run.Menu("btn_6").Press("gridObject/cos_1_0004", "OnGetClick");
+			run.Menu("btn_6").Press("grid/cos_1_0004", "OnGetClick");
 			Assert.StartsWith("costume4の", gDialogCosget.GetInstance().contentsLabel.text); // its first voice, 100
 			Assert.Contains("ボイスを", gDialogCosget.GetInstance().contentsLabel.text);
 			run.Press("g_dialog_cosget", "OnYesClick");
@@ -99,7 +99,7 @@ namespace Game.Tests
 		{
 			var run = Home();
 			// Costume 1 got through the get window; its equip offer declined.
-			run.Menu("btn_6").Press("gridObject/cos_1_0001", "OnGetClick").Press("g_dialog_cosget", "OnYesClick");
+			run.Menu("btn_6").Press("grid/cos_1_0001", "OnGetClick").Press("g_dialog_cosget", "OnYesClick");
 			run.Press("g_dialog_details", "OnNoClick");
 			Assert.Equal(3, Heroine.costume_id);
 
@@ -126,7 +126,7 @@ namespace Game.Tests
 		{
 			var run = Home().Menu("btn_6");
 			Assert.True(Position("cos_1_0001") < Position("cos_1_0004"));
-			run.Tap("gridObject/cos_1_0004/favoriteCheckBox");
+			run.Tap("grid/cos_1_0004/favoriteCheckBox");
 			string file = Path.Combine(Application.persistentDataPath, "CostumeFavorite.bytes");
 			Assert.True(File.Exists(file));
 			Assert.True(Position("cos_0_0004") < Position("cos_1_0001"));
@@ -134,20 +134,20 @@ namespace Game.Tests
 			// A new start reads the file (the table in memory emptied, as in a new process).
 			typeof(CostumeFavorite).GetField("favohash", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Hashtable());
 			run.Press("g_costume_get_window", "OnWindowClose").Menu("btn_6");
-			Assert.True(StandInPlayer.Session.Find("gridObject/cos_0_0004/favoriteCheckBox").GetComponent<UICheckbox>().isChecked);
-			run.Tap("gridObject/cos_0_0004/favoriteCheckBox");
-			Assert.NotNull(StandInPlayer.Session.Find("gridObject/cos_1_0004"));
+			Assert.True(StandInPlayer.Session.Find("grid/cos_0_0004/favoriteCheckBox").GetComponent<UICheckbox>().isChecked);
+			run.Tap("grid/cos_0_0004/favoriteCheckBox");
+			Assert.NotNull(StandInPlayer.Session.Find("grid/cos_1_0004"));
 			Assert.False(CostumeFavorite.GetFavo(2)); // the exchange row of costume 4
 		}
 
-		static float Position(string cell) { return StandInPlayer.Session.Find("gridObject/" + cell).transform.localPosition.x; }
+		static float Position(string cell) { return StandInPlayer.Session.Find("grid/" + cell).transform.localPosition.x; }
 
 		[Fact]
 		public void CostumeChartShowsTheStudyChartAndACostumesDetails()
 		{
 			var run = Home().Menu("btn_8");
 			Assert.Null(run.Chart()); // the first tab has no chart for this heroine
-			run.Press("g_costume_chart_window", "OnChangeTab", run.Scenes.Tabs[1]);
+			run.Press("g_costume_chart_window", "OnChangeTab", gCostumeChartWindow.GetInstance().tabObject[1]);
 			ChartCostume[] nodes = run.Chart().GetComponentsInChildren<ChartCostume>();
 			ChartCostume owned = nodes.Single(n => n.costumeID == 3), next = nodes.Single(n => n.costumeID == 4);
 			Assert.True(owned.transform.Find("foot1").gameObject.activeSelf);
@@ -186,15 +186,10 @@ namespace Game.Tests
 		}
 	}
 
-	/// A run whose costume windows get what their scenes hold: the scenes are not written, so the engine gives a
-	/// window's prefab fields blank objects and its arrays no entries. Each window is given them after it is loaded,
-	/// before it starts, as the scene's own data would be; so actions that may open one run their frames here.
+	/// A run of the costume windows (what their scenes hold comes from the player's scene wiring table); actions
+	/// that may open one run their frames here.
 	public class CostumeRun : GameRun
 	{
-		public readonly CostumeScenes Scenes;
-
-		public CostumeRun() { Scenes = new CostumeScenes(); } // after the engine's reset in GameRun()
-
 		public static string Hook
 		{
 			get { return (string)typeof(sWebView).GetField("HookScheme", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
@@ -235,11 +230,7 @@ namespace Game.Tests
 		public CostumeRun Press(GameObject go, string method, object arg = null)
 		{
 			go.SendMessage(method, arg, SendMessageOptions.RequireReceiver);
-			for (int i = 0; i < 240; i++)
-			{
-				Engine.Step();
-				Scenes.Wire();
-			}
+			for (int i = 0; i < 240; i++) Engine.Step();
 			return this;
 		}
 
@@ -256,86 +247,6 @@ namespace Game.Tests
 		{
 			Transform scroll = gCostumeChartWindow.GetInstance().scrollObject.transform;
 			return scroll.childCount > 0 ? scroll.GetChild(0).gameObject : null;
-		}
-	}
-
-	/// The costume windows' scene data: the cell prefabs (kept on an inactive shelf, out of the scene, as prefabs
-	/// are), four tabs, one atlas per heroine, and a study chart for heroine 1.
-	public class CostumeScenes
-	{
-		readonly GameObject shelf = new GameObject("prefabs");
-		public readonly GameObject[] Tabs = new GameObject[4];
-		GameObject getCell, changeCell, studyChart;
-
-		public CostumeScenes()
-		{
-			shelf.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(shelf);
-			for (int i = 0; i < Tabs.Length; i++) Tabs[i] = Child(shelf, "tab" + i);
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			var go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go;
-		}
-
-		static UIAtlas[] Atlases() { return new UIAtlas[2]; }
-
-		public void Wire()
-		{
-			gCostumeGetWindow get = gCostumeGetWindow.GetInstance();
-			if (get && get.tabObject.Length == 0)
-			{
-				get.tabObject = Tabs;
-				get.costumePrefab = getCell ?? (getCell = GetCell());
-			}
-			gCostumeChangeWindow change = gCostumeChangeWindow.GetInstance();
-			if (change && change.costumePrefab.transform.parent != shelf.transform)
-				change.costumePrefab = changeCell ?? (changeCell = ChangeCell());
-			gCostumeChartWindow chart = gCostumeChartWindow.GetInstance();
-			if (chart && chart.tabObject.Length == 0)
-			{
-				chart.tabObject = Tabs;
-				chart.studyChartPrefab = new[] { studyChart ?? (studyChart = StudyChart()) };
-			}
-			gDialogDetails details = gDialogDetails.GetInstance();
-			if (details && details.costumeAtlas.Length == 0) details.costumeAtlas = Atlases();
-		}
-
-		GameObject GetCell()
-		{
-			GameObject cell = Child(shelf, "cos_get");
-			var get = cell.AddComponent<CostumeGet>();
-			get.costumeAtlas = Atlases();
-			get.voiceObject = new[] { Child(cell, "voice0"), Child(cell, "voice1"), Child(cell, "voice2") };
-			return cell;
-		}
-
-		GameObject ChangeCell()
-		{
-			GameObject cell = Child(shelf, "cos");
-			cell.AddComponent<Costume>().costumeAtlas = Atlases();
-			cell.AddComponent<BoxCollider>();
-			return cell;
-		}
-
-		/// Costume 3, a line, then costume 4.
-		GameObject StudyChart()
-		{
-			GameObject root = Child(shelf, "chart_study");
-			var chart = root.AddComponent<Chart>();
-			chart.chartType = Chart.ChartType.Study;
-			chart.heroinID = 1;
-			GameObject first = Child(root, "cos3"), line = Child(root, "line"), second = Child(root, "cos4");
-			first.AddComponent<ChartCostume>().costumeID = 3;
-			second.AddComponent<ChartCostume>().costumeID = 4;
-			var chain = line.AddComponent<ChartLine>();
-			chain.parent = first;
-			chain.child = second;
-			chart.rootCostume = new[] { first };
-			return root;
 		}
 	}
 }

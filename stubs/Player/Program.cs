@@ -86,6 +86,11 @@ namespace StandInPlayer
 			["sPresent"] = "present_window/anchor/offset/scroll_area/scroll_item/grid/: GridItemControl, UIGrid;"
 				+ "present_window/anchor/offset/scroll_area/scroll_item/grid2/: UIGrid; present_window/anchor/offset/scroll_area/scroll_item/grid2/pre_back_tana1:",
 			["GridItemControl.sourceItemObjects"] = "1",
+			// The pack shop: one banner per open pack in a grid, whose parent the window switches off and on again.
+			["gShopSelectWindow.packPrefab"] = "pack.prefab: PackBanner",
+			["gShopSelectWindow.gridObject"] = "shop_select_window/anchor/offset/scroll_area/scroll_pack/grid: UIGrid",
+			// The pack opening after a purchase: its steps in turn; the last (with CardPackBuy2) shows the cards.
+			["sCardPackBuy.packBuyPrefab"] = "pack_open.prefab: CardPackBuy, CardPackBuy2, Animation 1",
 			// Opening animations the code waits for (placeholder lengths).
 			["gCircleMenu"] = "circle_menu/anchor/offset: Animation 0.3",
 			["gDialogDetails"] = "dialog_details/anchor/offset: Animation 0.3",

@@ -58,23 +58,11 @@ namespace Game.Tests
 			run.Session.Settle();
 		}
 
-		/// The pack shop. Its scene wires what the stand-in engine leaves blank: the banner prefab (with its
-		/// PackBanner), the grid inside a panel, and the prefab of the reveal; the test supplies these.
+		/// The pack shop (its banner prefab, grid and pack opening come from the player's scene wiring table).
 		GameRun ToPackShop()
 		{
 			var run = To("s_main");
-			SceneManager.GetInstance().ChangeScene("s_card_pack_buy", SceneManager.TransitionMode.Instant);
-			for (int i = 0; i < 600 && gShopSelectWindow.GetInstance() == null; i++) Engine.Step();
-			gShopSelectWindow window = gShopSelectWindow.GetInstance();
-			window.packPrefab.AddComponent<PackBanner>();
-			var panel = new GameObject("panel");
-			panel.transform.parent = window.transform;
-			window.gridObject.transform.parent = panel.transform;
-			var reveal = new GameObject("reveal");
-			reveal.AddComponent<CardPackBuy>();
-			reveal.AddComponent<CardPackBuy2>();
-			((sCardPackBuy)UnityEngine.Object.FindObjectOfType(typeof(sCardPackBuy))).packBuyPrefab = new[] { reveal };
-			run.Session.Settle();
+			Go("s_card_pack_buy", run);
 			return run;
 		}
 
@@ -230,7 +218,7 @@ namespace Game.Tests
 		public void PackShopListsOpenPacksWithYenPricesAndABannerTapEndsUnpaid()
 		{
 			var run = ToPackShop();
-			string grid = "g_shop_select_window/panel/gridObject/";
+			string grid = "scroll_pack/grid/";
 			// Pack 3 (ticket_pack_003) ended in 2013 and is not listed.
 			Assert.Equal(new[] { "pack_0001", "pack_0002" },
 				gShopSelectWindow.GetInstance().gridObject.GetComponentsInChildren<PackBanner>().Select(b => b.name));

@@ -196,9 +196,11 @@ namespace Game.Tests
 				tired();
 				run.Do("touch began 100 100").Do("frames 5");
 				Assert.Equal(DialogMessage.EmptyFureaiPowerToPresent("item" + item), Label("g_dialog_2btn/_contentsLabel"));
-				run.Do("send g_dialog_2btn OnYes");
+				// Yes, with the frames run here so that the present animation can be seen while it plays its events.
+				StandInPlayer.Session.Find("g_dialog_2btn").SendMessage("OnYes");
+				for (int i = 0; i < 600 && !gPresentsUse.IsShowStableGadget; i++) Engine.Step();
 				Assert.Equal("item_id" + item, StandInPlayer.Session.Find("g_presents_use/itemSprite").GetComponent<UISprite>().spriteName);
-				run.Do("send g_presents_use OnAnimationEvent 1").Do("send g_presents_use OnAnimationEvent 0");
+				run.Session.Settle();
 				Assert.Equal(Voice(HeroinMetadata.Heroins[heroine.heroin_master_id].SystemVoiceIDs[6][heroine.mood_type]).voice_text, Label("g_talk_balloon/_textLabel"));
 				CloseBalloon(run);
 				Assert.Equal(0, ItemCount(item));
@@ -224,7 +226,7 @@ namespace Game.Tests
 			Player.GetInstance().AddVoice(voices[0].heroin_voice_master_id);
 			Player.GetInstance().AddVoice(voices[1].heroin_voice_master_id);
 			run.Do("send s_naderu OnVoiceList");
-			Assert.False(StandInPlayer.Session.Find("s_naderu/_target").activeSelf);
+			Assert.False(StandInPlayer.Session.Find("s_naderu/hit_box").activeSelf);
 			Assert.Equal(string.Format("獲得数 02/{0:D2}", voices.Length), Label("g_voice_album/voice_window/anchor/offset/label_got_num"));
 			string cell = "g_voice_album/voice_window/anchor/offset/scroll_area/scroll_voice/grid/voice_cell_{0:D5}/voice_btn";
 			Assert.False(Has(string.Format(cell, voices.Length)));
@@ -233,7 +235,7 @@ namespace Game.Tests
 			Assert.False(run.Logged("VoicePlay. " + voices[2].label));
 			run.Do("send g_voice_album OnWindowClose");
 			Assert.False(Has("g_voice_album"));
-			Assert.True(StandInPlayer.Session.Find("s_naderu/_target").activeSelf);
+			Assert.True(StandInPlayer.Session.Find("s_naderu/hit_box").activeSelf);
 		}
 
 		[Fact]
@@ -254,7 +256,7 @@ namespace Game.Tests
 			{
 				Assert.True(Player.CheckItemPresent(item));
 				give(item);
-				run.Do("send g_presents_use OnAnimationEvent 1").Do("send g_presents_use OnAnimationEvent 0");
+				run.Session.Settle();
 				Assert.Equal(12 - item, heroine.mood_type);
 				Assert.Equal(0, ItemCount(item));
 				Assert.Equal(Voice(HeroinMetadata.Heroins[heroine.heroin_master_id].SystemVoiceIDs[6][heroine.mood_type]).voice_text, Label("g_talk_balloon/_textLabel"));

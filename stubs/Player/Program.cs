@@ -78,7 +78,8 @@ namespace StandInPlayer
 			["Costume.costumeAtlas"] = "5",
 			// The charts, by heroin_master_id - 1: heroine 1's study chart, costume 3 then (a line) costume 4.
 			["gCostumeChartWindow.studyChartPrefab"] = "chart_study.prefab: Chart; : Chart.chartType = Study; : Chart.heroinID = 1;"
-				+ "cos3: ChartCostume.costumeID = 3; cos4: ChartCostume.costumeID = 4; line: ChartLine.parent = cos3; line: ChartLine.child = cos4;"
+				+ "cos3: ChartCostume.costumeID = 3; cos4: ChartCostume.costumeID = 4;"
+				+ "line: ChartLine.parent = cos3; line: ChartLine.child = cos4;"
 				+ ": Chart.rootCostume = cos3",
 			["CostumeGet.voiceObject"] = "3",
 			["CostumeGet.costumeAtlas"] = "5",

@@ -13,7 +13,8 @@ namespace Game.Tests
 	/// mix animation prefab) comes from the player's scene wiring table.
 	public class TicketTests : IDisposable
 	{
-		/// Puts back the game's statics that Home() and the sort button changed, so a later test starts as a fresh run would.
+		/// Puts back the game's statics that Home() and the sort button changed, so a later test starts as a fresh run
+		/// would.
 		public void Dispose()
 		{
 			SetStatic(typeof(DataManager), "_initialize", false);

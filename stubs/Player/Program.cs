@@ -63,25 +63,47 @@ namespace StandInPlayer
 			["gBonusWindow.itemSprite"] = "9",
 			["gBonusWindow.stampObject"] = "9",
 			["sNaderu._target"] = "hit_box: BoxCollider 640 960",
-			["gCardWindow.cardPrefab"] = "cardPrefab: Card, CardTrigger, BoxCollider, UISprite, UIDragPanelContents",
+			["gCardWindow.cardPrefab"] = "card.prefab: Card, CardTrigger, BoxCollider, UISprite, UIDragPanelContents",
 			["gCardWindow.gridObject"] = "card_window/Anchor/offset/scroll_area/scroll_card/grid: UIGrid",
-			["gCostumeGetWindow.costumePrefab"] = "costumePrefab: CostumeGet",
+			// One sort button per Card.SortType (move, study, girls): OnChangeSort cycles through them.
+			["gCardWindow.sortObject"] = "3",
+			["gCostumeGetWindow.costumePrefab"] = "cos_get.prefab: CostumeGet",
 			["gCostumeGetWindow.gridObject"] = "costume_get_window/anchor/offset/scroll_area/scroll_costume/grid: UIGrid",
+			// The category tabs: costume groups 1-4 (制服, 私服, 水着, メガネ) in the get window; move, study, girls,
+			// limited in the chart window.
+			["gCostumeGetWindow.tabObject"] = "4",
+			["gCostumeChartWindow.tabObject"] = "4",
+			// The change window's cell: a Costume, whose collider it turns on for a costume that can be worn.
+			["gCostumeChangeWindow.costumePrefab"] = "cos.prefab: Costume, BoxCollider",
+			["Costume.costumeAtlas"] = "5",
+			// The charts, by heroin_master_id - 1: heroine 1's study chart, costume 3 then (a line) costume 4.
+			["gCostumeChartWindow.studyChartPrefab"] = "chart_study.prefab: Chart; : Chart.chartType = Study; : Chart.heroinID = 1;"
+				+ "cos3: ChartCostume.costumeID = 3; cos4: ChartCostume.costumeID = 4;"
+				+ "line: ChartLine.parent = cos3; line: ChartLine.child = cos4;"
+				+ ": Chart.rootCostume = cos3",
 			["CostumeGet.voiceObject"] = "3",
 			["CostumeGet.costumeAtlas"] = "5",
 			["gDialogDetails.costumeAtlas"] = "5",
 			["sPresent"] = "present_window/anchor/offset/scroll_area/scroll_item/grid/: GridItemControl, UIGrid;"
 				+ "present_window/anchor/offset/scroll_area/scroll_item/grid2/: UIGrid; present_window/anchor/offset/scroll_area/scroll_item/grid2/pre_back_tana1:",
 			["GridItemControl.sourceItemObjects"] = "1",
+			// The pack shop: one banner per open pack in a grid, whose parent the window switches off and on again.
+			["gShopSelectWindow.packPrefab"] = "pack.prefab: PackBanner",
+			["gShopSelectWindow.gridObject"] = "shop_select_window/anchor/offset/scroll_area/scroll_pack/grid: UIGrid",
+			// The pack opening after a purchase: its steps in turn; the last (with CardPackBuy2) shows the cards.
+			["sCardPackBuy.packBuyPrefab"] = "pack_open.prefab: CardPackBuy, CardPackBuy2, Animation 1",
 			// Opening animations the code waits for (placeholder lengths).
 			["gCircleMenu"] = "circle_menu/anchor/offset: Animation 0.3",
 			["gDialogDetails"] = "dialog_details/anchor/offset: Animation 0.3",
 			["gDialogRecover"] = "dialog_recover/anchor/offset: Animation 0.3",
 			["gDialog2btn"] = "dialog_2btn/anchor/offset: Animation 0.3",
-			["gCardUse.animationObject"] = "animationObject: Animation 1",
+			// The card-use animation is on the gadget's object: its sparkle (1) and stats-rise (0) events go to the
+			// gadget; the card it shows gets its ticket master on show.
+			["gCardUse.animationObject"] = ": Animation 1 OnAnimationEvent@0.3(1) OnAnimationEvent@0.5(0)",
+			["gCardUse.card"] = "card: Card, UISprite",
 			// The present animation: its sparkle (1) and gauge-rise (0) events go to the gadget.
 			["gPresentsUse.animationObject"] = ": Animation 1 OnAnimationEvent@0.3(1) OnAnimationEvent@0.5(0)",
-			["sCardMix.mixPrefab"] = "mixPrefab: CardMix, Animation 1",
+			["sCardMix.mixPrefab"] = "mix.prefab: CardMix, Animation 1",
 		};
 
 		readonly bool remote;

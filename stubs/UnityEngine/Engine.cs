@@ -55,9 +55,6 @@ namespace UnityEngine
 
 		public static int FrameCount { get; private set; }
 
-		/// Called when Application.OpenURL is used, and by the web view stand-in; the player prints it.
-		public static Action<string> UrlOpened;
-
 		class InvokeEntry { public MonoBehaviour target; public string method; public float at; public float repeat; }
 
 		/// Destroys every object and forgets all state: a fresh start (tests call it between cases).
@@ -623,8 +620,6 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done || c.stopped);
 		}
 
-		public static int RunningCoroutines { get { return coroutines.Count(c => !c.done && !c.stopped); } }
-
 		// ---- Invoke ---------------------------------------------------------------------------
 
 		internal static void Invoke(MonoBehaviour mb, string method, float time, float repeat)
@@ -705,12 +700,6 @@ namespace UnityEngine
 
 		/// Runs frames for that many simulated seconds.
 		public static void Wait(float seconds) { Frames((int)Math.Ceiling(seconds * 60f)); }
-
-		/// Sends OnApplicationPause to every live behaviour, as the device does when the app is paused or resumed.
-		public static void Pause(bool paused)
-		{
-			foreach (MonoBehaviour mb in LiveBehaviours().ToList()) CallMagic(mb, "OnApplicationPause", paused);
-		}
 
 		public static void Quit()
 		{

@@ -87,7 +87,6 @@ namespace UnityEngine
 		}
 		public static string temporaryCachePath { get { string p = Path.Combine(dataPath, "cache"); Directory.CreateDirectory(p); return p; } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-		public static string dataPathOfApp { get { return AppContext.BaseDirectory; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate { get; set; } = 60;
@@ -101,7 +100,6 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			Debug.Log("OpenURL: " + url);
-			Engine.UrlOpened?.Invoke(url);
 		}
 
 		public static void Quit() { Engine.Quit(); }

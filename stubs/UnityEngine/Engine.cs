@@ -50,9 +50,6 @@ namespace UnityEngine
 		/// Every line logged through Debug, in order (the tests read it).
 		public static readonly List<string> Log = new List<string>();
 
-		/// Number of errors logged (Debug.LogError and exceptions thrown by game code).
-		public static int ErrorCount { get; private set; }
-
 		public static int FrameCount { get; private set; }
 
 		class InvokeEntry { public MonoBehaviour target; public string method; public float at; public float repeat; }
@@ -73,7 +70,6 @@ namespace UnityEngine
 			timedAnimations.Clear();
 			Log.Clear();
 			LevelRequests.Clear();
-			ErrorCount = 0;
 			FrameCount = 0;
 			Time.frameCount = 0;
 			Time.time = 0f;
@@ -98,7 +94,6 @@ namespace UnityEngine
 		{
 			string line = "[" + kind + "] " + message;
 			Log.Add(line);
-			if (kind == "error") ErrorCount++;
 			Console.WriteLine(line);
 		}
 

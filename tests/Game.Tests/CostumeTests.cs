@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -14,18 +15,12 @@ namespace Game.Tests
 		/// The home screen of a fresh run, the tutorial counted as done (the tests' own setup).
 		static CostumeRun Home()
 		{
-			// The player's data as a new process has it: the title loads it again.
-			typeof(DataManager).GetField("_initialize", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			var run = new CostumeRun();
-			run.Start("s_title");
-			Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
-			run.Do("wait 0.5").Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + CostumeRun.Hook + "close");
-			return run.ClearHome();
+			run.Home();
+			return run;
 		}
 
 		static HeroinData Heroine { get { return Player.GetInstance().current_heroin; } }
-
-		static string Label(string path) { return StandInPlayer.Session.Find(path).GetComponent<UILabel>().text; }
 
 		static bool Active(string path) { return StandInPlayer.Session.Find(path).activeSelf; }
 
@@ -190,28 +185,11 @@ namespace Game.Tests
 	/// that may open one run their frames here.
 	public class CostumeRun : GameRun
 	{
-		public static string Hook
-		{
-			get { return (string)typeof(sWebView).GetField("HookScheme", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
-		}
-
-		/// Closes what the home screen shows on entry (the news page, the login bonus, the received items, the
-		/// greeting), whichever of them this entry shows.
-		public CostumeRun ClearHome()
-		{
-			if (StandInPlayer.Session.CurrentScene() == "s_webview") Do("send __WebView__ CallOnURL " + Hook + "close");
-			if (gBonusWindow.GetInstance()) Do("send g_bonus_window OnWindowClose");
-			if (gDialogDistribute.IsValidGadget) Do("send g_dialog_distribute OnOk");
-			if (gTalkBalloon.IsPlaying()) Do("wait 1").Do("touch began 10 10").Do("touch ended 10 10").Do("wait 1");
-			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
-			return this;
-		}
-
 		/// A costume-menu button (btn_5 change, btn_6 get, btn_7 album, btn_8 chart) from the home screen.
 		public CostumeRun Menu(string button)
 		{
-			ClearHome().Do("send g_under_buttons OnCostume");
-			return Tap(button);
+			ClearHome();
+			return Do("send g_under_buttons OnCostume").Tap(button);
 		}
 
 		public new CostumeRun Do(string command)

@@ -4,19 +4,19 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
 	/// T01-T03, T08, T09, S23 and the effect and debug gadgets G29-G32, G35-G37.
 	public class DebugScreenTests
 	{
-		static string Label(string path) { return StandInPlayer.Session.Find(path).GetComponent<UILabel>().text; }
-
 		[Fact]
 		public void BootMenuWaitsForTheSoundDriverThenGoesToTheLogo()
 		{
 			var run = new GameRun().Start("boot_menu");
-			Assert.True(run.Logged("FoxPlugin.sendStartSession()") && run.Logged("FoxPlugin.sendConversion(\"default\")"));
+			Assert.Equal(new[] { "FoxPlugin.sendStartSession()", "FoxPlugin.sendConversion(\"default\")", "FoxPlugin.sendLtv(1488)" },
+				Engine.Log.Where(l => l.Contains("FoxPlugin.")).Select(l => l.Substring("[log] ".Length)));
 			Assert.True(run.Logged("SetVoiceVolume. 1vol"));
 			Assert.Equal(new[] { "boot_menu", "s_garvetra_logo", "s_title" }, Engine.LevelRequests);
 			var items = typeof(BootMenu).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)

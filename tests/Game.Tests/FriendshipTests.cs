@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -13,27 +14,15 @@ namespace Game.Tests
 	{
 		Dictionary<Type, Dictionary<int, PlayerDataBase>> saved;
 
-		/// The title, the policy page, the loading scene and the home screen, with the tutorial marked as done
-		/// and the home screen's windows (news, login bonus, distributed items, greeting) closed. The player's
-		/// data is set up once a process, so the test plays on a copy of it and puts the original back.
+		/// The home screen, played on a copy of the player's data: the data is set up once a process, so the
+		/// original is put back.
 		GameRun Home()
 		{
 			var run = new GameRun().Start("s_title");
 			saved = PlayerData.ChangeRootData(null);
 			MethodInfo clone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance);
 			PlayerData.ChangeRootData(saved.ToDictionary(t => t.Key, t => t.Value.ToDictionary(r => r.Key, r => (PlayerDataBase)clone.Invoke(r.Value, null))));
-			Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
-			string hook = (string)typeof(sWebView).GetField("HookScheme", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			run.Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + hook + "close");
-			for (int i = 0; i < 5; i++)
-			{
-				if (StandInPlayer.Session.CurrentScene() == "s_webview") run.Do("send __WebView__ CallOnURL " + hook + "close");
-				else if (Has("g_bonus_window")) run.Do("send g_bonus_window OnWindowClose");
-				else if (Has("g_dialog_distribute")) run.Do("send g_dialog_distribute OnOk");
-				else if (Has("g_talk_balloon")) CloseBalloon(run);
-			}
-			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
-			return run;
+			return run.Home();
 		}
 
 		public void Dispose()
@@ -42,8 +31,6 @@ namespace Game.Tests
 		}
 
 		static bool Has(string path) { return StandInPlayer.Session.Find(path) != null; }
-
-		static string Label(string path) { return StandInPlayer.Session.Find(path).GetComponent<UILabel>().text; }
 
 		static void CloseBalloon(GameRun run) { run.Do("wait 1").Do("touch began 1 1").Do("wait 1"); }
 

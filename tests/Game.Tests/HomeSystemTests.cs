@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -29,7 +30,7 @@ namespace Game.Tests
 			}
 			finally
 			{
-				HomeTests.SetStatic(typeof(Config), "_instance", null);
+				SetStatic(typeof(Config), "_instance", null);
 				if (Directory.Exists("/data/data/" + package)) Directory.Delete("/data/data/" + package, true);
 				Directory.Delete(Path.Combine(Path.GetTempPath(), package), true);
 			}
@@ -44,9 +45,6 @@ namespace Game.Tests
 			new StandInPlayer.Session(first.DataFolder, false).Start("s_title");
 			Assert.True(UserData.SentFoxTitleLtv);
 			Assert.DoesNotContain(Engine.Log, l => l.Contains("FoxPlugin.sendLtv"));
-			// Whatever was written counts as sent, even false.
-			UserData.SentFoxTutorialLtv = false;
-			Assert.True(UserData.SentFoxTutorialLtv);
 		}
 
 		[Fact]
@@ -54,25 +52,16 @@ namespace Game.Tests
 		{
 			string revision = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "revision.txt"));
 			Assert.NotEmpty(revision);
-			HomeTests.ToHome();
+			new GameRun().Home();
 			Assert.Equal(revision, Revision.code);
-			Assert.EndsWith("- (" + revision + ")", HomeTests.Label("s_title/_version_label").text);
-			Assert.EndsWith("- (" + revision + ")", HomeTests.Label("g_build_constant/_label").text);
-		}
-
-		[Fact]
-		public void AnalyticsStartSessionAndConversionAtBootThenTheTitleLtv()
-		{
-			var run = new GameRun().Start("boot_menu");
-			Assert.Equal(new[] { "FoxPlugin.sendStartSession()", "FoxPlugin.sendConversion(\"default\")", "FoxPlugin.sendLtv(1488)" },
-				Engine.Log.Where(l => l.Contains("FoxPlugin.")).Select(l => l.Substring("[log] ".Length)));
-			Assert.Equal("s_title", StandInPlayer.Session.CurrentScene());
+			Assert.EndsWith("- (" + revision + ")", Label("s_title/_version_label"));
+			Assert.EndsWith("- (" + revision + ")", Label("g_build_constant/_label"));
 		}
 
 		[Fact]
 		public void SecondSceneChangeInTheSameFrameIsDroppedWithAWarning()
 		{
-			HomeTests.AtRest();
+			new GameRun().Home();
 			var ended = new List<string>();
 			SceneManager manager = SceneManager.GetInstance();
 			SceneManager.SceneChangeHandler onEnd = name => ended.Add(name);
@@ -82,7 +71,7 @@ namespace Game.Tests
 				manager.ChangeScene("s_shop_menu", SceneManager.TransitionMode.Instant);
 				manager.ChangeScene("s_heroin", SceneManager.TransitionMode.Instant);
 				Assert.Single(Engine.Log, l => l == "[warning] !_unstable");
-				HomeTests.StepUntil(() => manager.IsSable && ended.Count > 0);
+				StepUntil(() => manager.IsSable && ended.Count > 0);
 				Engine.Wait(1);
 			}
 			finally

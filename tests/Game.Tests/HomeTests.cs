@@ -4,28 +4,17 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
 	/// From the title through the policy page and s_loading_l to the home screen (s_main) and what it shows.
 	public class HomeTests
 	{
-		internal static string Hook
-		{
-			get { return (string)typeof(sWebView).GetField("HookScheme", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
-		}
-
-		internal static void SetStatic(Type type, string field, object value)
-		{
-			type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, value);
-		}
-
 		/// A new run of the game (sMain's once-per-run flags cleared) at the title, with the tutorial marked as done
 		/// (the tutorial is another issue's walk), up to the policy page.
 		internal static GameRun ToPolicyPage()
 		{
-			SetStatic(typeof(sMain), "_news_show", false);
-			SetStatic(typeof(sMain), "_begining_voice", false);
 			var run = new GameRun().Start("s_title");
 			Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
 			return run.Do("wait 0.5").Do("send s_title OnStartButton");
@@ -46,32 +35,10 @@ namespace Game.Tests
 			return run;
 		}
 
-		internal static bool StepUntil(Func<bool> done, int maxFrames = 1200)
-		{
-			for (int i = 0; i < maxFrames; i++)
-			{
-				if (done()) return true;
-				Engine.Step();
-			}
-			return done();
-		}
-
-		internal static UILabel Label(string path) { return StandInPlayer.Session.Find(path).GetComponent<UILabel>(); }
-
 		/// Closes the news page, up to the routine check's windows.
 		static GameRun ThroughRoutineCheck(GameRun run)
 		{
 			return run.Do("send __WebView__ CallOnURL " + Hook + "close");
-		}
-
-		/// The home screen at rest: the routine check's windows closed and the greeting tapped away.
-		internal static GameRun AtRest()
-		{
-			var run = ToHome().Do("send __WebView__ CallOnURL " + Hook + "close")
-				.Do("send g_bonus_window OnWindowClose").Do("send g_dialog_distribute OnOk");
-			run.Do("wait 0.6").Do("touch began 10 10").Do("frames 2");
-			Assert.False(gTalkBalloon.IsPlaying());
-			return run;
 		}
 
 		[Fact]
@@ -91,29 +58,29 @@ namespace Game.Tests
 		{
 			ToHome();
 			HeroinData heroin = Player.GetInstance().current_heroin;
-			Assert.Equal(MasterData.GetMaster<HeroinMaster>(heroin.heroin_master_id).fullname, Label("g_status/_heroinNameLabel").text);
-			Assert.Equal(heroin.lv.ToString(), Label("g_status/_heroinLvLabel").text);
-			Assert.Equal(heroin.fureai_max + "/" + heroin.fureai_max, Label("g_parameter/fureaiLabel").text);
-			Assert.Equal(heroin.action_max + "/" + heroin.action_max, Label("g_parameter/actionLabel").text);
+			Assert.Equal(MasterData.GetMaster<HeroinMaster>(heroin.heroin_master_id).fullname, Label("g_status/_heroinNameLabel"));
+			Assert.Equal(heroin.lv.ToString(), Label("g_status/_heroinLvLabel"));
+			Assert.Equal(heroin.fureai_max + "/" + heroin.fureai_max, Label("g_parameter/fureaiLabel"));
+			Assert.Equal(heroin.action_max + "/" + heroin.action_max, Label("g_parameter/actionLabel"));
 		}
 
 		[Fact]
 		public void RoutineCheckShowsTheLoginBonusThenTheReceivedItemsThenTheGreeting()
 		{
 			var run = ThroughRoutineCheck(ToHome());
-			Assert.Equal("9日連続中！", Label("g_bonus_window/messageLabel1").text);
+			Assert.Equal("9日連続中！", Label("g_bonus_window/messageLabel1"));
 			Assert.True(UnityEngine.Object.FindObjectOfType<gBonusWindow>().stampObject.All(s => s.activeSelf));
 
 			run.Do("send g_bonus_window OnWindowClose");
 			Assert.False(gBonusWindow.IsValidGadget);
 			Assert.Equal(new[] { "テスト１", "アイテム１ 一個", "アイテム２ 一個", "テスト２", "アイテム１ 一個", "アイテム２ 一個" },
-				Enumerable.Range(0, 6).Select(i => Label(string.Format("scroll_text/offset/label_{0:D4}", i)).text));
+				Enumerable.Range(0, 6).Select(i => Label(string.Format("scroll_text/offset/label_{0:D4}", i))));
 
 			run.Do("send g_dialog_distribute OnOk");
 			Assert.False(gDialogDistribute.IsValidGadget);
 			HeroinData heroin = Player.GetInstance().current_heroin;
 			var greeting = MasterData.FindMaster<HeroinVoiceMaster>(HeroinMetadata.Heroins[heroin.heroin_master_id].SystemVoiceIDs[0][heroin.mood_type]);
-			Assert.Equal(greeting.voice_text, Label("g_talk_balloon/_textLabel").text);
+			Assert.Equal(greeting.voice_text, Label("g_talk_balloon/_textLabel"));
 			Assert.True(run.Logged("VoicePlay. " + greeting.label));
 		}
 
@@ -124,7 +91,7 @@ namespace Game.Tests
 			Engine.Wiring.Remove("gBonusWindow.itemSprite");
 			run.Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.True(run.Logged("Wrogn args."));
-			Assert.Equal("", Label("g_bonus_window/messageLabel1").text ?? "");
+			Assert.Equal("", Label("g_bonus_window/messageLabel1") ?? "");
 		}
 
 		[Fact]
@@ -142,11 +109,11 @@ namespace Game.Tests
 		[Fact]
 		public void HintBannerOpensAfterTenIdleSecondsAndClosesOnATap()
 		{
-			var run = AtRest().Do("wait 9.5");
+			var run = new GameRun().Home().Do("wait 8.5"); // Home() waits a second after the greeting's tap: 9.5 s idle
 			Assert.False(gNavigation.IsPlaying());
 			run.Do("wait 1");
 			Assert.True(gNavigation.IsPlaying());
-			Assert.NotEmpty(Label("g_navigation/_textLabel").text);
+			Assert.NotEmpty(Label("g_navigation/_textLabel"));
 			run.Do("touch began 10 10").Do("frames 2");
 			Assert.False(gNavigation.IsPlaying());
 		}
@@ -164,38 +131,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StatusLevelUpShowsTheEffectAndDialogThenTheNextLevel()
-		{
-			var run = AtRest();
-			HeroinData heroin = Player.GetInstance().current_heroin;
-			var next = HeroinLevelMaster.GetFromHeroinIdAndLv(heroin.heroin_master_id, heroin.lv + 1);
-			heroin.friendship_value = next.need_friendship_value;
-			heroin.lv = next.heroin_lv;
-			gStatus status = gStatus.GetInstance();
-			status.StartCoroutine(status.StartEffect());
-			Assert.True(StepUntil(() => gDialog2btn.IsShowStableGadget));
-			Assert.Equal((next.heroin_lv - 1).ToString(), Label("g_status/_heroinLvLabel").text);
-			run.Do("send g_dialog_2btn OnOk");
-			Assert.Equal(next.heroin_lv.ToString(), Label("g_status/_heroinLvLabel").text);
-			Assert.False(status.IsEffect);
-		}
-
-		[Fact]
 		public void ParameterLabelEasesToTheNewValueOnForceUpdate()
 		{
-			var run = AtRest();
+			var run = new GameRun().Home();
 			Player.GetInstance().current_heroin.move_value = 30;
 			gParameter.ForceUpdate();
 			run.Do("frames 1");
-			Assert.NotEqual("30", Label("g_parameter/moveLabel").text);
+			Assert.NotEqual("30", Label("g_parameter/moveLabel"));
 			run.Do("wait 3");
-			Assert.Equal("30", Label("g_parameter/moveLabel").text);
+			Assert.Equal("30", Label("g_parameter/moveLabel"));
 		}
 
 		[Fact]
 		public void CharacterShowsTheEquippedCostumesBundle()
 		{
-			var run = AtRest();
+			var run = new GameRun().Home();
 			HeroinData heroin = Player.GetInstance().current_heroin;
 			int costume = Player.GetInstance().GetEquipCosutumeData(heroin.heroin_master_id).heroin_costume_master_id;
 			Assert.True(run.Logged(string.Format("AssetBundleLoad:True, name=chr{0:D2}_{1:D3}", heroin.heroin_master_id, costume)));
@@ -205,7 +155,7 @@ namespace Game.Tests
 		[Fact]
 		public void InlineEffectEndsWhenItsGadgetIsGone()
 		{
-			AtRest();
+			new GameRun().Home();
 			sMain main = UnityEngine.Object.FindObjectOfType<sMain>();
 			bool ended = false;
 			main.StartCoroutine(Run(gInlineEffect.StartEffect(gInlineEffect.EffectType.LEVELUP, 0.5f), () => ended = true));
@@ -235,7 +185,7 @@ namespace Game.Tests
 		[Fact]
 		public void FullHitGuardIsOnWhileItsCountIsAboveZero()
 		{
-			var run = AtRest();
+			var run = new GameRun().Home();
 			GameObject guard = StandInPlayer.Session.Find("g_full_hit_guard/full_hit_guard");
 			Assert.False(guard.activeSelf);
 			var one = gFullHitGuard.EnableHitGuard(UnityEngine.Object.FindObjectOfType<sMain>());

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -15,7 +16,7 @@ namespace Game.Tests
 
 		static GameRun ToMenu()
 		{
-			var run = HomeTests.AtRest().Do("send g_under_buttons OnMenu");
+			var run = new GameRun().Home().Do("send g_under_buttons OnMenu");
 			Assert.Equal("s_menu", Current);
 			return run;
 		}
@@ -25,17 +26,8 @@ namespace Game.Tests
 		static GameRun RemoteToMenu(string rankingReply = null)
 		{
 			var run = new GameRun(remote: true);
-			if (rankingReply != null)
-			{
-				string folder = Path.Combine(run.DataFolder, "replies");
-				Directory.CreateDirectory(folder);
-				foreach (string f in Directory.GetFiles(StandInPlayer.Session.Server.RepliesFolder)) File.Copy(f, Path.Combine(folder, Path.GetFileName(f)));
-				File.WriteAllText(Path.Combine(folder, "ranking_get.json"), rankingReply);
-				StandInPlayer.Session.Server.RepliesFolder = folder;
-			}
-			run.Start("s_title").Do("wait 0.5").Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + HomeTests.Hook + "close")
-				.Do("send __WebView__ CallFromJS close").Do("touch began 10 10").Do("touch ended 10 10").Do("frames 60");
-			return run.Do("send g_under_buttons OnMenu");
+			if (rankingReply != null) run.Reply("ranking_get", rankingReply);
+			return run.Home().Do("send g_under_buttons OnMenu");
 		}
 
 		[Fact]
@@ -63,7 +55,7 @@ namespace Game.Tests
 		{
 			var run = ToMenu().Do("send s_menu OnCredit");
 			Assert.Equal("s_credit", Current);
-			Assert.StartsWith("\n◇原作◇\n", HomeTests.Label("s_credit/scroll_text/Label").text);
+			Assert.StartsWith("\n◇原作◇\n", Label("s_credit/scroll_text/Label"));
 			Assert.Equal(0f, Find("s_credit/scroll_bar").GetComponent<UIScrollBar>().scrollValue);
 			run.Do("send s_credit OnCloseClick");
 			Assert.Equal("s_menu", Current);
@@ -81,10 +73,10 @@ namespace Game.Tests
 		[Fact]
 		public void BuyCardMenuLoadsAndDoesNothing()
 		{
-			new GameRun().Start("s_buy_card_menu").Do("frames 30");
+			var run = new GameRun().Start("s_buy_card_menu").Do("frames 30");
 			Assert.IsType<sBuyCardMenu>(SceneManager.GetInstance().GetCurrentScene());
 			Assert.Equal(0, Find("s_buy_card_menu").transform.childCount);
-			Assert.Equal(0, Engine.ErrorCount);
+			Assert.Equal(0, run.CountLogged("[error]"));
 		}
 
 		/// The rows (grid cells with tied ranks and the top-three bars) are not built here: the grid's GridItemControl
@@ -100,7 +92,7 @@ namespace Game.Tests
 			Assert.Equal("ranking_face_01_01", Find("s_ranking/ranking/anchor/offset/C/2").GetComponent<UIImageButton>().normalSprite);
 			Assert.False(Find("s_ranking/ranking/anchor/offset/C/3").activeSelf);
 			Assert.True(Find("s_ranking/ranking/anchor/offset/D/1").activeSelf);
-			Assert.Equal("全体合計 PT: 190\nあなたの順位: 3位\nあなたの PT: 40", HomeTests.Label("s_ranking/ranking/anchor/offset/D/label_").text);
+			Assert.Equal("全体合計 PT: 190\nあなたの順位: 3位\nあなたの PT: 40", Label("s_ranking/ranking/anchor/offset/D/label_"));
 			// This week is shown, so only last week's button takes a click; last week has entries, so it is shown.
 			Assert.False(Find("s_ranking/ranking/anchor/offset/B/btn_0").GetComponent<Collider>().enabled);
 			Assert.True(Find("s_ranking/ranking/anchor/offset/B/btn_1").GetComponent<Collider>().enabled);
@@ -114,14 +106,14 @@ namespace Game.Tests
 			string week = "{" + string.Join(", ", Enumerable.Range(1, 5).Select(i => "\"heroin" + i + "\": " + empty)) + "}";
 			RemoteToMenu("{\"this_week\": " + week + ", \"last_week\": " + week + "}").Do("send s_menu OnRanking");
 			Assert.False(Find("s_ranking/ranking/anchor/offset/B/btn_1").activeSelf);
-			Assert.Equal("全体合計 PT: 0\nあなたの順位: - 位\nあなたの PT: 0", HomeTests.Label("s_ranking/ranking/anchor/offset/D/label_").text);
+			Assert.Equal("全体合計 PT: 0\nあなたの順位: - 位\nあなたの PT: 0", Label("s_ranking/ranking/anchor/offset/D/label_"));
 		}
 
 		[Fact]
 		public void RankingErrorShowsTheDialogThenGoesBackToTheMenu()
 		{
 			var run = RemoteToMenu("{\"status\": 1234}").Do("send s_menu OnRanking");
-			Assert.Equal("通信エラーが発生しました。\n(ResultCode:1234)", HomeTests.Label("g_dialog_2btn/_contentsLabel").text);
+			Assert.Equal("通信エラーが発生しました。\n(ResultCode:1234)", Label("g_dialog_2btn/_contentsLabel"));
 			Assert.False(Find("s_ranking/ranking").activeSelf);
 			run.Do("send g_dialog_2btn OnOk");
 			Assert.Equal("s_menu", Current);

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -13,30 +14,6 @@ namespace Game.Tests
 	public class RemoteTests
 	{
 		static StandInGameServer.GameServer Server { get { return StandInPlayer.Session.Server; } }
-
-		static string Hook { get { return (string)typeof(sWebView).GetField("HookScheme", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null); } }
-
-		/// A remote run whose server answers api with the given reply file (the others as shipped).
-		static GameRun RemoteWith(string api = null, string json = null)
-		{
-			var run = new GameRun(remote: true);
-			if (api != null)
-			{
-				string folder = Path.Combine(run.DataFolder, "replies");
-				Directory.CreateDirectory(folder);
-				foreach (string f in Directory.GetFiles(Server.RepliesFolder)) File.Copy(f, Path.Combine(folder, Path.GetFileName(f)));
-				File.WriteAllText(Path.Combine(folder, api + ".json"), json);
-				Server.RepliesFolder = folder;
-			}
-			return run;
-		}
-
-		/// From the title through the policy page and s_loading_l (game/init/) to the home screen, its greeting closed.
-		static GameRun ToHome(GameRun run)
-		{
-			run.Start("s_title").Do("wait 0.5").Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + Hook + "close");
-			return run.Do("send __WebView__ CallFromJS close").Do("touch began 10 10").Do("touch ended 10 10").Do("frames 60");
-		}
 
 		static GameRun Pet(GameRun run)
 		{
@@ -46,14 +23,7 @@ namespace Game.Tests
 			return run.Do("send s_naderu CheckNaderu");
 		}
 
-		static string Label(string path) { return StandInPlayer.Session.Find(path).GetComponent<UILabel>().text; }
-
 		static bool Requested(string request) { lock (Server.Requests) return Server.Requests.Contains(request); }
-
-		static void RunUntil(Func<bool> done, int frames = 600)
-		{
-			for (int i = 0; i < frames && !done(); i++) Engine.Step();
-		}
 
 		[Fact]
 		public void LoadingSendsGameInitStoresItsDataAndTheHomeScreenShowsIt()
@@ -76,7 +46,7 @@ namespace Game.Tests
 		public void AnUnfinishedTutorialInGameInitStartsTheTutorial()
 		{
 			string init = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", "game_init.json")).Replace("\"finished_step\": 10000", "\"finished_step\": 0");
-			RemoteWith("game_init", init).Start("s_title").Do("wait 0.5").Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + Hook + "close");
+			new GameRun(remote: true).Reply("game_init", init).Start("s_title").Do("wait 0.5").Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.True(gTutorial.isTutorial);
 			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
 		}
@@ -84,7 +54,7 @@ namespace Game.Tests
 		[Fact]
 		public void HomeScreenPettingAndPresentSendTheirRequestsAndApplyTheReplies()
 		{
-			var run = ToHome(new GameRun(remote: true));
+			var run = new GameRun(remote: true).Home();
 			Assert.True(Requested("POST /game/status/update/"));
 			Assert.NotNull(PlayerData.FindData<TicketData>(6)); // the status update's new ticket
 
@@ -113,7 +83,7 @@ namespace Game.Tests
 			bool retried = false;
 			PLServer.Request(a, r => { if (!retried) { retried = true; a.RetryCall(); } });
 			PLServer.Request(b);
-			RunUntil(() => Engine.Log.Count(l => l.Contains("resp = ")) == 3 && PLServer.CurrentRequestNum == 0);
+			StepUntil(() => Engine.Log.Count(l => l.Contains("resp = ")) == 3 && PLServer.CurrentRequestNum == 0);
 
 			int Index(string text) { return Engine.Log.FindIndex(l => l.Contains(text)); }
 			Assert.True(Index("Call(1) ") >= 0 && Index("Call(2) ") > Engine.Log.FindIndex(l => l.StartsWith("[log] Call(1) ") && l.Contains("resp = ")));
@@ -143,7 +113,7 @@ namespace Game.Tests
 				var req = new ApiEhco { TestParam = 7 };
 				var host = new GameObject("host").AddComponent<NullBehaviour>();
 				host.StartCoroutine(NisekoiNetworkUtil.StartReqest(req));
-				RunUntil(() => GadgetManager.GetInstance().IsValidGadget("g_dialog_2btn"), 60);
+				StepUntil(() => GadgetManager.GetInstance().IsValidGadget("g_dialog_2btn"), 60);
 				Engine.Frames(5);
 				Assert.True(req.IsTimeout);
 				Assert.True(gLoadings.IsShowGadget());
@@ -170,7 +140,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnUpdateRequiredStatusShowsItsDialogAndReturnsToTheTitle()
 		{
-			var run = Pet(ToHome(RemoteWith("touch_do", "{\"status\": 1001}")));
+			var run = Pet(new GameRun(remote: true).Reply("touch_do", "{\"status\": 1001}").Home());
 			Assert.Equal("更新されたデータがあるため、タイトルへ戻ります。", Label("g_dialog_2btn/_contentsLabel"));
 			run.Do("send g_dialog_2btn OnOk");
 			Assert.Equal("s_title", Engine.LevelRequests.Last());
@@ -222,7 +192,7 @@ namespace Game.Tests
 				PLServer.Request(echo);
 				PLServer.Request(init);
 				PLServer.Request(test);
-				RunUntil(() => PLServer.TotalReqestNum == 3 && PLServer.CurrentRequestNum == 0);
+				StepUntil(() => PLServer.TotalReqestNum == 3 && PLServer.CurrentRequestNum == 0);
 				Assert.True(echo.IsHttpError && echo.HttpStatus == 404);
 				Assert.True(init.IsHttpError && init.HttpStatus == 500);
 				Assert.True(test.IsHttpError);
@@ -252,7 +222,7 @@ namespace Game.Tests
 		{
 			var run = new GameRun(remote: true).Start("s_title");
 			new GameObject("request_test").AddComponent<RequestTest>();
-			RunUntil(() => run.Logged("B:RetryFinish") && run.CountLogged("成功したらしい") == 3);
+			StepUntil(() => run.Logged("B:RetryFinish") && run.CountLogged("成功したらしい") == 3);
 			Assert.True(run.Logged("A:Finish") && run.Logged("B:Finish"));
 			Assert.Contains(Engine.Log, l => l.Contains("APIレスポンス") && l.Contains("\"test\":100") && l.Contains("3階層目"));
 			Assert.Equal(3, Server.Requests.Count(r => r == "POST /game/echo/"));
@@ -270,7 +240,7 @@ namespace Game.Tests
 			var host = new GameObject("host").AddComponent<NullBehaviour>();
 			host.StartCoroutine(Both());
 			IEnumerator Both() { yield return host.StartCoroutine(test.InitGameTest()); yield return host.StartCoroutine(test.DoTouchTest()); }
-			RunUntil(() => run.CountLogged("成功したらしい") == 2);
+			StepUntil(() => run.CountLogged("成功したらしい") == 2);
 			Assert.True(run.Logged("ApiInitGame:成功したらしい") && run.Logged("ApiDoTouch:成功したらしい"));
 			Assert.Equal(new[] { "POST /game/game/init/", "POST /game/touch/do" }, Server.Requests);
 		}

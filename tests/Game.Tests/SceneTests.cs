@@ -14,14 +14,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void BootMenuWaitsForTheSoundDriverThenHandsOverToTheLogo()
-		{
-			new GameRun().Start("boot_menu");
-			Assert.Equal(new[] { "boot_menu", "s_garvetra_logo", "s_title" }, Engine.LevelRequests.Take(3));
-			Assert.True(NisekoiSoundDriver.Instance.IsInitialized());
-		}
-
-		[Fact]
 		public void TitleLoadsTheLocalMastersAndDummyData()
 		{
 			new GameRun().Start("s_title");

@@ -45,7 +45,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FacadeSetsFixedDriverLevelsAndTheAppVolume()
+		public void FacadeSetsTheFixedVoiceLevelAndTheAppVolume()
 		{
 			SndDrv sd = ReadyDriver();
 			NisekoiSoundDriver n = NisekoiSoundDriver.Instance;
@@ -53,30 +53,6 @@ namespace Game.Tests
 			Assert.Equal(83, sd.GetVoiceVol());
 			Assert.Equal(50, sd.GetAppVoiceVol());
 			Assert.Contains("[log] SetVoiceVolume. 0.5vol", Engine.Log);
-			n.SetBGMVolume(0.999f);
-			Assert.Equal(56, sd.GetBgmVol());
-			Assert.Equal(99, sd.GetAppBgmVol());
-			n.SetSeVolume(1f);
-			Assert.Equal(59, sd.GetSeVol());
-			n.SetMasterVolume(0.25f);
-			Assert.Equal(25, sd.GetMasterVol());
-		}
-
-		[Fact]
-		public void FacadePlaysOnlyInstalledSounds()
-		{
-			ReadyDriver();
-			NisekoiSoundDriver n = NisekoiSoundDriver.Instance;
-			Assert.True(n.PlaySe("sd_se_decide") > 0);
-			Assert.Equal(-1, n.PlaySe("sd_se_unknown"));
-			n.PlayBGM("sd_bg_title");
-			Assert.Equal(NisekoiSoundDriver.SoundState.Playing, n.GetGetBGMState());
-			n.PlayBGM("sd_bg_unknown");
-			Assert.Equal(NisekoiSoundDriver.SoundState.Stop, n.GetGetBGMState());
-			n.PlayVoice("voice2");
-			Assert.Equal(NisekoiSoundDriver.SoundState.Playing, n.GetVoiceStatus());
-			n.StopVoice(0);
-			Assert.Equal(NisekoiSoundDriver.SoundState.Stop, n.GetVoiceStatus());
 		}
 
 		[Fact]

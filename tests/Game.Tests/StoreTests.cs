@@ -5,6 +5,7 @@ using System.Reflection;
 using OnePF;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -46,7 +47,7 @@ namespace Game.Tests
 				finishedStep = Player.GetInstance().user.finished_step;
 			}
 			Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
-			HomeTests.SetStatic(typeof(sMain), "_news_show", true);
+			SetStatic(typeof(sMain), "_news_show", true);
 			Go("s_loading_l", run);
 			Go(scene, run);
 			return run;
@@ -135,7 +136,7 @@ namespace Game.Tests
 			Assert.Contains("\"isPurchased\":true", Saved());
 			Assert.Contains("\"useMoney\":1200", Saved());
 			Assert.Contains("\"purchase_birthday_yyyy\":" + Adult, Saved());
-			Assert.Equal(0, Engine.ErrorCount);
+			Assert.Equal(0, run.CountLogged("[error]"));
 		}
 
 		[Fact]
@@ -290,12 +291,11 @@ namespace Game.Tests
 		[Fact]
 		public void TermsPageLinksOpenTheWebViewAndComeBack()
 		{
-			string hook = (string)typeof(sWebView).GetField("HookScheme", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 			var run = To("s_item_shop");
 			run.Do("send s_item_shop OnTokushou");
 			Assert.Equal("s_webview", StandInPlayer.Session.CurrentScene());
 			Assert.StartsWith("http://legal.example/TOKUSHO/license/index.html", sWebView.ToAccessUrl);
-			run.Do("send __WebView__ CallOnURL " + hook + "close");
+			run.Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.Equal("s_item_shop", StandInPlayer.Session.CurrentScene());
 
 			run = ToPackShop();

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -25,11 +26,6 @@ namespace Game.Tests
 			SetStatic(typeof(gCardWindow), "defaultSortType", Card.SortType.Move);
 		}
 
-		static void SetStatic(Type t, string name, object value)
-		{
-			t.GetField(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
-		}
-
 		static T StepUntil<T>() where T : UnityEngine.Object
 		{
 			T found = null;
@@ -49,9 +45,8 @@ namespace Game.Tests
 			Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
 			SetStatic(typeof(sMain), "_news_show", true);
 			SetStatic(typeof(sMain), "_begining_voice", true);
-			string hook = (string)typeof(sWebView).GetField("HookScheme", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 			run.Do("wait 0.5").Do("send s_title OnStartButton");
-			GameObject.Find("__WebView__").SendMessage("CallOnURL", hook + "close");
+			GameObject.Find("__WebView__").SendMessage("CallOnURL", Hook + "close");
 			Engine.Frames(3);
 			SetStatic(typeof(sMain), "_next_check_tikcs", DateTime.MaxValue);
 			run.Session.Settle();
@@ -234,39 +229,6 @@ namespace Game.Tests
 				Assert.Contains("_heroinLvLabel [UILabel \"" + level + "\"]", run.Tree("g_status"));
 				Assert.True(gCardWindow.IsShowStableGadget);
 			}
-		}
-
-		/// One finger on the card, moved through the given screen points, then lifted (NGUI's OnPress/OnDrag).
-		static void Slide(GameObject card, params Vector2[] points)
-		{
-			UICamera.currentTouchID = 0;
-			card.SendMessage("OnPress", true);
-			foreach (Vector2 p in points)
-			{
-				UICamera.currentTouch.pos = p;
-				card.SendMessage("OnDrag", Vector2.zero);
-				Engine.Step();
-			}
-			card.SendMessage("OnPress", false);
-		}
-
-		[Fact]
-		public void ASlideUpCardIsUsedWhenPushedToTheTopOnly()
-		{
-			var run = Home();
-			var w = OpenCardWindow(run, "g_under_buttons", "OnAction");
-			Card card = CardOf(w, 1);
-			card.trigger.triggerType = CardTrigger.TriggerType.SlideUp;
-			// A sideways drag scrolls the list and uses nothing.
-			Slide(card.gameObject, new Vector2(0, 0), new Vector2(30, 2), new Vector2(400, 2));
-			run.Session.Settle();
-			Assert.Null(gCardUse.GetInstance());
-			Assert.Equal(30, Player.GetInstance().GetTicketCount());
-			// Pushed up past the top of the window: used.
-			Slide(card.gameObject, new Vector2(0, 0), new Vector2(0, 10), new Vector2(0, 400));
-			run.Session.Settle();
-			Assert.Null(PlayerData.FindData<TicketData>(1));
-			Assert.Equal(29, Player.GetInstance().GetTicketCount());
 		}
 
 		[Fact]

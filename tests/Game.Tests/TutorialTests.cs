@@ -7,17 +7,13 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
 	/// The tutorial (V17, G33) and the player's birthday (G34, V16).
 	public class TutorialTests
 	{
-		static string Hook()
-		{
-			return (string)typeof(sWebView).GetField("HookScheme", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		}
-
 		static string WalkFile([CallerFilePath] string here = "")
 		{
 			return Path.Combine(Path.GetDirectoryName(here), "tutorial_walk.txt");
@@ -26,8 +22,7 @@ namespace Game.Tests
 		static void ResetHomeScreen()
 		{
 			// A fresh start of the app: the home screen has not shown the news nor greeted yet.
-			foreach (string name in new[] { "_news_show", "_begining_voice" })
-				typeof(sMain).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			foreach (string name in new[] { "_news_show", "_begining_voice" }) SetStatic(typeof(sMain), name, false);
 			sMain.ResetCheckTicks();
 		}
 
@@ -41,7 +36,7 @@ namespace Game.Tests
 			{
 				string line = raw.Trim();
 				if (line.Length == 0 || line.StartsWith("#")) continue;
-				run.Do(line.Replace("HOOK", Hook()));
+				run.Do(line.Replace("HOOK", Hook));
 				int step = Player.GetInstance().user.finished_step;
 				if (step != (steps.Count > 0 ? steps.Last() : 0)) steps.Add(step);
 			}
@@ -57,7 +52,7 @@ namespace Game.Tests
 			// After the tutorial: s_loading_l, then the home screen.
 			int back = Engine.LevelRequests.LastIndexOf("s_loading_l");
 			Assert.Equal("s_main", Engine.LevelRequests.Skip(back).First(n => n != "s_loading_l"));
-			Assert.Equal(0, Engine.ErrorCount);
+			Assert.Equal(0, run.CountLogged("[error]"));
 		}
 
 		[Fact]
@@ -65,7 +60,7 @@ namespace Game.Tests
 		{
 			var run = new GameRun().Start("s_title");
 			Player.GetInstance().user.finished_step = 200;
-			run.Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + Hook() + "close");
+			run.Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
 			Assert.Contains("\"チュートリアル 21/22\"", run.Tree("g_tutorial/titleLabel"));
 			Assert.Contains("「レベルアップ」すると", run.Tree("g_tutorial/messageLabel"));
@@ -120,7 +115,7 @@ namespace Game.Tests
 			Config.instance.birthday_dd = DateTime.Now.Day;
 			Config.instance.currentHeroinID = 1;
 			Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
-			string close = "send __WebView__ CallOnURL " + Hook() + "close";
+			string close = "send __WebView__ CallOnURL " + Hook + "close";
 			// Title → policy → s_main, which opens the news page first; then the login bonus and the rewards.
 			run.Do("send s_title OnStartButton").Do(close).Do(close)
 				.Do("tap g_bonus_window/closeObject").Do("send g_dialog_distribute OnOk");

@@ -39,19 +39,11 @@ namespace Game.Tests
 		static GameRun Home()
 		{
 			var run = new GameRun();
-			SetStatic(typeof(DataManager), "_initialize", false);
 			PlayerData.ChangeRootData(new Dictionary<Type, Dictionary<int, PlayerDataBase>>());
-			run.Start("s_title");
-			Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
 			SetStatic(typeof(sMain), "_news_show", true);
 			SetStatic(typeof(sMain), "_begining_voice", true);
-			run.Do("wait 0.5").Do("send s_title OnStartButton");
-			GameObject.Find("__WebView__").SendMessage("CallOnURL", Hook + "close");
-			Engine.Frames(3);
 			SetStatic(typeof(sMain), "_next_check_tikcs", DateTime.MaxValue);
-			run.Session.Settle();
-			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
-			return run;
+			return run.Home();
 		}
 
 		/// Sends a message that opens the card window, and waits until it is shown.

@@ -7,11 +7,8 @@ using UnityEngine;
 [Serializable]
 public class CardPackBuy2 : MonoBehaviour
 {
-	public int[] ticketMasterIds = new int[0];
-
 	public void SetCards(int[] ids)
 	{
-		ticketMasterIds = ids;
 		Card[] cards = GetComponentsInChildren<Card>(true);
 		for (int i = 0; i < cards.Length && i < ids.Length; i++)
 		{

@@ -58,7 +58,8 @@ public static class CsvUtil
 			}
 			if (cells.Count > header.Count)
 			{
-				Debug.LogWarning("[CsvUtil] line " + (i + 1) + " has " + cells.Count + " cells for " + header.Count + " columns; the extra ones are ignored");
+				Debug.LogWarning("[CsvUtil] line " + (i + 1) + " has " + cells.Count + " cells for " + header.Count
+					+ " columns; the extra ones are ignored");
 			}
 			rows.Add(row);
 		}

@@ -15,23 +15,9 @@ public static class DateUtil
 	static readonly string[] LocalFormats = {
 		"yyyyMMddHHmmss",
 		"yyyy-MM-dd HH:mm:ss",
-		"yyyy-MM-dd HH:mm",
-		"yyyy-MM-dd'T'HH:mm:ss",
-		"yyyy-MM-dd'T'HH:mm:ss.FFFFFFF",
-		"yyyy/MM/dd HH:mm:ss",
-		"yyyy/MM/dd H:mm:ss",
-		"yyyy-MM-dd",
-		"yyyy/MM/dd",
-		"yyyyMMdd",
 	};
 
-	static readonly string[] OffsetFormats = {
-		"yyyy-MM-dd HH:mm:ss zzz",
-		"yyyy-MM-dd HH:mm:sszzz",
-		"yyyy-MM-dd'T'HH:mm:sszzz",
-		"yyyy-MM-dd'T'HH:mm:ss.FFFFFFFzzz",
-		"yyyy/MM/dd HH:mm:ss zzz",
-	};
+	const string OffsetFormat = "yyyy-MM-dd HH:mm:ss zzz";
 
 	/// <summary>
 	/// The local clock moved by the gap to the server: DateTime.Now + (server_time − request_time) of
@@ -71,8 +57,8 @@ public static class DateUtil
 
 	/// <summary>
 	/// Reads yyyyMMddHHmmss (server time), "yyyy-MM-dd HH:mm:ss" (masters), "yyyy-MM-dd HH:mm:ss zzz"
-	/// (the game's own requests and recovery dates; turned into local time), a few close variants,
-	/// and DateTime.ToString() of the current culture.
+	/// (the game's own requests and recovery dates; turned into local time) and DateTime.ToString()
+	/// of the current culture.
 	/// </summary>
 	public static bool TryParse(string s, out DateTime result)
 	{
@@ -83,7 +69,8 @@ public static class DateUtil
 		}
 		s = s.Trim();
 		DateTimeOffset offset;
-		if (DateTimeOffset.TryParseExact(s, OffsetFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out offset))
+		if (DateTimeOffset.TryParseExact(s, OffsetFormat, CultureInfo.InvariantCulture, DateTimeStyles.None,
+			out offset))
 		{
 			result = offset.LocalDateTime;
 			return true;
@@ -92,8 +79,7 @@ public static class DateUtil
 		{
 			return true;
 		}
-		return DateTime.TryParse(s, CultureInfo.CurrentCulture, DateTimeStyles.None, out result)
-			|| DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out result);
+		return DateTime.TryParse(s, CultureInfo.CurrentCulture, DateTimeStyles.None, out result);
 	}
 
 	/// <summary>

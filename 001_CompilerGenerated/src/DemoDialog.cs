@@ -169,7 +169,6 @@ public class DemoDialog : MonoBehaviour
         else if (go == noButton.gameObject) lastResult = Result.No;
         else if (go == okButton.gameObject) lastResult = Result.Ok;
         else throw new Boo.Lang.Runtime.AssertionFailedException("知らない人からダイアログのボタンコールバック呼ばれた");
-        // closed is set before the callback, so a callback that opens the dialog again keeps it open.
         closed = true;
         if (callback != null) callback(lastResult);
     }

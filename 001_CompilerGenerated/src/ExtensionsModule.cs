@@ -19,18 +19,9 @@ public static class ExtensionsModule
 	}
 
 	/// <summary>
-	/// Depth-first search of the whole hierarchy under obj (obj itself excluded); when absent, what
-	/// obj.transform.Find(name) gives (null in Unity; the scene's blank object on the stand-in engine).
+	/// Depth-first search of the whole hierarchy under obj (obj itself excluded); null when absent.
 	/// </summary>
 	public static GameObject FindDescendant(this GameObject obj, string name)
-	{
-		GameObject found = Search(obj, name);
-		if (found != null) return found;
-		Transform t = obj.transform.Find(name);
-		return t == null ? null : t.gameObject;
-	}
-
-	static GameObject Search(GameObject obj, string name)
 	{
 		foreach (Transform child in obj.transform)
 		{
@@ -38,7 +29,7 @@ public static class ExtensionsModule
 			{
 				return child.gameObject;
 			}
-			GameObject found = Search(child.gameObject, name);
+			GameObject found = FindDescendant(child.gameObject, name);
 			if (found != null)
 			{
 				return found;

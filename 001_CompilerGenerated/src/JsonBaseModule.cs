@@ -7,8 +7,8 @@ using UnityEngine;
 /// <summary>
 /// The conversions of JsonBase objects, callable both as JsonBaseModule.X(obj, ...) and obj.X(...).
 /// Members: the instance fields of the class and its bases that are public, or non-public with
-/// [JsonName]/[JsonField]; never properties, static fields, [JsonIgnore] or [NonSerialized] fields,
-/// delegates. Key: the attribute's name, else the field name. A field is required when reading
+/// [JsonName]/[JsonField]; never properties, static fields, [JsonIgnore] or [NonSerialized] fields.
+/// Key: the attribute's name, else the field name. A field is required when reading
 /// unless it has [JsonOption] or [JsonField(key, true, ...)].
 /// </summary>
 public static class JsonBaseModule
@@ -30,14 +30,6 @@ public static class JsonBaseModule
 	}
 
 	/// <summary>
-	/// Any value (a Hashtable, a list, a primitive) as JSON text.
-	/// </summary>
-	public static string ToJson(object value)
-	{
-		return JsonUtil.Serialize(value);
-	}
-
-	/// <summary>
 	/// JSON text with every non-ASCII character written as \uXXXX (request bodies and logs).
 	/// </summary>
 	public static string ToEscapedJson(this JsonBase obj)
@@ -46,8 +38,9 @@ public static class JsonBaseModule
 	}
 
 	/// <summary>
-	/// The object as a Hashtable {key → value}: nested objects become Hashtables, arrays and lists
-	/// ArrayLists, DateTime the text "yyyy-MM-dd HH:mm:ss", enums their number. Null gives null.
+	/// What the object holds as a Hashtable {key → value}: members that are null are left out, nested
+	/// objects become Hashtables, arrays ArrayLists, DateTime the text "yyyy-MM-dd HH:mm:ss". Null
+	/// gives null.
 	/// </summary>
 	public static Hashtable ToHashtable(this JsonBase obj)
 	{
@@ -97,12 +90,14 @@ public static class JsonBaseModule
 			}
 			catch (Exception e)
 			{
-				Debug.LogWarning("[Json] " + target.GetType() + "." + m.Field.Name + ": cannot read \"" + m.Key + "\" = " + Describe(raw) + " as " + m.Field.FieldType + " (" + e.Message + ")");
+				Debug.LogWarning("[Json] " + target.GetType() + "." + m.Field.Name + ": cannot read \"" + m.Key
+					+ "\" = " + Describe(raw) + " as " + m.Field.FieldType + " (" + e.Message + ")");
 			}
 		}
 		if (missing != null)
 		{
-			Debug.LogWarning("[Json] " + target.GetType() + ": required key(s) missing: " + string.Join(", ", missing));
+			Debug.LogWarning("[Json] " + target.GetType() + ": required key(s) missing: "
+				+ string.Join(", ", missing));
 		}
 		return target;
 	}
@@ -112,46 +107,42 @@ public static class JsonBaseModule
 	/// </summary>
 	internal static Member[] MembersOf(Type type)
 	{
-		lock (membersByType)
+		Member[] found;
+		if (membersByType.TryGetValue(type, out found))
 		{
-			Member[] found;
-			if (membersByType.TryGetValue(type, out found))
-			{
-				return found;
-			}
-			var chain = new List<Type>();
-			for (Type t = type; t != null && t != typeof(JsonBase) && t != typeof(object); t = t.BaseType)
-			{
-				chain.Insert(0, t);
-			}
-			var list = new List<Member>();
-			foreach (Type t in chain)
-			{
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					Member m = MemberOf(f);
-					if (m == null)
-					{
-						continue;
-					}
-					// A field of a subclass with the same key replaces the base class's one.
-					list.RemoveAll(x => x.Key == m.Key);
-					list.Add(m);
-				}
-			}
-			found = list.ToArray();
-			membersByType[type] = found;
 			return found;
 		}
+		var chain = new List<Type>();
+		for (Type t = type; t != null && t != typeof(JsonBase) && t != typeof(object); t = t.BaseType)
+		{
+			chain.Insert(0, t);
+		}
+		var list = new List<Member>();
+		foreach (Type t in chain)
+		{
+			BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic
+				| BindingFlags.DeclaredOnly;
+			foreach (FieldInfo f in t.GetFields(flags))
+			{
+				Member m = MemberOf(f);
+				if (m == null)
+				{
+					continue;
+				}
+				// A field of a subclass with the same key replaces the base class's one.
+				list.RemoveAll(x => x.Key == m.Key);
+				list.Add(m);
+			}
+		}
+		found = list.ToArray();
+		membersByType[type] = found;
+		return found;
 	}
 
 	static Member MemberOf(FieldInfo f)
 	{
-		if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.Name.IndexOf('<') >= 0 || f.IsDefined(typeof(JsonIgnoreAttribute), true))
-		{
-			return null;
-		}
-		if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.FieldType.IsPointer || f.FieldType == typeof(IntPtr))
+		if (f.IsDefined(typeof(NonSerializedAttribute), false)
+			|| f.IsDefined(typeof(JsonIgnoreAttribute), true))
 		{
 			return null;
 		}
@@ -188,19 +179,16 @@ public static class JsonBaseModule
 	{
 		if (depth > MaxDepth)
 		{
-			throw new InvalidOperationException("JSON: nesting deeper than " + MaxDepth + " (a cycle?)");
+			throw new InvalidOperationException("JSON: nesting deeper than " + MaxDepth
+				+ " (a cycle?)");
 		}
-		if (value == null || value is string || value is bool || value.GetType().IsPrimitive || value is decimal)
+		if (value == null || value is string || value is bool || value.GetType().IsPrimitive)
 		{
-			return value is char ? value.ToString() : value;
+			return value;
 		}
 		if (value is DateTime)
 		{
 			return ((DateTime)value).ToString(DateUtil.Format);
-		}
-		if (value is Enum)
-		{
-			return Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()));
 		}
 		var obj = value as JsonBase;
 		if (obj != null)
@@ -208,7 +196,10 @@ public static class JsonBaseModule
 			var h = new Hashtable();
 			foreach (KeyValuePair<string, object> p in Pairs(obj))
 			{
-				h[p.Key] = ToPlain(p.Value, depth + 1);
+				if (p.Value != null)
+				{
+					h[p.Key] = ToPlain(p.Value, depth + 1);
+				}
 			}
 			return h;
 		}
@@ -223,7 +214,7 @@ public static class JsonBaseModule
 			return h;
 		}
 		var list = value as IEnumerable;
-		if (list != null && !(value is byte[]))
+		if (list != null)
 		{
 			var a = new ArrayList();
 			foreach (object item in list)

@@ -69,11 +69,11 @@ public static class JsonUtil
 	// ---- conversion ---------------------------------------------------------------------------
 
 	/// <summary>
-	/// value as type, leniently: numbers of any kind or numeric text into any number type (fractions
-	/// are cut off for integers), 0/1, "0"/"1" and "true"/"false" into bool, text or yyyyMMddHHmmss
-	/// numbers into DateTime (DateUtil formats), objects (any IDictionary) into JsonBase classes,
-	/// lists (any IList) into arrays and List&lt;T&gt;. null gives null, or the default of a value
-	/// type. Throws FormatException / InvalidCastException / OverflowException when it cannot.
+	/// value as type, leniently: numbers of any kind or numeric text into int, uint, float and double
+	/// (fractions are cut off for integers), 0/1, "0"/"1" and "true"/"false" into bool, text or
+	/// yyyyMMddHHmmss numbers into DateTime (DateUtil formats), objects into JsonBase classes, lists
+	/// into arrays. null gives null, or the default of a value type. Throws FormatException /
+	/// InvalidCastException / OverflowException when it cannot.
 	/// </summary>
 	public static object ConvertValue(object value, Type type)
 	{
@@ -82,7 +82,7 @@ public static class JsonUtil
 			return value;
 		}
 		Type under = Nullable.GetUnderlyingType(type);
-		if (value == null || value is DBNull)
+		if (value == null)
 		{
 			return type.IsValueType && under == null ? Activator.CreateInstance(type) : null;
 		}
@@ -96,31 +96,18 @@ public static class JsonUtil
 		}
 		if (type == typeof(string))
 		{
-			return value is DateTime ? ((DateTime)value).ToString(DateUtil.Format) : Convert.ToString(value, Inv);
+			return Convert.ToString(value, Inv);
 		}
 		if (type == typeof(bool))
 		{
 			return ToBool(value);
 		}
-		if (type.IsEnum)
-		{
-			var s = value as string;
-			if (s != null && !IsNumberText(s))
-			{
-				return Enum.Parse(type, s.Trim(), true);
-			}
-			return Enum.ToObject(type, ToInteger(value));
-		}
-		if (type == typeof(float) || type == typeof(double) || type == typeof(decimal))
+		if (type == typeof(float) || type == typeof(double))
 		{
 			return Convert.ChangeType(ToDouble(value), type, Inv);
 		}
-		if (type.IsPrimitive && type != typeof(char) && type != typeof(IntPtr) && type != typeof(UIntPtr))
+		if (type == typeof(int) || type == typeof(uint))
 		{
-			if (type == typeof(ulong) && !(value is string) && !(value is double) && !(value is float))
-			{
-				return Convert.ToUInt64(value, Inv);
-			}
 			return Convert.ChangeType(ToInteger(value), type, Inv);
 		}
 		if (type == typeof(DateTime))
@@ -152,42 +139,6 @@ public static class JsonUtil
 				array.SetValue(ConvertValue(list[i], element), i);
 			}
 			return array;
-		}
-		if (type.IsGenericType && list != null)
-		{
-			Type def = type.GetGenericTypeDefinition();
-			if (def == typeof(List<>) || def == typeof(IList<>) || def == typeof(ICollection<>) || def == typeof(IEnumerable<>) || def == typeof(IReadOnlyList<>) || def == typeof(IReadOnlyCollection<>))
-			{
-				Type element = type.GetGenericArguments()[0];
-				var result = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-				foreach (object item in list)
-				{
-					result.Add(ConvertValue(item, element));
-				}
-				return result;
-			}
-		}
-		if (dict != null && typeof(IDictionary).IsAssignableFrom(type))
-		{
-			var result = type.IsInterface || type.IsAbstract ? new Hashtable() : (IDictionary)Activator.CreateInstance(type);
-			foreach (DictionaryEntry e in dict)
-			{
-				result[e.Key] = e.Value;
-			}
-			return result;
-		}
-		if (list != null && typeof(IList).IsAssignableFrom(type) && !type.IsGenericType)
-		{
-			var result = type.IsInterface || type.IsAbstract ? new ArrayList() : (IList)Activator.CreateInstance(type);
-			foreach (object item in list)
-			{
-				result.Add(item);
-			}
-			return result;
-		}
-		if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
-		{
-			return Convert.ChangeType(value, type, Inv);
 		}
 		throw new InvalidCastException("no conversion from " + value.GetType().Name);
 	}
@@ -244,7 +195,7 @@ public static class JsonUtil
 		{
 			return n;
 		}
-		if (s != null || value is bool || value is float || value is double || value is decimal)
+		if (s != null || value is bool || value is float || value is double)
 		{
 			double d = Math.Truncate(ToDouble(value));
 			if (double.IsNaN(d) || d < long.MinValue || d > long.MaxValue)
@@ -256,19 +207,13 @@ public static class JsonUtil
 		return Convert.ToInt64(value, Inv);
 	}
 
-	static bool IsNumberText(string s)
-	{
-		double d;
-		return double.TryParse(s.Trim(), NumberStyles.Float, Inv, out d);
-	}
-
 	// ---- JSON text → values -------------------------------------------------------------------
 
 	/// <summary>
 	/// The value of JSON text: objects as Hashtables, arrays as ArrayLists, integers as int (long
 	/// when larger), other numbers as double. Throws FormatException on text that is not JSON.
 	/// </summary>
-	public static object Parse(string json)
+	static object Parse(string json)
 	{
 		if (json == null)
 		{
@@ -415,7 +360,8 @@ public static class JsonUtil
 				case 't': sb.Append('\t'); break;
 				case 'u':
 					int code;
-					if (pos + 4 > s.Length || !int.TryParse(s.Substring(pos, 4), NumberStyles.HexNumber, Inv, out code))
+					if (pos + 4 > s.Length
+						|| !int.TryParse(s.Substring(pos, 4), NumberStyles.HexNumber, Inv, out code))
 					{
 						throw Error(s, pos, "bad \\u escape");
 					}
@@ -511,7 +457,7 @@ public static class JsonUtil
 
 	/// <summary>
 	/// JSON text of any value: JsonBase objects by their members in declaration order, dictionaries
-	/// as objects, other enumerables as arrays, DateTime as "yyyy-MM-dd HH:mm:ss", enums as numbers.
+	/// as objects, other enumerables as arrays, DateTime as "yyyy-MM-dd HH:mm:ss".
 	/// With escapeNonAscii every character above U+007F is written as \uXXXX.
 	/// </summary>
 	public static string Serialize(object value, bool escapeNonAscii = false)
@@ -525,15 +471,16 @@ public static class JsonUtil
 	{
 		if (depth > JsonBaseModule.MaxDepth)
 		{
-			throw new InvalidOperationException("JSON: nesting deeper than " + JsonBaseModule.MaxDepth + " (a cycle?)");
+			throw new InvalidOperationException("JSON: nesting deeper than " + JsonBaseModule.MaxDepth
+				+ " (a cycle?)");
 		}
-		if (value == null || value is DBNull)
+		if (value == null)
 		{
 			sb.Append("null");
 		}
-		else if (value is string || value is char)
+		else if (value is string)
 		{
-			WriteString(sb, value.ToString(), esc);
+			WriteString(sb, (string)value, esc);
 		}
 		else if (value is bool)
 		{
@@ -542,10 +489,6 @@ public static class JsonUtil
 		else if (value is DateTime)
 		{
 			WriteString(sb, ((DateTime)value).ToString(DateUtil.Format), esc);
-		}
-		else if (value is Enum)
-		{
-			sb.Append(Convert.ToString(Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType())), Inv));
 		}
 		else if (value is float || value is double)
 		{
@@ -559,7 +502,7 @@ public static class JsonUtil
 				sb.Append(value is float ? ((float)value).ToString("R", Inv) : d.ToString("R", Inv));
 			}
 		}
-		else if (value.GetType().IsPrimitive || value is decimal)
+		else if (value.GetType().IsPrimitive)
 		{
 			sb.Append(Convert.ToString(value, Inv));
 		}

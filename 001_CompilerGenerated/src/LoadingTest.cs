@@ -26,7 +26,7 @@ public class LoadingTest : SceneBase
 	{
 		// Nothing else sets the bundle root in this code (the server's resource path would); in local
 		// mode the bundles shipped with the app are read.
-		if (BuildConstant.isLocalMode) AssetBundleLoader.SetBundleURLRoot("file://" + Application.streamingAssetsPath + "/bundles/");
+		if (BuildConstant.isLocalMode) AssetBundleLoader.SetBundleURLRoot(Application.streamingAssetsPath + "/bundles/");
 		UISlider slider = ExtensionsModule.FindDescendant(this.gameObject, "Progress Bar").GetComponent<UISlider>();
 		ExtensionsModule.StartCoroutine(this, () => this.LoadContents(slider));
 	}

@@ -1,27 +1,25 @@
 using System;
 using System.Buffers;
 using System.Collections;
-using System.Collections.Generic;
 using MessagePack;
 using UnityEngine;
 
 /// <summary>
 /// Hashtables ↔ MessagePack bytes (the game's save files), on the MessagePack package's reader and
-/// writer. Read back, maps are Hashtables, arrays object[], integers boxed int (long or ulong when
-/// larger), floats float or double, binary byte[].
+/// writer. Read back, maps are Hashtables, arrays object[], integers boxed int (long when larger),
+/// floats float or double.
 /// </summary>
 public static class MsgPackUtil
 {
 	/// <summary>
-	/// The bytes of hash. Values may be Hashtables and other dictionaries, arrays and lists, JsonBase
-	/// objects (as their ToHashtable), numbers, bools, strings, byte[], DateTime (as
-	/// "yyyy-MM-dd HH:mm:ss"), enums (as numbers) and null.
+	/// The bytes of hash, as JsonBaseModule.ToHashtable gives it: values may be Hashtables, arrays
+	/// and ArrayLists, int, uint, float, double, bools, strings and null.
 	/// </summary>
 	public static byte[] Pack(Hashtable hash)
 	{
 		var buffer = new ArrayBufferWriter<byte>();
 		var writer = new MessagePackWriter(buffer);
-		Write(ref writer, hash, 0);
+		Write(ref writer, hash);
 		writer.Flush();
 		return buffer.WrittenSpan.ToArray();
 	}
@@ -52,61 +50,55 @@ public static class MsgPackUtil
 		}
 	}
 
-	static void Write(ref MessagePackWriter w, object value, int depth)
+	static void Write(ref MessagePackWriter w, object value)
 	{
-		if (depth > JsonBaseModule.MaxDepth)
+		if (value == null)
 		{
-			throw new InvalidOperationException("MessagePack: nesting deeper than " + JsonBaseModule.MaxDepth + " (a cycle?)");
+			w.WriteNil();
 		}
-		switch (value)
+		else if (value is string)
 		{
-			case null: w.WriteNil(); return;
-			case string s: w.Write(s); return;
-			case bool b: w.Write(b); return;
-			case int i: w.Write(i); return;
-			case long l: w.Write(l); return;
-			case short sh: w.Write(sh); return;
-			case sbyte sb: w.Write(sb); return;
-			case byte by: w.Write(by); return;
-			case ushort us: w.Write(us); return;
-			case uint ui: w.Write(ui); return;
-			case ulong ul: w.Write(ul); return;
-			case float f: w.Write(f); return;
-			case double d: w.Write(d); return;
-			case decimal m: w.Write((double)m); return;
-			case char c: w.Write(c.ToString()); return;
-			case DateTime date: w.Write(date.ToString(DateUtil.Format)); return;
-			case Enum e: w.Write(Convert.ToInt64(e)); return;
-			case byte[] bytes: w.Write(new ReadOnlySpan<byte>(bytes)); return;
-			case JsonBase obj: Write(ref w, obj.ToHashtable(), depth + 1); return;
+			w.Write((string)value);
 		}
-		var dict = value as IDictionary;
-		if (dict != null)
+		else if (value is bool)
 		{
+			w.Write((bool)value);
+		}
+		else if (value is int)
+		{
+			w.Write((int)value);
+		}
+		else if (value is uint)
+		{
+			w.Write((uint)value);
+		}
+		else if (value is float)
+		{
+			w.Write((float)value);
+		}
+		else if (value is double)
+		{
+			w.Write((double)value);
+		}
+		else if (value is IDictionary)
+		{
+			var dict = (IDictionary)value;
 			w.WriteMapHeader(dict.Count);
 			foreach (DictionaryEntry entry in dict)
 			{
-				Write(ref w, entry.Key, depth + 1);
-				Write(ref w, entry.Value, depth + 1);
+				Write(ref w, entry.Key);
+				Write(ref w, entry.Value);
 			}
-			return;
 		}
-		var list = value as IEnumerable;
-		if (list != null)
+		else
 		{
-			var items = new List<object>();
+			var list = (IList)value;
+			w.WriteArrayHeader(list.Count);
 			foreach (object item in list)
 			{
-				items.Add(item);
+				Write(ref w, item);
 			}
-			w.WriteArrayHeader(items.Count);
-			foreach (object item in items)
-			{
-				Write(ref w, item, depth + 1);
-			}
-			return;
 		}
-		w.Write(value.ToString());
 	}
 
 	static object Read(ref MessagePackReader r, int depth)
@@ -123,11 +115,6 @@ public static class MsgPackUtil
 			case MessagePackType.Boolean:
 				return r.ReadBoolean();
 			case MessagePackType.Integer:
-				if (r.NextCode == MessagePackCode.UInt64)
-				{
-					ulong u = r.ReadUInt64();
-					return u <= int.MaxValue ? (object)(int)u : u <= long.MaxValue ? (object)(long)u : u;
-				}
 				long l = r.ReadInt64();
 				return l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : l;
 			case MessagePackType.Float:
@@ -138,9 +125,6 @@ public static class MsgPackUtil
 				return r.ReadDouble();
 			case MessagePackType.String:
 				return r.ReadString();
-			case MessagePackType.Binary:
-				ReadOnlySequence<byte>? seq = r.ReadBytes();
-				return seq.HasValue ? seq.Value.ToArray() : null;
 			case MessagePackType.Array:
 			{
 				int n = r.ReadArrayHeader();

@@ -57,8 +57,6 @@ public class gParameter : GadgetBase
 	public UILabel moveLabel;
 	public GameObject moveUpIcon;
 	private float moveViewValue = 0;
-	// The move, study and girls maxima start at the fixed 9999 that StartMain sets: the tutorial starts with no
-	// heroine, so StartMain set none, and in local master mode the first rise clamped the stored value to 0.
 	private float moveMaxValue = 9999;
 	public GameObject moveUpNum;
 	public ParticleSystem moveParticle;
@@ -723,8 +721,7 @@ public class gParameter : GadgetBase
 	/// </summary>
 	public void IncMoveNum (int incnum)
 	{
-		// The reply has already stored the gain, so the stored value is only clamped here; the rise
-		// marker gets incnum as given, even when the stored value was clamped.
+		// The rise marker gets incnum as given, even when the stored value was clamped.
 		this.SetMoveNum(player.current_heroin.move_value);
 		this.UpNumActive (moveUpNum, moveParticle, incnum);
 	}

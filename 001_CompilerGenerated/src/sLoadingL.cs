@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Loading scene between the title and the game. With the server it fetches the masters and the
 /// player's data through game/init/ and stores them; in local master mode DataManager has loaded
-/// them already. It makes the asset bundle loader from the bundle index. Then it starts the tutorial if the player has not finished it, else goes to s_main.
+/// them already. It makes the asset bundle loader from the bundle index. Then it starts the tutorial
+/// if the player has not finished it, else goes to s_main.
 /// </summary>
 [Serializable]
 public class sLoadingL : SceneBase

@@ -104,6 +104,10 @@ namespace StandInPlayer
 			// The present animation: its sparkle (1) and gauge-rise (0) events go to the gadget.
 			["gPresentsUse.animationObject"] = ": Animation 1 OnAnimationEvent@0.3(1) OnAnimationEvent@0.5(0)",
 			["sCardMix.mixPrefab"] = "mix.prefab: CardMix, Animation 1",
+			// Objects the code finds by name anywhere under its own (ExtensionsModule.FindDescendant).
+			["sCredit"] = "scroll_text/Label: UILabel; scroll_bar: UIScrollBar",
+			["LoadingTest"] = "Progress Bar: UISlider; loading_l",
+			["DemoDialog"] = "btn_yes; btn_no; btn_ok; label_index: UILabel; label_contents: UILabel",
 		};
 
 		readonly bool remote;

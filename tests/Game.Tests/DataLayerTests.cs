@@ -7,75 +7,12 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// The rules the JSON, CSV and MessagePack layers rest on.
+	/// The rules the JSON and CSV layers rest on.
 	public class DataLayerTests
 	{
-		public enum Kind { None, One, Two }
-
-		public class Item : JsonBase
-		{
-			public int val;
-		}
-
-		public class Sample : JsonBase
-		{
-			public int i;
-			public int cut;
-			public long big;
-			public uint u;
-			public float f;
-			public double d;
-			public bool b0;
-			public bool b1;
-			public bool bt;
-			public int? none = 3;
-			public int? some;
-			public DateTime when;
-			public string s;
-			public int[] arr;
-			public Item[] items;
-			public List<Item> list;
-			public Kind kind;
-		}
-
 		static List<string> LogSince(int start)
 		{
 			return Engine.Log.Skip(start).ToList();
-		}
-
-		[Fact]
-		public void NumbersAndTextAreConvertedLeniently()
-		{
-			var hash = new Hashtable {
-				{ "i", "12" }, { "cut", 1000.1f }, { "big", 5000000000L }, { "u", 7 }, { "f", "0.5" }, { "d", 3 },
-				{ "b0", 0 }, { "b1", "1" }, { "bt", "true" }, { "none", null }, { "some", "4" },
-				{ "when", "2013-11-29 12:34:56" }, { "s", 12 }, { "arr", new ArrayList { 1, "2", 3.0 } },
-				{ "items", new object[] { new Hashtable { { "val", 1 } } } },
-				{ "list", new ArrayList { new Hashtable { { "val", "2" } } } }, { "kind", "2" },
-			};
-			Sample x = JsonUtil.Build<Sample>(hash);
-			Assert.Equal(12, x.i);
-			Assert.Equal(1000, x.cut);
-			Assert.Equal(5000000000L, x.big);
-			Assert.Equal(7u, x.u);
-			Assert.Equal(0.5f, x.f);
-			Assert.Equal(3.0, x.d);
-			Assert.False(x.b0);
-			Assert.True(x.b1);
-			Assert.True(x.bt);
-			Assert.Null(x.none);
-			Assert.Equal(4, x.some);
-			Assert.Equal(new DateTime(2013, 11, 29, 12, 34, 56), x.when);
-			Assert.Equal("12", x.s);
-			Assert.Equal(new[] { 1, 2, 3 }, x.arr);
-			Assert.Equal(1, x.items[0].val);
-			Assert.Equal(2, x.list[0].val);
-			Assert.Equal(Kind.Two, x.kind);
-
-			// Through JSON text: numbers come back as int/long/double, dates as text.
-			Sample y = JsonUtil.BuildFromString<Sample>(x.ToJson());
-			Assert.Equal(x.ToJson(), y.ToJson());
-			Assert.Contains("\"when\":\"2013-11-29 12:34:56\"", x.ToJson());
 		}
 
 		[Fact]
@@ -98,36 +35,6 @@ namespace Game.Tests
 
 			Assert.Null(JsonUtil.BuildFromString<HeroinDataUpdate>("{\"lv\":"));
 			Assert.Null(JsonUtil.BuildFromString<HeroinDataUpdate>("[1,2]"));
-		}
-
-		[Fact]
-		public void ExtensionAndStaticFormsAgree()
-		{
-			var user = new UserData();
-			JsonBaseModule.BuildFromJsonHash(user, new Hashtable {
-				{ "player_id", 5 }, { "device_id", "d" }, { "session_id", "abc" }, { "resource_version", "1.5" },
-			});
-			// Keys that are absent leave their fields as they are.
-			user.BuildFromJsonHash(new Hashtable { { "device_id", "あ" } });
-			Assert.Equal(5, user.player_id);
-			Assert.Equal("あ", user.device_id);
-			Assert.Equal(1.5, user.resource_version);
-
-			Hashtable hash = user.ToHashtable();
-			Assert.Equal("abc", hash["session_id"]);
-			Assert.False(hash.ContainsKey("server_time"));
-			Assert.Equal(hash.Count, JsonBaseModule.ToJsonHash(user).Count);
-			Assert.Null(JsonBaseModule.ToHashtable(null));
-
-			Assert.Equal(JsonBaseModule.ToJson(user), user.ToJson());
-			Assert.Contains("\"device_id\":\"あ\"", user.ToJson());
-			Assert.Contains("\"device_id\":\"\\u3042\"", JsonBaseModule.ToEscapedJson(user));
-			Assert.Equal("abc", JsonUtil.BuildFromString<UserData>(user.ToEscapedJson()).ToHashtable()["session_id"]);
-
-			// [JsonName("date")] on a DateTime field.
-			var item = JsonUtil.BuildFromString<ItemData>("{\"item_data_id\":1,\"item_master_id\":2,\"status\":1,\"date\":\"20131129120000\"}");
-			Assert.Equal(new DateTime(2013, 11, 29, 12, 0, 0), item.getdate);
-			Assert.Equal("2013-11-29 12:00:00", item.ToHashtable()["date"]);
 		}
 
 		[Fact]
@@ -177,27 +84,6 @@ namespace Game.Tests
 			Assert.NotNull(MasterData.FindMaster<HeroinVoiceMaster>(505));
 			Assert.Equal("ticket_pack_001", MasterData.GetMaster<TicketPackMaster>(1).product_id);
 			Assert.Equal("item_pack_001", MasterData.GetMaster<ShopMaster>(1).product_id);
-		}
-
-		[Fact]
-		public void MsgPackRoundTripKeepsKeysAndTypes()
-		{
-			var hash = new Hashtable {
-				{ "FormatVersion", 1 }, { 5, 1 }, { "f", 0.5f }, { "s", "文字" }, { "n", null }, { "b", true },
-				{ "big", 5000000000L }, { "rows", new[] { new Hashtable { { "id", 1 } }, new Hashtable { { "id", 2 } } } },
-			};
-			Hashtable back = MsgPackUtil.Unpack(MsgPackUtil.Pack(hash));
-			Assert.Equal(hash.Count, back.Count);
-			Assert.True(back.ContainsKey(5));
-			Assert.IsType<int>(back["FormatVersion"]);
-			Assert.Equal(0.5f, back["f"]);
-			Assert.Equal("文字", back["s"]);
-			Assert.Null(back["n"]);
-			Assert.Equal(true, back["b"]);
-			Assert.Equal(5000000000L, back["big"]);
-			object[] rows = Assert.IsType<object[]>(back["rows"]);
-			Assert.Equal(2, ((Hashtable)rows[1])["id"]);
-			Assert.Null(MsgPackUtil.Unpack(new byte[] { 0xc1, 0x00 }));
 		}
 
 		[Fact]

@@ -178,6 +178,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMaintenanceReplyWithoutAnEndTimeShowsTheEmergencyMaintenanceText()
+		{
+			Pet(ToHome(RemoteWith("touch_do", "{\"status\": 503}")));
+			Assert.Equal(DialogMessage.EmergencyMaintenance(), Label("g_dialog_2btn/_contentsLabel"));
+		}
+
+		[Fact]
 		public void RepliesMapToStatusesAndDialogTexts()
 		{
 			new GameRun(remote: true).Start("s_title");

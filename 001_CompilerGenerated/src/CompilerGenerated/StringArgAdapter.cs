@@ -7,8 +7,8 @@ using Boo.Lang.PatternMatching;
 namespace CompilerGenerated
 {
 	/// <summary>
-	/// Lets a no-argument handler serve as a StringHandler. The string argument is always
-	/// discarded.
+	/// Lets a no-argument handler serve as a SceneManager.SceneChangeHandler. The string argument
+	/// is always discarded.
 	/// </summary>
 	[Serializable]
 	internal sealed class StringArgAdapter

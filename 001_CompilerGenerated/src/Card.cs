@@ -23,7 +23,6 @@ public class Card : MonoBehaviour
 	public int depth;
 	public CardTrigger trigger;
 
-	private bool mVisible = true;
 	private bool mCanSelect = true;
 
 	public static Card Get(GameObject obj)
@@ -89,7 +88,6 @@ public class Card : MonoBehaviour
 
 	public void SetVisible(bool value)
 	{
-		mVisible = value;
 		foreach (UISprite sprite in GetComponentsInChildren<UISprite>(true))
 		{
 			sprite.enabled = value;

@@ -38,9 +38,9 @@ public static class JsonBaseModule
 	}
 
 	/// <summary>
-	/// What the object holds as a Hashtable {key → value}: members that are null are left out, nested
-	/// objects become Hashtables, arrays ArrayLists, DateTime the text "yyyy-MM-dd HH:mm:ss". Null
-	/// gives null.
+	/// What the object holds as a Hashtable {key → value}: an optional member that is null (absent
+	/// from what was read) is left out, nested objects become Hashtables, arrays ArrayLists, DateTime
+	/// the text "yyyy-MM-dd HH:mm:ss". Null gives null.
 	/// </summary>
 	public static Hashtable ToHashtable(this JsonBase obj)
 	{
@@ -194,11 +194,12 @@ public static class JsonBaseModule
 		if (obj != null)
 		{
 			var h = new Hashtable();
-			foreach (KeyValuePair<string, object> p in Pairs(obj))
+			foreach (Member m in MembersOf(obj.GetType()))
 			{
-				if (p.Value != null)
+				object v = m.Field.GetValue(obj);
+				if (v != null || !m.Optional)
 				{
-					h[p.Key] = ToPlain(p.Value, depth + 1);
+					h[m.Key] = ToPlain(v, depth + 1);
 				}
 			}
 			return h;

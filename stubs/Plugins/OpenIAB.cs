@@ -9,6 +9,8 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using UnityEngine;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Game.Tests")]
+
 namespace OnePF
 {
 	public static class OpenIAB_Android
@@ -19,7 +21,7 @@ namespace OnePF
 	public static class OpenIAB
 	{
 		/// Only a test sets this: purchases of catalogue SKUs then succeed instead of failing.
-		public static bool TestMakePurchasesSucceed;
+		internal static bool TestMakePurchasesSucceed;
 
 		/// File name of the product catalogue, looked up in the application's base folder.
 		public const string CatalogueFile = "openiab_catalogue.json";

@@ -1,21 +1,14 @@
 // Stand-in for the unity-webview plug-in's WebViewObject (a native web view with a URL hook): no page is shown.
-// It records the URL it is told to load and its visibility; CallFromJS and CallOnURL are how the page's side
+// It logs the URL it is told to load; CallFromJS and CallOnURL are how the page's side
 // (the player's `send`, or a test) delivers a page message or a navigation.
 using System;
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
 {
-	/// The URL most recently loaded by any web view.
-	public static string LastUrl;
-
 	Action<string> callback;
 	Func<string, bool> urlCallback;
 	string hookScheme;
-
-	public string Url { get; private set; }
-	public bool Visibility { get; private set; }
-	public bool ReloadButtonVisible { get; private set; }
 
 	/// callback receives the page's messages; a navigation to a URL starting with hookScheme is not loaded
 	/// but handed to callback (the rest of the URL after the scheme).
@@ -28,13 +21,11 @@ public class WebViewObject : MonoBehaviour
 	public void LoadURL(string url)
 	{
 		Debug.Log("WebViewObject.LoadURL: " + url);
-		Url = url;
-		LastUrl = url;
 	}
 
-	public void SetVisibility(bool visibility) { Visibility = visibility; }
+	public void SetVisibility(bool visibility) { }
 
-	public void SetVisibleReloadButton(bool visible) { ReloadButtonVisible = visible; }
+	public void SetVisibleReloadButton(bool visible) { }
 
 	/// handler returns true when it has handled the URL, which is then not loaded.
 	public void SetURLCallback(Func<string, bool> handler) { urlCallback = handler; }

@@ -144,12 +144,6 @@ namespace UnityEngine
 		}
 
 		public static bool IsVersionCached(string url, int version) { return File.Exists(FileFor(url, version)); }
-
-		public static bool CleanCache()
-		{
-			foreach (string f in Directory.GetFiles(Folder)) File.Delete(f);
-			return true;
-		}
 	}
 
 	public sealed class AssetBundleRequest : AsyncOperation
@@ -182,8 +176,6 @@ namespace UnityEngine
 			return b;
 		}
 
-		public Object mainAsset { get { return entries.Count > 0 ? Load(Path.GetFileNameWithoutExtension(entries.Keys.First())) : null; } }
-
 		public bool Contains(string name) { return Find(name, typeof(Object)) != null; }
 
 		string Find(string name, Type type)
@@ -207,12 +199,6 @@ namespace UnityEngine
 		}
 
 		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = Load(name, type) }; }
-
-		public Object[] LoadAll(Type type)
-		{
-			return entries.Keys.Select(k => Load(Path.GetFileNameWithoutExtension(k), k.EndsWith(".prefab") ? typeof(GameObject) : typeof(TextAsset)))
-				.Where(o => o != null && type.IsInstanceOfType(o)).ToArray();
-		}
 
 		public void Unload(bool unloadAllLoadedObjects) { entries.Clear(); loaded.Clear(); destroyed = true; }
 	}

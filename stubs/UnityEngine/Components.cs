@@ -8,7 +8,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
 	public sealed class AnimationClip : Object
 	{
@@ -21,10 +20,8 @@ namespace UnityEngine
 	{
 		public string name { get; internal set; }
 		public float length { get; set; }
-		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 		public bool enabled { get; set; }
-		public WrapMode wrapMode { get; set; }
 	}
 
 	/// A legacy animation with no clips: playing a clip that it lacks finishes at once; clips added with
@@ -36,7 +33,6 @@ namespace UnityEngine
 		float endsAt;
 
 		public bool playAutomatically { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
 		public AnimationClip clip { get; set; }
 
 		public void AddClip(AnimationClip clip, string newName)
@@ -46,8 +42,6 @@ namespace UnityEngine
 		}
 
 		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
-
-		public int GetClipCount() { return states.Count; }
 
 		public bool Play() { return playing != null ? Play(playing.name) : states.Count > 0 && Play(states[0].name); }
 
@@ -60,8 +54,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool Play(string animation, PlayMode mode) { return Play(animation); }
-
 		public AnimationState PlayQueued(string animation, QueueMode queue)
 		{
 			Play(animation);
@@ -69,8 +61,6 @@ namespace UnityEngine
 		}
 
 		public AnimationState PlayQueued(string animation) { return PlayQueued(animation, QueueMode.CompleteOthers); }
-
-		public void CrossFade(string animation) { Play(animation); }
 
 		public void Stop() { playing = null; }
 		public void Stop(string name) { if (playing != null && playing.name == name) playing = null; }
@@ -116,12 +106,10 @@ namespace UnityEngine
 		}
 	}
 
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 		internal virtual bool Contains(Vector3 p) { return false; }
 	}
@@ -157,13 +145,9 @@ namespace UnityEngine
 	{
 		public static Camera main { get { return GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>(); } }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-		public float orthographicSize { get; set; } = 1f;
-		public bool orthographic { get; set; } = true;
 		public float depth { get; set; }
 
 		public Ray ScreenPointToRay(Vector3 position) { return new Ray(new Vector3(position.x, position.y, -1000f), Vector3.forward); }
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
-		public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
 	}
 
 	public static class Physics

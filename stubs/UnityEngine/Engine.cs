@@ -55,7 +55,7 @@ namespace UnityEngine
 
 		public static int FrameCount { get; private set; }
 
-		class InvokeEntry { public MonoBehaviour target; public string method; public float at; public float repeat; }
+		class InvokeEntry { public MonoBehaviour target; public string method; public float at; }
 
 		/// Destroys every object and forgets all state: a fresh start (tests call it between cases).
 		public static void Reset()
@@ -75,10 +75,9 @@ namespace UnityEngine
 			LevelRequests.Clear();
 			ErrorCount = 0;
 			FrameCount = 0;
-			Time.frameCount = 0;
 			Time.time = 0f;
 			Application.loadedLevelName = "";
-			Input.Clear();
+			Input.EndFrame();
 		}
 
 		internal static void Register(GameObject go) { objects.Add(go); }
@@ -203,7 +202,6 @@ namespace UnityEngine
 				SceneSetup?.Invoke();
 			}
 			Application.loadedLevelName = name;
-			Application.loadedLevel++;
 			// The scene's root, holding the object with the scene's script, both named after the scene.
 			var sceneRoot = new GameObject(name);
 			var go = new GameObject(name);
@@ -622,9 +620,9 @@ namespace UnityEngine
 
 		// ---- Invoke ---------------------------------------------------------------------------
 
-		internal static void Invoke(MonoBehaviour mb, string method, float time, float repeat)
+		internal static void Invoke(MonoBehaviour mb, string method, float time)
 		{
-			invokes.Add(new InvokeEntry { target = mb, method = method, at = Time.time + time, repeat = repeat });
+			invokes.Add(new InvokeEntry { target = mb, method = method, at = Time.time + time });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour mb, string method)
@@ -643,7 +641,7 @@ namespace UnityEngine
 			{
 				if (!Object.IsAlive(i.target)) { invokes.Remove(i); continue; }
 				if (Time.time < i.at) continue;
-				if (i.repeat > 0) i.at += i.repeat; else invokes.Remove(i);
+				invokes.Remove(i);
 				CallMagic(i.target, i.method);
 			}
 		}
@@ -665,7 +663,6 @@ namespace UnityEngine
 		public static void Step()
 		{
 			FrameCount++;
-			Time.frameCount = FrameCount;
 			Time.time = FrameCount / 60f;
 			foreach (MonoBehaviour mb in LiveBehaviours().ToList())
 			{

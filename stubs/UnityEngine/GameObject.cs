@@ -178,11 +178,5 @@ namespace UnityEngine
 			return Engine.AllObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.AllObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-		}
 	}
 }

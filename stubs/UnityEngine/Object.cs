@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+	public enum HideFlags { None = 0 }
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
@@ -26,8 +26,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return _name; } set { _name = value ?? ""; renamed = true; } }
 		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID() { return id; }
 
 		internal void Renew() { id = nextId++; destroyed = false; }
 
@@ -54,7 +52,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj, float t) { Engine.QueueDestroy(obj, t); }
 		public static void DestroyObject(Object obj) { Engine.QueueDestroy(obj, 0f); }
 		public static void DestroyObject(Object obj, float t) { Engine.QueueDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{

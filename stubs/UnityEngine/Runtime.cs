@@ -40,11 +40,8 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static int frameCount { get; internal set; }
 		public static float time { get; internal set; }
 		public static float deltaTime { get { return 1f / 60f; } }
-		public static float realtimeSinceStartup { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static float timeScale { get; set; } = 1f;
 	}
 
@@ -57,10 +54,7 @@ namespace UnityEngine
 		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static bool isDebugBuild { get { return true; } }
 	}
-
-	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
 	public static class Application
 	{
@@ -87,12 +81,8 @@ namespace UnityEngine
 		}
 		public static string temporaryCachePath { get { string p = Path.Combine(dataPath, "cache"); Directory.CreateDirectory(p); return p; } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate { get; set; } = 60;
 		public static string loadedLevelName { get; internal set; } = "";
-		public static int loadedLevel { get; internal set; } = -1;
-		public static bool isLoadingLevel { get { return Engine.IsLoading; } }
 
 		public static void LoadLevel(string name) { Engine.QueueLoad(name, false); }
 		public static void LoadLevelAdditive(string name) { Engine.QueueLoad(name, true); }
@@ -138,8 +128,6 @@ namespace UnityEngine
 		static void Set(string key, string value) { Values[key] = value; Save(); }
 
 		public static void SetString(string key, string value) { Set(key, "s:" + value); }
-		public static void SetInt(string key, int value) { Set(key, "i:" + value); }
-		public static void SetFloat(string key, float value) { Set(key, "f:" + value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 
 		static string Raw(string key, char kind)
 		{
@@ -148,73 +136,55 @@ namespace UnityEngine
 
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Raw(key, 's') ?? defaultValue; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { string r = Raw(key, 'i'); return r == null ? defaultValue : int.Parse(r); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { string r = Raw(key, 'f'); return r == null ? defaultValue : float.Parse(r, System.Globalization.CultureInfo.InvariantCulture); }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	/// Input for one frame, as the player's commands set it.
 	public static class Input
 	{
 		static readonly List<Touch> frameTouches = new List<Touch>();
-		static readonly bool[] down = new bool[3], up = new bool[3], held = new bool[3];
+		static readonly bool[] up = new bool[3];
 
-		public static Vector3 mousePosition { get; set; }
 		public static bool multiTouchEnabled { get; set; }
 
 		public static int touchCount { get { return frameTouches.Count; } }
 		public static Touch[] touches { get { return frameTouches.ToArray(); } }
 		public static Touch GetTouch(int index) { return frameTouches[index]; }
 
-		public static bool GetMouseButtonDown(int button) { return down[button]; }
 		public static bool GetMouseButtonUp(int button) { return up[button]; }
-		public static bool GetMouseButton(int button) { return held[button]; }
 
 		/// Sets one touch for the next frame (the player's `touch` command).
 		public static void SetTouch(TouchPhase phase, Vector2 position)
 		{
-			Vector2 last = frameTouches.Count > 0 ? frameTouches[0].position : position;
 			frameTouches.Clear();
-			frameTouches.Add(new Touch { phase = phase, position = position, deltaPosition = position - last, tapCount = 1 });
-			mousePosition = new Vector3(position.x, position.y, 0f);
+			frameTouches.Add(new Touch { phase = phase, position = position });
 		}
 
 		/// One more finger in the same frame (a touch of several fingers).
 		public static void AddTouch(TouchPhase phase, Vector2 position)
 		{
-			frameTouches.Add(new Touch { fingerId = frameTouches.Count, phase = phase, position = position, tapCount = 1 });
+			frameTouches.Add(new Touch { phase = phase, position = position });
 		}
 
 		/// A mouse button event for the next frame.
 		public static void SetMouse(int button, bool pressed)
 		{
-			if (pressed) { down[button] = true; held[button] = true; }
-			else { up[button] = true; held[button] = false; }
+			if (!pressed) up[button] = true;
 		}
 
 		internal static void EndFrame()
 		{
 			frameTouches.Clear();
-			Array.Clear(down, 0, 3);
 			Array.Clear(up, 0, 3);
 		}
-
-		internal static void Clear() { EndFrame(); Array.Clear(held, 0, 3); }
 	}
 
 	public static class Screen
@@ -226,7 +196,6 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static string deviceUniqueIdentifier { get { return "standin-device"; } }
 	}
 
 	public sealed class TextAsset : Object

@@ -13,7 +13,7 @@ using UnityEngine;
 /// </summary>
 public static class JsonBaseModule
 {
-	internal sealed class Member
+	sealed class Member
 	{
 		public FieldInfo Field;
 		public string Key;
@@ -105,7 +105,7 @@ public static class JsonBaseModule
 	/// <summary>
 	/// The serialised members of type, base class fields first, cached.
 	/// </summary>
-	internal static Member[] MembersOf(Type type)
+	static Member[] MembersOf(Type type)
 	{
 		Member[] found;
 		if (membersByType.TryGetValue(type, out found))
@@ -175,12 +175,11 @@ public static class JsonBaseModule
 	/// <summary>
 	/// A value made of Hashtables, ArrayLists, strings, numbers, bools and nulls only.
 	/// </summary>
-	internal static object ToPlain(object value, int depth)
+	static object ToPlain(object value, int depth)
 	{
 		if (depth > MaxDepth)
 		{
-			throw new InvalidOperationException("JSON: nesting deeper than " + MaxDepth
-				+ " (a cycle?)");
+			throw new InvalidOperationException("JSON: nesting deeper than " + MaxDepth + " (a cycle?)");
 		}
 		if (value == null || value is string || value is bool || value.GetType().IsPrimitive)
 		{
@@ -227,7 +226,7 @@ public static class JsonBaseModule
 		return value;
 	}
 
-	internal static string Describe(object value)
+	static string Describe(object value)
 	{
 		if (value == null)
 		{

@@ -22,7 +22,7 @@ public static class JsonUtil
 		return (T)Build(typeof(T), hash);
 	}
 
-	public static JsonBase Build(Type type, IDictionary hash)
+	static JsonBase Build(Type type, IDictionary hash)
 	{
 		if (hash == null)
 		{

@@ -150,7 +150,7 @@ namespace Game.Tests
 		[Fact]
 		public void AMaintenanceReplyWithoutAnEndTimeShowsTheEmergencyMaintenanceText()
 		{
-			Pet(ToHome(RemoteWith("touch_do", "{\"status\": 503}")));
+			Pet(new GameRun(remote: true).Reply("touch_do", "{\"status\": 503}").Home());
 			Assert.Equal(DialogMessage.EmergencyMaintenance(), Label("g_dialog_2btn/_contentsLabel"));
 		}
 

@@ -2,8 +2,9 @@
 // client reaches as its HTTP proxy (so it gets the absolute URL and answers from the path alone). Each POST under
 // /game/ gets a JSON reply: status 200 and server_time now, then the request's own fields for echo/, else the fields
 // of <RepliesFolder>/<api>.json where that file exists ("touch/do" and "ticket/do/" read touch_do.json and
-// ticket_do.json); a reply file may carry another status. A GET is answered with the file of that path under
-// FilesFolder (the asset bundles a game/init/ reply's resource_path points at), else 404.
+// ticket_do.json); a reply file may carry another status, and one that is not JSON is served as it is. A GET is
+// answered with the file of that path under FilesFolder (the asset bundles a game/init/ reply's resource_path points
+// at), else 404.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -104,7 +105,13 @@ namespace StandInGameServer
 			else
 			{
 				string file = Path.Combine(RepliesFolder, api.Trim('/').Replace('/', '_') + ".json");
-				if (File.Exists(file)) fields = JsonNode.Parse(File.ReadAllText(file));
+				if (File.Exists(file))
+				{
+					// A file that is not JSON is served as it is (the client's InvalidFormat path).
+					string text = File.ReadAllText(file);
+					try { fields = JsonNode.Parse(text); }
+					catch (System.Text.Json.JsonException) { return text; }
+				}
 			}
 			if (fields is JsonObject o)
 				foreach (KeyValuePair<string, JsonNode> kv in o) reply[kv.Key] = kv.Value?.DeepClone();

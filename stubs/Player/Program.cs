@@ -54,6 +54,11 @@ namespace StandInPlayer
 			{ "DownloadTest", "LoadingTest" },
 		};
 
+		/// The four category tabs of a costume window: each one's button message sends OnChangeTab to the window, with
+		/// the tab itself (as NGUI's UIButtonMessage passes its own object).
+		static readonly string CostumeTabs = string.Join("|", Enumerable.Range(0, 4).Select(i => "tabObject" + i + ": UIImageButton, BoxCollider;"
+			+ "tabObject" + i + ": UIButtonMessage.target = ; tabObject" + i + ": UIButtonMessage.functionName = OnChangeTab"));
+
 		public static readonly Dictionary<string, string> Wiring = new Dictionary<string, string>
 		{
 			// What the scenes held that the game's code tells (see Engine.Wiring): array lengths by the highest index
@@ -71,10 +76,11 @@ namespace StandInPlayer
 			["gCostumeGetWindow.gridObject"] = "costume_get_window/anchor/offset/scroll_area/scroll_costume/grid: UIGrid",
 			// The category tabs: costume groups 1-4 (制服, 私服, 水着, メガネ) in the get window; move, study, girls,
 			// limited in the chart window.
-			["gCostumeGetWindow.tabObject"] = "4",
-			["gCostumeChartWindow.tabObject"] = "4",
-			// The change window's cell: a Costume, whose collider it turns on for a costume that can be worn.
-			["gCostumeChangeWindow.costumePrefab"] = "cos.prefab: Costume, BoxCollider",
+			["gCostumeGetWindow.tabObject"] = CostumeTabs,
+			["gCostumeChartWindow.tabObject"] = CostumeTabs,
+			// The change window's cell: a Costume, whose collider it turns on for a costume that can be worn, and whose
+			// button message (switched off while the change is sent) calls OnChangeClick.
+			["gCostumeChangeWindow.costumePrefab"] = "cos.prefab: Costume, BoxCollider, UIButtonMessage; : UIButtonMessage.functionName = OnChangeClick",
 			["Costume.costumeAtlas"] = "5",
 			// The charts, by heroin_master_id - 1: heroine 1's study chart, costume 3 then (a line) costume 4.
 			["gCostumeChartWindow.studyChartPrefab"] = "chart_study.prefab: Chart; : Chart.chartType = Study; : Chart.heroinID = 1;"
@@ -86,6 +92,7 @@ namespace StandInPlayer
 			["gDialogDetails.costumeAtlas"] = "5",
 			["sPresent"] = "present_window/anchor/offset/scroll_area/scroll_item/grid/: GridItemControl, UIGrid;"
 				+ "present_window/anchor/offset/scroll_area/scroll_item/grid2/: UIGrid; present_window/anchor/offset/scroll_area/scroll_item/grid2/pre_back_tana1:",
+			["sRanking"] = "ranking/anchor/offset/E/scroll_area/grid/: GridItemControl, UIGrid",
 			["GridItemControl.sourceItemObjects"] = "1",
 			// The pack shop: one banner per open pack in a grid, whose parent the window switches off and on again.
 			["gShopSelectWindow.packPrefab"] = "pack.prefab: PackBanner",
@@ -104,6 +111,16 @@ namespace StandInPlayer
 			// The present animation: its sparkle (1) and gauge-rise (0) events go to the gadget.
 			["gPresentsUse.animationObject"] = ": Animation 1 OnAnimationEvent@0.3(1) OnAnimationEvent@0.5(0)",
 			["sCardMix.mixPrefab"] = "mix.prefab: CardMix, Animation 1",
+			// The mix animation's two cards going in and the result card coming out.
+			["CardMix.cardA"] = "cardA: Card, UISprite",
+			["CardMix.cardB"] = "cardB: Card, UISprite",
+			["CardMix.cardResult"] = "cardResult: Card, UISprite",
+			// The two slots: each holds only the card put in it (named by its slot, 0 or 1) under its offset.
+			["gMixSet.cardA"] = "cardA; cardA/offset/",
+			["gMixSet.cardB"] = "cardB; cardB/offset/",
+			// The logo's clip (shorter than the player's two settling seconds): the fade-in ends (a tap counts from then),
+			// and the logo leaves at the clip's end.
+			["sGarvetraLogo"] = ": Animation starting_sequence 1.5 OnFinishFadeIn@0.5(0)",
 		};
 
 		readonly bool remote;
@@ -120,9 +137,11 @@ namespace StandInPlayer
 			BuildConstant.isLocalMode = !remote;
 			Server?.Dispose();
 			Server = remote ? new StandInGameServer.GameServer(Application.streamingAssetsPath) : null;
-			if (remote) Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
+			// The engine's WWW reaches the network only through this proxy: none in local mode.
+			Environment.SetEnvironmentVariable("http_proxy", remote ? Server.ProxyUrl : null);
 			foreach (var kv in ScenesByScript) Engine.SceneTable[kv.Key] = kv.Value;
 			foreach (var kv in Wiring) Engine.Wiring[kv.Key] = kv.Value;
+			Engine.FindObject = Find;
 		}
 
 		/// Loads the first scene, then runs that many frames, or (when negative) until it is stable.
@@ -313,6 +332,19 @@ namespace StandInPlayer
 						if (phase == TouchPhase.Began) Input.SetMouse(0, true);
 						if (phase == TouchPhase.Ended) Input.SetMouse(0, false);
 						Engine.Step();
+						break;
+					}
+					case "gui":
+					{
+						string text = string.Join(" ", w.Skip(1));
+						GUI.Press(text);
+						Engine.Step();
+						if (!GUI.PressPending) Settle();
+						else
+						{
+							Out.WriteLine("no GUI button: " + text);
+							GUI.Press(null);
+						}
 						break;
 					}
 					case "tree": Out.Write(Tree(w.Length > 1 ? w[1] : null)); break;

@@ -1,4 +1,4 @@
-// Stand-ins for WWW (real HTTP through HttpClient, honouring http_proxy; file:// reads files), asset
+// Stand-ins for WWW (real HTTP through HttpClient, only through http_proxy; file:// reads files), asset
 // bundles (a zip archive: "<name>.prefab" entries are blank prefabs, other entries are TextAssets),
 // Caching, and prefabs loaded from Resources ("<path>.prefab": one line per object, "a/b: UILabel, UISprite",
 // or per serialized value, "a/b: UIAtlas.spriteList = x, y").
@@ -20,6 +20,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();
 		readonly Task<(byte[] body, string error)> task;
 		readonly string cacheFile;
+		readonly int madeAt = Time.frameCount;
 		AssetBundle bundle;
 
 		public string url { get; }
@@ -50,9 +51,7 @@ namespace UnityEngine
 			{
 				if (!clients.TryGetValue(proxy, out HttpClient c))
 				{
-					var handler = new HttpClientHandler();
-					if (proxy.Length > 0) { handler.Proxy = new WebProxy(proxy) { BypassProxyOnLocal = false }; handler.UseProxy = true; }
-					else handler.UseProxy = false;
+					var handler = new HttpClientHandler { Proxy = new WebProxy(proxy) { BypassProxyOnLocal = false }, UseProxy = true };
 					c = new HttpClient(handler) { Timeout = System.Threading.Timeout.InfiniteTimeSpan }; // WWW has no time limit of its own
 					clients[proxy] = c;
 				}
@@ -70,6 +69,9 @@ namespace UnityEngine
 					? (File.ReadAllBytes(path), (string)null)
 					: (new byte[0], "Couldn't open file " + path));
 			}
+			// With no proxy (the game-server stand-in) nothing is sent: no request leaves the machine.
+			if ((Environment.GetEnvironmentVariable("http_proxy") ?? "").Length == 0)
+				return Task.FromResult((new byte[0], "Cannot connect to destination host"));
 			return Task.Run(async () =>
 			{
 				try
@@ -98,8 +100,9 @@ namespace UnityEngine
 			});
 		}
 
-		/// True once the answer is there; a poll waits a little for it, so frames do not outrun the network.
-		public bool isDone { get { return task.IsCompleted || task.Wait(2000); } }
+		/// True once the answer is there, at the earliest on the frame after the one that made it; a poll waits a
+		/// little for it, so frames do not outrun the network.
+		public bool isDone { get { return Time.frameCount > madeAt && (task.IsCompleted || task.Wait(2000)); } }
 
 		internal void Touch() { }
 

@@ -1,5 +1,5 @@
 // Stand-ins for the engine's built-in components (Animation, colliders, Camera, ParticleSystem), Physics,
-// Material/Shader and the immediate-mode GUI (nothing is drawn: buttons are never pressed).
+// Material/Shader and the immediate-mode GUI (nothing is drawn: a button is pressed only by the player's command).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -189,14 +189,17 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray, out hit); }
 	}
 
+	/// Plays for its duration (Unity's default 5 s) in simulated time, or until stopped when it loops.
 	public sealed class ParticleSystem : Component
 	{
 		bool playing;
-		public void Play() { playing = true; }
+		float endsAt;
+		public void Play() { playing = true; endsAt = Time.time + duration; }
 		public void Stop() { playing = false; }
 		public void Clear() { }
-		public bool isPlaying { get { return playing; } }
+		public bool isPlaying { get { return playing && (loop || Time.time < endsAt); } }
 		public bool loop { get; set; }
+		public float duration { get; set; } = 5f;
 	}
 
 	public sealed class Shader : Object
@@ -236,12 +239,27 @@ namespace UnityEngine
 
 	public sealed class GUILayoutOption { }
 
-	/// Immediate-mode GUI: nothing is drawn and no button is ever pressed.
+	/// Immediate-mode GUI: nothing is drawn; a button reports a press once after Press(its text) (the player's command).
 	public class GUI
 	{
+		static string pressed;
+
+		/// The button with that text reports a press the next time it is drawn.
+		public static void Press(string text) { pressed = text; }
+
+		/// True while a press waits for its button.
+		public static bool PressPending { get { return pressed != null; } }
+
+		internal static bool Pressed(string text)
+		{
+			if (text != pressed) return false;
+			pressed = null;
+			return true;
+		}
+
 		public static GUISkin skin { get; set; } = new GUISkin();
-		public static bool Button(Rect position, string text) { return false; }
-		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+		public static bool Button(Rect position, string text) { return Pressed(text); }
+		public static bool Button(Rect position, string text, GUIStyle style) { return Pressed(text); }
 		public static void Label(Rect position, string text) { }
 		public static void Box(Rect position, string text) { }
 	}
@@ -258,7 +276,7 @@ namespace UnityEngine
 		public static void EndScrollView() { }
 		public static void Box(string text, params GUILayoutOption[] options) { }
 		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
 		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
 		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }

@@ -30,16 +30,21 @@ namespace UnityEngine
 		/// What scenes held that the engine cannot tell (the player's short table). By "Class.field": for an array,
 		/// the number of blank elements ("7"); for an object, its path under the script's object and the components
 		/// it held ("hit_box: BoxCollider 400 600", a box of that width and height). By "Class": objects under the
-		/// script's object ("a/b: Animation 0.3", several joined by ';'). "Animation N" is an animation whose default
-		/// clip of N seconds plays automatically, with events "Function@time(int)" after N. An empty path is the
-		/// script's own object; any other object so described holds only the components named (GetComponent adds no
-		/// blank one), and with a path ending in '/' only the children named or made at run time (Transform.Find
-		/// makes no blank ones under it). A field's object whose path ends in ".prefab" ("card.prefab: Card") is a
-		/// prefab, kept out of the scene (its scripts wake only in the copies made by Instantiate); further objects
-		/// under it follow after ';' ("card.prefab: Card; move: UISprite"). "Type.member = a, b" after a path sets a
-		/// serialized value (an object by its path under the prefab). An array whose entry is not a count holds the
-		/// objects so described, separated by '|'. Other arrays are empty, other objects blank.
+		/// script's object ("a/b: Animation 0.3", several joined by ';', as further objects of a field's object are).
+		/// "Animation [clip] N" is an animation whose default clip (named "default" unless named) of N seconds plays
+		/// automatically, with events "Function@time(int)" after N. An empty path is the script's own object; any
+		/// other object so described holds only the components named (GetComponent adds no blank one), and with a
+		/// path ending in '/' only the children named or made at run time (Transform.Find makes no blank ones under
+		/// it). A field's object whose path ends in ".prefab" ("card.prefab: Card") is a prefab, kept out of the
+		/// scene (its scripts wake only in the copies made by Instantiate); further objects under it follow after ';'
+		/// ("card.prefab: Card; move: UISprite"). "Type.member = a, b" after a path sets a serialized value (an object
+		/// by its path under the prefab, else under the script's object; an empty path is that object itself). An
+		/// array whose entry is not a count holds the objects so described, separated by '|'. Other arrays are
+		/// empty, other objects blank.
 		public static readonly Dictionary<string, string> Wiring = new Dictionary<string, string>();
+
+		/// The object a path names, for a message's text argument where its handler takes a GameObject (the player's paths).
+		public static Func<string, GameObject> FindObject = GameObject.Find;
 
 		/// Makes the objects every scene holds besides its own (the player's UI root); run on each LoadLevel.
 		public static Action SceneSetup;
@@ -285,7 +290,12 @@ namespace UnityEngine
 		{
 			string[] objects = description.Split(';');
 			string head = objects[0].Split(':')[0].Trim();
-			if (!head.EndsWith(".prefab")) return Wired(mb.transform, description, null);
+			if (!head.EndsWith(".prefab"))
+			{
+				GameObject first = Wired(mb.transform, objects[0], mb.gameObject);
+				foreach (string part in objects.Skip(1)) Wired(mb.transform, part, mb.gameObject);
+				return first;
+			}
 			// A prefab: built inactive, then taken out of the scene, as Prefabs.Build does.
 			var prefab = new GameObject(head.Substring(0, head.Length - ".prefab".Length));
 			prefab.SetActiveQuiet(false);
@@ -296,22 +306,24 @@ namespace UnityEngine
 			return prefab;
 		}
 
-		static GameObject Wired(Transform under, string description, GameObject prefab)
+		/// One object under a script's object or a prefab (root: where an object value's path starts).
+		static GameObject Wired(Transform under, string description, GameObject root)
 		{
 			string[] parts = description.Split(new[] { ':' }, 2);
 			string path = parts[0].Trim();
 			GameObject go = under.Make(path.TrimEnd('/'), false).gameObject;
 			go.described = path.Length > 0;
 			go.childrenDescribed = path.EndsWith("/");
-			if (parts.Length > 1 && parts[1].Contains('=')) Prefabs.SetMember(prefab?.name, go, parts[1], prefab);
+			if (parts.Length > 1 && parts[1].Contains('=')) Prefabs.SetMember(root.name, go, parts[1], root);
 			else if (parts.Length > 1)
 				foreach (string[] type in parts[1].Split(',').Select(x => x.Trim().Split(' ')).Where(x => x[0].Length > 0))
 				{
 					Component c = go.FindComponent(FindType(type[0])) ?? go.AddComponent(type[0]);
-					float[] args = type.Skip(1).TakeWhile(x => !x.Contains('@')).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+					string clip = type.Length > 1 && !float.TryParse(type[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? type[1] : "default";
+					float[] args = type.Skip(clip == "default" ? 1 : 2).TakeWhile(x => !x.Contains('@')).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
 					if (c is Animation anim && args.Length > 0)
 					{
-						anim.clip = new AnimationClip { name = "default", length = args[0] };
+						anim.clip = new AnimationClip { name = clip, length = args[0] };
 						foreach (string e in type.Where(x => x.Contains('@')))
 						{
 							// "Function@time(int)"
@@ -410,6 +422,7 @@ namespace UnityEngine
 					{
 						Type pt = m.GetParameters()[0].ParameterType;
 						object v = value;
+						if (v is string path && pt == typeof(GameObject)) v = FindObject(path);
 						if (v != null && !pt.IsInstanceOfType(v) && v is IConvertible) v = Convert.ChangeType(v, pt);
 						if (v == null && pt.IsValueType) v = Activator.CreateInstance(pt);
 						args = new[] { v };

@@ -63,7 +63,9 @@ namespace Game.Tests
 			Directory.CreateDirectory(run.DataFolder);
 			using (var z = ZipFile.Open(zip, ZipArchiveMode.Create))
 				using (var w = new StreamWriter(z.CreateEntry("sdinstall_x").Open())) w.Write("sd_x,B\n");
-			AssetBundle bundle = new WWW("file://" + zip).assetBundle;
+			var www = new WWW("file://" + zip);
+			Engine.Step(); // a WWW is done on a later frame
+			AssetBundle bundle = www.assetBundle;
 			var info = new AssetBundleInfo { revision = 1 };
 			info.Set("sdinstall_x", 1);
 			info.SetBgm();

@@ -53,7 +53,7 @@ namespace Game.Tests
 			var run = ToMenu().Do("send s_menu OnRanking");
 			Assert.Equal("s_ranking", Current);
 			Assert.True(Find("s_ranking/ranking").activeSelf);
-			Assert.Null(Find("s_ranking/ranking/anchor"));
+			Assert.Null(Find("s_ranking/ranking/anchor/offset/D"));
 			run.Do("send s_ranking OnCloseClick");
 			Assert.Equal("s_menu", Current);
 		}

@@ -92,7 +92,10 @@ namespace StandInPlayer
 			["gDialogDetails.costumeAtlas"] = "5",
 			["sPresent"] = "present_window/anchor/offset/scroll_area/scroll_item/grid/: GridItemControl, UIGrid;"
 				+ "present_window/anchor/offset/scroll_area/scroll_item/grid2/: UIGrid; present_window/anchor/offset/scroll_area/scroll_item/grid2/pre_back_tana1:",
-			["sRanking"] = "ranking/anchor/offset/E/scroll_area/grid/: GridItemControl, UIGrid",
+			// The ranking rows: a grid of copies of one source row, whose bar sprite takes the rank's bar from its atlas.
+			["sRanking"] = "ranking/anchor/offset/E/scroll_area/grid/: GridItemControl, UIGrid;"
+				+ "ranking/bars: UIAtlas.spriteList = ranking_bar_01, ranking_bar_02, ranking_bar_03, ranking_bar_04, ranking_bar_05;"
+				+ "ranking/anchor/offset/E/scroll_area/grid/sourceItemObjects0/ranking_bar_01: UISprite.atlas = ranking/bars",
 			["GridItemControl.sourceItemObjects"] = "1",
 			// The pack shop: one banner per open pack in a grid, whose parent the window switches off and on again.
 			["gShopSelectWindow.packPrefab"] = "pack.prefab: PackBanner",

@@ -37,6 +37,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RemoteDownloadTestRetriesTheIndexOnceAFrame()
+		{
+			var run = new GameRun(remote: true);
+			AssetBundleLoader.SetBundleURLRoot(null); // unset, as in a new process
+			run.Session.Start("boot_menu", 0);
+			run.Do("send boot_menu Method8");
+			int errors = Engine.ErrorCount;
+			run.Do("frames 10");
+			Assert.Equal(errors + 10, Engine.ErrorCount); // the index URL has no root: one failed try a frame
+			Assert.False(run.Session.Run("quit"));
+		}
+
+		[Fact]
 		public void LoaderReportsAMissingBundleAndLoadsNothingFromIt()
 		{
 			new GameRun().Start("g_status");

@@ -52,9 +52,10 @@ namespace Game.Tests
 			var run = Home().Menu("btn_6");
 			// Three exchanges: costumes 1 and 4 under the first tab (制服), costume 2 under the second (私服).
 			Assert.True(Active("grid/cos_1_0001") && Active("grid/cos_1_0004") && !Active("grid/cos_1_0002"));
-			run.Press("g_costume_get_window", "OnChangeTab", gCostumeGetWindow.GetInstance().tabObject[1]);
+			run.Tap("g_costume_get_window/tabObject1");
 			Assert.True(!Active("grid/cos_1_0001") && !Active("grid/cos_1_0004") && Active("grid/cos_1_0002"));
-			run.Press("g_costume_get_window", "OnChangeTab", gCostumeGetWindow.GetInstance().tabObject[0]);
+			run.Do("send g_costume_get_window OnChangeTab g_costume_get_window/tabObject0");
+			Assert.True(Active("grid/cos_1_0001") && !Active("grid/cos_1_0002"));
 
 			// Costume 4 needs 2 move; the heroine has none.
 			run.Press("grid/cos_1_0004", "OnGetClick");
@@ -108,10 +109,11 @@ namespace Game.Tests
 			Assert.False(StandInPlayer.Session.Find("gridObject/cos_0004").GetComponent<Collider>().enabled); // not owned
 			run.Press("gridObject/cos_0003", "OnChangeClick"); // worn already: nothing
 			Assert.Null(gDialogDetails.GetInstance());
-			run.Press("gridObject/cos_0001", "OnChangeClick").Press("g_dialog_details", "OnNoClick");
+			run.Tap("gridObject/cos_0001").Press("g_dialog_details", "OnNoClick");
 			Assert.Equal(3, Heroine.costume_id);
-			run.Press("gridObject/cos_0001", "OnChangeClick").Press("g_dialog_details", "OnYesClick");
+			run.Tap("gridObject/cos_0001").Press("g_dialog_details", "OnYesClick");
 			Assert.Equal(1, Heroine.costume_id);
+			Assert.False(run.Logged("component name:UIButtonMessage")); // switched off on the cell while the change is sent
 			Assert.True(run.Logged("AssetBundleLoad:True, name=chr01_001"));
 			Assert.Equal("00/28", Label("g_status/_voiceLabel")); // the voices of costume 1
 			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
@@ -147,7 +149,7 @@ namespace Game.Tests
 		{
 			var run = Home().Menu("btn_8");
 			Assert.Null(run.Chart()); // the first tab has no chart for this heroine
-			run.Press("g_costume_chart_window", "OnChangeTab", gCostumeChartWindow.GetInstance().tabObject[1]);
+			run.Tap("g_costume_chart_window/tabObject1");
 			ChartCostume[] nodes = run.Chart().GetComponentsInChildren<ChartCostume>();
 			ChartCostume owned = nodes.Single(n => n.costumeID == 3), next = nodes.Single(n => n.costumeID == 4);
 			Assert.True(owned.transform.Find("foot1").gameObject.activeSelf);

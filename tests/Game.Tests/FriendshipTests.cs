@@ -175,6 +175,9 @@ namespace Game.Tests
 				Assert.InRange(minutes, 10 * n - 1, 10 * n);
 				Assert.Equal(tickets + n, Player.GetInstance().GetTicketCount());
 				Assert.False(StandInPlayer.Session.Find("s_naderu/_get_window").activeSelf);
+				// The hearts' particles end after their duration, and the copies go.
+				run.Do("wait 2");
+				Assert.DoesNotContain("temp_heart_", run.Tree("s_naderu"));
 			}
 		}
 

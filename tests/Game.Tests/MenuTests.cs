@@ -87,8 +87,6 @@ namespace Game.Tests
 			Assert.Equal(0, Engine.ErrorCount);
 		}
 
-		/// The rows (grid cells with tied ranks and the top-three bars) are not built here: the grid's GridItemControl
-		/// is a game script the scene would have held, and the stand-in supplies none.
 		[Fact]
 		public void RemoteRankingReplyGivesTheSortedHeroineTabsYourRankAndTheWeekButtons()
 		{
@@ -105,6 +103,15 @@ namespace Game.Tests
 			Assert.False(Find("s_ranking/ranking/anchor/offset/B/btn_0").GetComponent<Collider>().enabled);
 			Assert.True(Find("s_ranking/ranking/anchor/offset/B/btn_1").GetComponent<Collider>().enabled);
 			Assert.True(Find("s_ranking/ranking/anchor/offset/B/btn_1").activeSelf);
+			// The rows of the first heroine (50, 50, 40, 30, 20): tied ranks, the top-three bars, then the stripes.
+			for (int i = 0; i < 5; i++)
+			{
+				GameObject row = Find("s_ranking/ranking/anchor/offset/E/scroll_area/grid/item_slotx_000" + i);
+				Assert.Equal(new[] { "1位 PT", "1位 PT", "3位 PT", "4位 PT", "5位 PT" }[i], row.transform.Find("label_a").GetComponent<UILabel>().text);
+				Assert.Equal(new[] { "50", "50", "40", "30", "20" }[i], row.transform.Find("label_b").GetComponent<UILabel>().text);
+				Assert.Equal("ranking_bar_0" + new[] { 1, 1, 3, 4, 5 }[i], row.transform.Find("ranking_bar_01").GetComponent<UISprite>().spriteName);
+			}
+			Assert.Equal(0, Engine.ErrorCount);
 		}
 
 		[Fact]

@@ -178,6 +178,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AReplyFileThatIsNotJsonShowsTheInvalidFormatDialog()
+		{
+			Pet(ToHome(RemoteWith("touch_do", "maintenance")));
+			Assert.Equal("通信エラーが発生しました。\n(InvalidFormat)", Label("g_dialog_2btn/_contentsLabel"));
+		}
+
+		[Fact]
 		public void RepliesMapToStatusesAndDialogTexts()
 		{
 			new GameRun(remote: true).Start("s_title");
@@ -256,6 +263,16 @@ namespace Game.Tests
 			Assert.True(run.Logged("A:Finish") && run.Logged("B:Finish"));
 			Assert.Contains(Engine.Log, l => l.Contains("APIレスポンス") && l.Contains("\"test\":100") && l.Contains("3階層目"));
 			Assert.Equal(3, Server.Requests.Count(r => r == "POST /game/echo/"));
+		}
+
+		[Fact]
+		public void RequestTestWithoutRemoteReachesNoHost()
+		{
+			var run = new GameRun().Start("s_title");
+			new GameObject("request_test").AddComponent<RequestTest>();
+			RunUntil(() => run.CountLogged("失敗したらしい") == 2);
+			Assert.True(run.Logged("SetResponse Cannot connect to destination host"));
+			Assert.Null(Server);
 		}
 
 		[Fact]

@@ -14,6 +14,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LogoTakesATapOnlyAfterItsFadeIn()
+		{
+			var run = new GameRun();
+			run.Session.Start("s_garvetra_logo", 0);
+			run.Do("frames 10").Do("touch ended 10 10").Do("frames 2");
+			Assert.DoesNotContain("s_title", Engine.LevelRequests);
+			run.Do("wait 0.5").Do("touch ended 10 10");
+			Assert.Equal(new[] { "s_garvetra_logo", "s_title" }, Engine.LevelRequests);
+		}
+
+		[Fact]
 		public void BootMenuWaitsForTheSoundDriverThenHandsOverToTheLogo()
 		{
 			new GameRun().Start("boot_menu");

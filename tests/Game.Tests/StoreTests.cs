@@ -309,9 +309,9 @@ namespace Game.Tests
 		{
 			var run = new GameRun().Start("NisekoiIAPTest");
 			Assert.True(run.Logged("products.Length == 0")); // nothing left over; ready
-			PLPurchase.Instance.Purchase("nisekoi.test.iap.cons"); // its "Buy Coins" button
-			run.Do("wait 1");
-			Assert.True(run.Logged("Failed!! = __UNKNOWN__PRODUCT__"));
+			run.Do("gui Buy Coins").Do("wait 1");
+			Assert.Contains("Failed!! = __UNKNOWN__PRODUCT__", (string)typeof(NisekoiPurchaseTest).GetField("rawlog",
+				BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<NisekoiPurchaseTest>()));
 			OpenIAB.TestMakePurchasesSucceed = true;
 			PLPurchase.Instance.Purchase("nisekoi.test.iap.cons");
 			run.Do("wait 2");

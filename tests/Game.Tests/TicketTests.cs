@@ -317,6 +317,8 @@ namespace Game.Tests
 				Card[] cards = Cards(w);
 				Tap(run, cards[0]);
 				Assert.Equal("2枚目を選んでください", mixSet.mixNavigateLabel.text);
+				// Mix with one card: nothing (and the second slot stays free for its card).
+				if (round == 1) Assert.False(run.Do("send g_mix_set OnMixClick").Logged("mix result"));
 				// A card already in a slot cannot be picked again; tapping it in the slot puts it back.
 				Assert.StartsWith("not clickable", Tap(run, cards[0]));
 				run.Do("tap g_mix_set/cardA/offset/0");
@@ -340,6 +342,10 @@ namespace Game.Tests
 				Assert.Equal(count - 1, Player.GetInstance().GetTicketCount());
 				TicketData made = PlayerData.GetDatasToArray<TicketData>().OrderBy(t => t.ticket_data_id).Last();
 				Assert.True(run.Logged("mix result, cardid=" + made.ticket_master_id));
+				// The animation shows both cards going in and the result coming out.
+				CardMix shown = UnityEngine.Object.FindObjectOfType<CardMix>();
+				Assert.Equal(new[] { cards[0].master, cards[1].master }, new[] { shown.cardA.master, shown.cardB.master });
+				Assert.Equal(made.ticket_master_id, shown.cardResult.master.ticket_master_id);
 				// The mix animation plays until skipped, then a touch goes on.
 				Assert.True(scene.skipObject.activeSelf);
 				run.Do("send s_card_mix OnSkipClick");

@@ -37,6 +37,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RemoteDownloadTestRetriesTheIndexOnceAFrame()
+		{
+			var run = new GameRun(remote: true);
+			AssetBundleLoader.SetBundleURLRoot(null); // unset, as in a new process
+			run.Session.Start("boot_menu", 0);
+			run.Do("send boot_menu Method8");
+			int errors = run.CountLogged("[error]");
+			run.Do("frames 10");
+			Assert.Equal(errors + 10, run.CountLogged("[error]")); // the index URL has no root: one failed try a frame
+			Assert.False(run.Session.Run("quit"));
+		}
+
+		[Fact]
 		public void LoaderReportsAMissingBundleAndLoadsNothingFromIt()
 		{
 			new GameRun().Start("g_status");
@@ -63,7 +76,9 @@ namespace Game.Tests
 			Directory.CreateDirectory(run.DataFolder);
 			using (var z = ZipFile.Open(zip, ZipArchiveMode.Create))
 				using (var w = new StreamWriter(z.CreateEntry("sdinstall_x").Open())) w.Write("sd_x,B\n");
-			AssetBundle bundle = new WWW("file://" + zip).assetBundle;
+			var www = new WWW("file://" + zip);
+			Engine.Step(); // a WWW is done on a later frame
+			AssetBundle bundle = www.assetBundle;
 			var info = new AssetBundleInfo { revision = 1 };
 			info.Set("sdinstall_x", 1);
 			info.SetBgm();

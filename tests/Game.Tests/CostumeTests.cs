@@ -129,7 +129,7 @@ namespace Game.Tests
 			Assert.True(Position("cos_0_0004") < Position("cos_1_0001"));
 
 			// A new start reads the file (the table in memory emptied, as in a new process).
-			typeof(CostumeFavorite).GetField("favohash", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Hashtable());
+			SetStatic(typeof(CostumeFavorite), "favohash", new Hashtable());
 			run.Press("g_costume_get_window", "OnWindowClose").Menu("btn_6");
 			Assert.True(StandInPlayer.Session.Find("grid/cos_0_0004/favoriteCheckBox").GetComponent<UICheckbox>().isChecked);
 			run.Tap("grid/cos_0_0004/favoriteCheckBox");

@@ -11,6 +11,7 @@ public class RequestTest : MonoBehaviour
 {
     public void Start()
     {
+        DataManager.Init(BuildConstant.isLocalMode, BuildConstant.isLocalMode);
         PatternA();
         StartCoroutine(PatternB());
     }

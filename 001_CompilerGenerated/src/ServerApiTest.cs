@@ -14,6 +14,7 @@ public class ServerApiTest : MonoBehaviour
     {
         // Uses a separate test save file, which CoRun deletes at the end.
         PlayerData.Load(Constant.AssetSavePath + "PlayerDataTest.bytes");
+        DataManager.Init(BuildConstant.isLocalMode, BuildConstant.isLocalMode);
         ExtensionsModule.StartCoroutine(this, CoRun);
     }
 

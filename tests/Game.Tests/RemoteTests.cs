@@ -250,8 +250,7 @@ namespace Game.Tests
 		[Fact]
 		public void RequestTestEchoesItsNestedFieldsAndRetriesThroughTheQueue()
 		{
-			var run = new GameRun(remote: true).Start("s_title");
-			new GameObject("request_test").AddComponent<RequestTest>();
+			var run = new GameRun(remote: true).Start("request_test");
 			RunUntil(() => run.Logged("B:RetryFinish") && run.CountLogged("成功したらしい") == 3);
 			Assert.True(run.Logged("A:Finish") && run.Logged("B:Finish"));
 			Assert.Contains(Engine.Log, l => l.Contains("APIレスポンス") && l.Contains("\"test\":100") && l.Contains("3階層目"));
@@ -261,15 +260,7 @@ namespace Game.Tests
 		[Fact]
 		public void ServerApiTestInitialisesAndTouchesThroughTheServer()
 		{
-			var run = new GameRun(remote: true).Start("s_title");
-			// Its Start first loads PlayerDataTest.bytes, which with saving switched off empties the store (no UserData
-			// left to send): the two requests are run here as Start would run them after that.
-			var holder = new GameObject("server_api_test");
-			holder.SetActive(false);
-			var test = holder.AddComponent<ServerApiTest>();
-			var host = new GameObject("host").AddComponent<NullBehaviour>();
-			host.StartCoroutine(Both());
-			IEnumerator Both() { yield return host.StartCoroutine(test.InitGameTest()); yield return host.StartCoroutine(test.DoTouchTest()); }
+			var run = new GameRun(remote: true).Start("server_api_test");
 			RunUntil(() => run.CountLogged("成功したらしい") == 2);
 			Assert.True(run.Logged("ApiInitGame:成功したらしい") && run.Logged("ApiDoTouch:成功したらしい"));
 			Assert.Equal(new[] { "POST /game/game/init/", "POST /game/touch/do" }, Server.Requests);

@@ -469,34 +469,40 @@ public class Player : AppBehaviour
         switch (item_master_id)
         {
             case 3:
-                heroin_data.action_value = Math.Min(heroin_data.action_value + (int) (heroin_data.action_max / 2), heroin_data.action_max);
+                heroin_data.action_full_recovery_date = DateUtil.Parse(heroin_data.action_full_recovery_date).AddSeconds(-(heroin_data.action_max / 2) * 1800).ToString("yyyy-MM-dd HH:mm:ss zzz");
                 break;
             case 4:
                 GetInstance().RecoverActionMax();
                 break;
             case 1:
-                heroin_data.fureai_value = Math.Min((int) (heroin_data.fureai_value + (int) (heroin_data.fureai_max / 2)), heroin_data.fureai_max );
+                heroin_data.fureai_full_recovery_date = DateUtil.Parse(heroin_data.fureai_full_recovery_date).AddSeconds(-(heroin_data.fureai_max / 2) * 600).ToString("yyyy-MM-dd HH:mm:ss zzz");
                 break;
             case 2:
                 GetInstance().RecoverFureaiMax();
                 break;
             case 5:
                 heroin_data.boost_move_enddate = DateUtil.DateTimeFromServerNow.AddSeconds((600)).ToString();
+                heroin_data.boost_move_item_id = item_master_id;
                 break;
             case 12:
                 heroin_data.boost_move_enddate = DateUtil.DateTimeFromServerNow.AddSeconds((900)).ToString();
+                heroin_data.boost_move_item_id = item_master_id;
                 break;
             case 6:
                 heroin_data.boost_study_enddate = DateUtil.DateTimeFromServerNow.AddSeconds((600)).ToString();
+                heroin_data.boost_study_item_id = item_master_id;
                 break;
             case 13:
                 heroin_data.boost_study_enddate = DateUtil.DateTimeFromServerNow.AddSeconds((900)).ToString();
+                heroin_data.boost_study_item_id = item_master_id;
                 break;
             case 7:
                 heroin_data.boost_girls_enddate = DateUtil.DateTimeFromServerNow.AddSeconds((600)).ToString();
+                heroin_data.boost_girls_item_id = item_master_id;
                 break;
             case 14:
                 heroin_data.boost_girls_enddate = DateUtil.DateTimeFromServerNow.AddSeconds((900)).ToString();
+                heroin_data.boost_girls_item_id = item_master_id;
                 break;
             case 8:
                 heroin_data.ChangeMoodType(4);

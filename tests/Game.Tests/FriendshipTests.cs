@@ -204,7 +204,8 @@ namespace Game.Tests
 				Assert.Equal(Voice(HeroinMetadata.Heroins[heroine.heroin_master_id].SystemVoiceIDs[6][heroine.mood_type]).voice_text, Label("g_talk_balloon/_textLabel"));
 				CloseBalloon(run);
 				Assert.Equal(0, ItemCount(item));
-				if (item == 2) Assert.Equal(10, heroine.GetFureaiValueWithRecoveryDate());
+				// The full item refills the gauge, the half one (from none left) brings it to half.
+				Assert.Equal(item == 2 ? "10/10" : "5/10", Label("g_parameter/fureaiLabel"));
 				Assert.True(StandInPlayer.Session.Find("s_naderu/_hand").activeSelf);
 			}
 			// Without them the shop is offered; no keeps the scene.
@@ -265,6 +266,12 @@ namespace Game.Tests
 				Assert.True(done);
 			}
 			Assert.True(run.Logged("DereDere!!"));
+			// Item 5 starts the move boost: its timer shows the item's ten minutes.
+			give(5);
+			run.Session.Settle();
+			CloseBalloon(run);
+			Assert.True(StandInPlayer.Session.Find("g_parameter/moveBoost").activeSelf);
+			Assert.Equal("10", Label("g_parameter/moveBoostLabel"));
 			// A present that would not change her mood is refused; one she no longer has is reported.
 			PlayerData.AddData(new ItemData { item_data_id = player.GetItemDataNewDataId(), item_master_id = 8, status = 1 });
 			Assert.False(Player.CheckItemPresent(8));

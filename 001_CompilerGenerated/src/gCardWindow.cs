@@ -1038,7 +1038,7 @@ public class gCardWindow : GadgetBase
 		response.HeroinDataUpdate = JsonUtil.BuildFromString<HeroinDataUpdate>("{}");
 		
 		// APを消費して、フレを1上げる
-		response.HeroinDataUpdate.action_value = heroin.action_value - 1;
+		heroin.AddActionValue(-1);
 		response.HeroinDataUpdate.friendship_value = heroin.friendship_value + 1;
 		
 		// レベルアップ
@@ -1048,8 +1048,8 @@ public class gCardWindow : GadgetBase
 		if (female_boost && response.HeroinDataUpdate.friendship_value.HasValue && nextLevelMaster.need_friendship_value <= response.HeroinDataUpdate.friendship_value.Value) {
 			response.LevelUpFlag = true;
 			response.HeroinDataUpdate.lv = nextLevelMaster.heroin_lv;
-			response.HeroinDataUpdate.fureai_value = 10;
-			response.HeroinDataUpdate.action_value = nextLevelMaster.action_max; // レベルアップで回復
+			heroin.FureaiRecoveryFull();
+			heroin.ActionRecoveryFull(); // レベルアップで回復
 		}
 		
 		// パラメータ上限

@@ -217,6 +217,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EachTicketTakesOneActionPointAndWithNoneLeftTheRecoveryItemIsOffered()
+		{
+			var run = Home();
+			var w = OpenCardWindow(run, "g_under_buttons", "OnAction");
+			for (int left = 9; left >= 0; left--)
+			{
+				Tap(run, Cards(w)[0]);
+				// A ticket for a stat at its cap asks first.
+				if (GameObject.Find("g_dialog_2btn")) Dialog(run, DialogMessage.TicketUseParameterLimitOver(), "OnYes");
+				Assert.Equal(left + "/10", HomeTests.Label("g_parameter/actionLabel").text);
+			}
+			Tap(run, Cards(w)[0]);
+			Dialog(run, DialogMessage.EmptyActionPowerToPresent("item4"), "OnNo");
+			Assert.Equal(20, Player.GetInstance().GetTicketCount());
+		}
+
+		[Fact]
 		public void ATicketThatFillsTheGaugeRaisesTheLevelWithItsDialog()
 		{
 			var run = Home();

@@ -133,7 +133,7 @@ public class sCardPackBuy : SceneBase
 		gDialog2btn.Open1btnDialog(DialogTitle.Error, DialogMessage.DateLimitOver(), null);
 		yield return StartCoroutine(gDialog2btn.StartCloseWait());
 		gUnderButtons.DecHitGuard();
-		mState = sCardPackBuy.PackBuyState.ShopSelect;
+		StartScene();
 	}
 
 	internal IEnumerator OnPurseaseEnd(bool purchase_succese, ApiBuyTicket request)
@@ -182,7 +182,7 @@ public class sCardPackBuy : SceneBase
 			}
 			else
 			{
-				mState = sCardPackBuy.PackBuyState.ShopSelect;
+				StartScene();
 			}
 		}
 	}

@@ -215,7 +215,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PackShopListsOpenPacksWithYenPricesAndABannerTapEndsUnpaid()
+		public void PackShopListsOpenPacksWithYenPricesAndABannerTapEndsUnpaidThenTheShopOpensAgain()
 		{
 			var run = ToPackShop();
 			string grid = "scroll_pack/grid/";
@@ -230,6 +230,21 @@ namespace Game.Tests
 			Assert.True(run.Logged("OpenIAB: purchase failed"));
 			Assert.Equal("購入に失敗しました。", Dialog());
 			Assert.Equal(tickets, Count<TicketData>());
+			// Closing the dialog shows the banners again (as a pack whose sale ended after listing does), and a second
+			// try goes through.
+			run.Do("send g_dialog_2btn OnOk");
+			TicketPackMaster pack1 = StandInPlayer.Session.Find(grid + "pack_0001").GetComponent<PackBanner>().master;
+			string end = pack1.enddate;
+			pack1.enddate = "2000-01-01 00:00:00";
+			run.Do("send pack_0001 OnBannerClick");
+			Birthday(run, Adult);
+			Assert.Equal(DialogMessage.DateLimitOver(), Dialog());
+			run.Do("send g_dialog_2btn OnOk");
+			pack1.enddate = end;
+			OpenIAB.TestMakePurchasesSucceed = true;
+			run.Do("send pack_0002 OnBannerClick");
+			Birthday(run, Adult);
+			Assert.Equal(tickets + 10, Count<TicketData>());
 		}
 
 		[Fact]

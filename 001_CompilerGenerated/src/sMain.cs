@@ -416,6 +416,7 @@ public class sMain : SceneBase
 			if (request.IsUpdateRequest)
 			{
 				sTitle.ChangeScene();
+				yield break;
 			}
 		}
 		

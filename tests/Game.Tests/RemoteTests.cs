@@ -178,6 +178,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnUpdateRequiredStatusFromTheHomeScreensCheckReturnsToTheTitleWithNoError()
+		{
+			var run = ToHome(RemoteWith("status_update", "{\"status\": 1001}"));
+			Assert.Equal("更新されたデータがあるため、タイトルへ戻ります。", Label("g_dialog_2btn/_contentsLabel"));
+			run.Do("send g_dialog_2btn OnOk").Do("wait 5");
+			Assert.Equal("s_title", StandInPlayer.Session.CurrentScene());
+			Assert.False(run.Logged("[error]"));
+		}
+
+		[Fact]
 		public void RepliesMapToStatusesAndDialogTexts()
 		{
 			new GameRun(remote: true).Start("s_title");

@@ -1,11 +1,15 @@
 using System;
 using System.Collections;
+using System.IO;
+using System.Text;
 using UnityEngine;
 
 /// <summary>
 /// Loading scene between the title and the game. With the server it fetches the masters and the
 /// player's data through game/init/ and stores them; in local master mode DataManager has loaded
-/// them already. It makes the asset bundle loader from the bundle index. Then it starts the tutorial if the player has not finished it, else goes to s_main.
+/// them already. It fetches the bundles of the bundle index that changed since the last start (writing
+/// out the sounds of sound bundles) and makes the asset bundle loader from the index. Then it starts
+/// the tutorial if the player has not finished it, else goes to s_main.
 /// </summary>
 [Serializable]
 public class sLoadingL : SceneBase
@@ -49,7 +53,36 @@ public class sLoadingL : SceneBase
 		AssetBundleInfoRoot root = string.IsNullOrEmpty(wwwIndex.error) ? JsonUtil.BuildFromString<AssetBundleInfoRoot>(wwwIndex.text) : null;
 		if (root != null)
 		{
+			// As LoadingTest does: each bundle that changed since the index kept from the last start is
+			// fetched into the cache, the entries of a sound bundle are written where the sound driver
+			// reads them, and the new index is kept for the next start.
+			string indexPath = Application.persistentDataPath + "/localSoundIndex.idx";
+			AssetBundleInfoRoot oldRoot = (File.Exists(indexPath) ? JsonUtil.BuildFromString<AssetBundleInfoRoot>(File.ReadAllText(indexPath)) : null) ?? new AssetBundleInfoRoot();
+			foreach (string key in new ArrayList(root.bundles.Keys))
+			{
+				if (!AssetBundleLoader.IsNeedDownload(key, oldRoot, root)) continue;
+				AssetBundleInfo info = root.Get(key);
+				Debug.Log("download " + AssetBundleLoader.MakeBundleURL(key));
+				WWW www = WWW.LoadFromCacheOrDownload(AssetBundleLoader.MakeBundleURL(key), info.revision);
+				yield return www;
+				AssetBundle bundle = www.assetBundle;
+				if (!bundle)
+				{
+					Debug.LogError("bundle not loaded: " + AssetBundleLoader.MakeBundleURL(key) + " " + www.error);
+					continue;
+				}
+				if (info.IsSound())
+				{
+					foreach (string entry in new ArrayList(info.entries.Keys))
+					{
+						yield return StartCoroutine(AssetBundleLoader.SaveAudio(bundle, oldRoot.Get(key), info, entry, null));
+					}
+				}
+				bundle.Unload(true);
+			}
+			File.WriteAllText(indexPath, JsonBaseModule.ToJson(root), new UTF8Encoding(false));
 			AssetBundleLoader.Create(root);
+			NisekoiSoundDriver.Instance.InstallDownloadContents();
 		}
 		else
 		{

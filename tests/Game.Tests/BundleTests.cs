@@ -1,14 +1,13 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.IO.Compression;
 using System.Text;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	/// T04 and V04-V06: the bundle index and bundles shipped in StreamingAssets/bundles, and a sound bundle made here.
+	/// T04 and V04-V06: the bundle index and bundles shipped in StreamingAssets/bundles, and the placeholder sound bundle among them.
 	public class BundleTests
 	{
 		static string ShippedRoot { get { return "file://" + Application.streamingAssetsPath + "/bundles/"; } }
@@ -59,33 +58,41 @@ namespace Game.Tests
 		public void SoundBundleEntriesAreWrittenWhenNewerOrMissing()
 		{
 			var run = new GameRun();
-			string zip = Path.Combine(run.DataFolder, "sound_x.unity3d");
-			Directory.CreateDirectory(run.DataFolder);
-			using (var z = ZipFile.Open(zip, ZipArchiveMode.Create))
-				using (var w = new StreamWriter(z.CreateEntry("sdinstall_x").Open())) w.Write("sd_x,B\n");
-			AssetBundle bundle = new WWW("file://" + zip).assetBundle;
-			var info = new AssetBundleInfo { revision = 1 };
-			info.Set("sdinstall_x", 1);
-			info.SetBgm();
+			var www = new WWW(ShippedRoot + "sound_download_01.unity3d");
+			HomeTests.StepUntil(() => www.isDone);
+			AssetBundle bundle = www.assetBundle;
+			AssetBundleInfo info = JsonUtil.BuildFromString<AssetBundleInfoRoot>(File.ReadAllText(Application.streamingAssetsPath + "/bundles/AndroidIndex.txt")).Get("sound_download_01");
 			var old = new AssetBundleInfo();
-			string[] parts = run.DataFolder.Split('/');
-			string file = "/data/data/" + parts[parts.Length - 2] + "/files/sound/install/sdinstall_x_1.txt";
-			if (File.Exists(file)) File.Delete(file);
+			string file = SoundTests.SoundFolder(run) + "install/sdinstall_download_01_1.txt";
 			try
 			{
 				bool? saved = null;
-				IEnumerator save = AssetBundleLoader.SaveAudio(bundle, old, info, "sdinstall_x", ok => saved = ok);
+				IEnumerator save = AssetBundleLoader.SaveAudio(bundle, old, info, "sdinstall_download_01", ok => saved = ok);
 				while (save.MoveNext()) { }
 				Assert.True(saved);
-				Assert.Equal("sd_x,B\n", File.ReadAllText(file));
+				Assert.Equal("sd_bg_download_01,B\n", File.ReadAllText(file));
 				// Same revision and the file there: nothing is read from the bundle.
 				int warnings = run.CountLogged("exists?");
-				save = AssetBundleLoader.SaveAudio(bundle, info, info, "sdinstall_x", ok => saved = ok);
+				save = AssetBundleLoader.SaveAudio(bundle, info, info, "sdinstall_download_01", ok => saved = ok);
 				while (save.MoveNext()) { }
 				Assert.True(saved);
 				Assert.Equal(warnings, run.CountLogged("exists?"));
 			}
 			finally { File.Delete(file); }
+		}
+
+		[Fact]
+		public void LoadingWritesTheSoundBundleAndTheNextStartOnTheSameDataDownloadsNothing()
+		{
+			var run = HomeTests.ToHome();
+			string sound = SoundTests.SoundFolder(run);
+			Assert.Equal(9, run.CountLogged("[log] download "));
+			Assert.True(File.Exists(sound + "sd_bg_download_01.ogg"));
+			Assert.True(File.Exists(sound + "install/sdinstall_download_01_1.txt"));
+			Assert.True(run.Logged("InstallDownloadContents. "));
+			run = HomeTests.ToHome(run.DataFolder);
+			Assert.Equal(0, run.CountLogged("[log] download "));
+			Assert.True(run.Logged("InstallDownloadContents. "));
 		}
 
 		[Fact]

@@ -21,12 +21,12 @@ namespace Game.Tests
 		}
 
 		/// A new run of the game (sMain's once-per-run flags cleared) at the title, with the tutorial marked as done
-		/// (the tutorial is another issue's walk), up to the policy page.
-		internal static GameRun ToPolicyPage()
+		/// (the tutorial is another issue's walk), up to the policy page; on the given data folder if one is given.
+		internal static GameRun ToPolicyPage(string dataFolder = null)
 		{
 			SetStatic(typeof(sMain), "_news_show", false);
 			SetStatic(typeof(sMain), "_begining_voice", false);
-			var run = new GameRun().Start("s_title");
+			var run = new GameRun(dataFolder: dataFolder).Start("s_title");
 			Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
 			return run.Do("wait 0.5").Do("send s_title OnStartButton");
 		}
@@ -38,9 +38,9 @@ namespace Game.Tests
 		}
 
 		/// Up to the home screen: the policy page and, on the first entry of a run, the news page are closed.
-		internal static GameRun ToHome()
+		internal static GameRun ToHome(string dataFolder = null)
 		{
-			var run = ToPolicyPage().Do("send __WebView__ CallOnURL " + Hook + "close");
+			var run = ToPolicyPage(dataFolder).Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.Equal("s_webview", StandInPlayer.Session.CurrentScene());
 			Assert.Equal(GameSettings.WEBVIEW_URL_NEWS, sWebView.ToAccessUrl);
 			return run;

@@ -8,7 +8,7 @@ namespace Game.Tests
 	public class SoundTests
 	{
 		/// The folder SndDrv writes to: /data/data/<second-to-last segment of the data folder>/files/sound/.
-		static string SoundFolder(GameRun run)
+		internal static string SoundFolder(GameRun run)
 		{
 			string[] parts = run.DataFolder.Split('/');
 			return "/data/data/" + parts[parts.Length - 2] + "/files/sound/";

@@ -162,6 +162,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnUpdateRequiredStatusFromTheHomeScreensCheckReturnsToTheTitleWithNoError()
+		{
+			var run = new GameRun(remote: true).Reply("status_update", "{\"status\": 1001}").Home();
+			Assert.Equal("更新されたデータがあるため、タイトルへ戻ります。", Label("g_dialog_2btn/_contentsLabel"));
+			run.Do("send g_dialog_2btn OnOk").Do("wait 5");
+			Assert.Equal("s_title", StandInPlayer.Session.CurrentScene());
+			Assert.False(run.Logged("[error]"));
+		}
+
+		[Fact]
 		public void RepliesMapToStatusesAndDialogTexts()
 		{
 			new GameRun(remote: true).Start("s_title");
@@ -234,8 +244,7 @@ namespace Game.Tests
 		[Fact]
 		public void RequestTestEchoesItsNestedFieldsAndRetriesThroughTheQueue()
 		{
-			var run = new GameRun(remote: true).Start("s_title");
-			new GameObject("request_test").AddComponent<RequestTest>();
+			var run = new GameRun(remote: true).Start("request_test");
 			StepUntil(() => run.Logged("B:RetryFinish") && run.CountLogged("成功したらしい") == 3);
 			Assert.True(run.Logged("A:Finish") && run.Logged("B:Finish"));
 			Assert.Contains(Engine.Log, l => l.Contains("APIレスポンス") && l.Contains("\"test\":100") && l.Contains("3階層目"));
@@ -255,15 +264,7 @@ namespace Game.Tests
 		[Fact]
 		public void ServerApiTestInitialisesAndTouchesThroughTheServer()
 		{
-			var run = new GameRun(remote: true).Start("s_title");
-			// Its Start first loads PlayerDataTest.bytes, which with saving switched off empties the store (no UserData
-			// left to send): the two requests are run here as Start would run them after that.
-			var holder = new GameObject("server_api_test");
-			holder.SetActive(false);
-			var test = holder.AddComponent<ServerApiTest>();
-			var host = new GameObject("host").AddComponent<NullBehaviour>();
-			host.StartCoroutine(Both());
-			IEnumerator Both() { yield return host.StartCoroutine(test.InitGameTest()); yield return host.StartCoroutine(test.DoTouchTest()); }
+			var run = new GameRun(remote: true).Start("server_api_test");
 			StepUntil(() => run.CountLogged("成功したらしい") == 2);
 			Assert.True(run.Logged("ApiInitGame:成功したらしい") && run.Logged("ApiDoTouch:成功したらしい"));
 			Assert.Equal(new[] { "POST /game/game/init/", "POST /game/touch/do" }, Server.Requests);

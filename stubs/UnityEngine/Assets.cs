@@ -105,7 +105,6 @@ namespace UnityEngine
 		public bool isDone { get { return Engine.FrameCount > madeAt && (task.IsCompleted || task.Wait(2000)); } }
 
 		public float progress { get { return task.IsCompleted ? 1f : 0f; } }
-		public float uploadProgress { get { return task.IsCompleted ? 1f : 0f; } }
 
 		// Unlike isDone, reading the answer does not wait for it: empty until it is there.
 		public byte[] bytes { get { return task.IsCompleted ? task.Result.body : new byte[0]; } }

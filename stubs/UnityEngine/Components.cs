@@ -173,17 +173,16 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray, out hit); }
 	}
 
-	/// Plays for its duration (Unity's default 5 s) in simulated time, or until stopped when it loops.
+	/// Plays once for its duration (Unity's default 5 s, not looping) in simulated time.
 	public sealed class ParticleSystem : Component
 	{
+		const float duration = 5f;
 		bool playing;
 		float endsAt;
 		public void Play() { playing = true; endsAt = Time.time + duration; }
 		public void Stop() { playing = false; }
 		public void Clear() { }
-		public bool isPlaying { get { return playing && (loop || Time.time < endsAt); } }
-		public bool loop { get; set; }
-		public float duration { get; set; } = 5f;
+		public bool isPlaying { get { return playing && Time.time < endsAt; } }
 	}
 
 	public sealed class Shader : Object
@@ -242,10 +241,7 @@ namespace UnityEngine
 		}
 
 		public static GUISkin skin { get; set; } = new GUISkin();
-		public static bool Button(Rect position, string text) { return Pressed(text); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Pressed(text); }
-		public static void Label(Rect position, string text) { }
-		public static void Box(Rect position, string text) { }
 	}
 
 	public class GUILayout
@@ -254,17 +250,11 @@ namespace UnityEngine
 		public static void EndArea() { }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
 		public static void EndScrollView() { }
 		public static void Box(string text, params GUILayoutOption[] options) { }
-		public static void Label(string text, params GUILayoutOption[] options) { }
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
 		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
-		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
-		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
-		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
 	}
 
 	/// JNI stand-in: there is no Android runtime, so every call fails as it would off the device.

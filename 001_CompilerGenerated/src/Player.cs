@@ -469,13 +469,15 @@ public class Player : AppBehaviour
         switch (item_master_id)
         {
             case 3:
-                heroin_data.action_full_recovery_date = DateUtil.Parse(heroin_data.action_full_recovery_date).AddSeconds(-(heroin_data.action_max / 2) * 1800).ToString("yyyy-MM-dd HH:mm:ss zzz");
+                heroin_data.action_full_recovery_date = DateUtil.Parse(heroin_data.action_full_recovery_date)
+                    .AddSeconds(-(heroin_data.action_max / 2) * 1800).ToString("yyyy-MM-dd HH:mm:ss zzz");
                 break;
             case 4:
                 GetInstance().RecoverActionMax();
                 break;
             case 1:
-                heroin_data.fureai_full_recovery_date = DateUtil.Parse(heroin_data.fureai_full_recovery_date).AddSeconds(-(heroin_data.fureai_max / 2) * 600).ToString("yyyy-MM-dd HH:mm:ss zzz");
+                heroin_data.fureai_full_recovery_date = DateUtil.Parse(heroin_data.fureai_full_recovery_date)
+                    .AddSeconds(-(heroin_data.fureai_max / 2) * 600).ToString("yyyy-MM-dd HH:mm:ss zzz");
                 break;
             case 2:
                 GetInstance().RecoverFureaiMax();

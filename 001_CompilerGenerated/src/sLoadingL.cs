@@ -57,7 +57,8 @@ public class sLoadingL : SceneBase
 			// fetched into the cache, the entries of a sound bundle are written where the sound driver
 			// reads them, and the new index is kept for the next start.
 			string indexPath = Application.persistentDataPath + "/localSoundIndex.idx";
-			AssetBundleInfoRoot oldRoot = (File.Exists(indexPath) ? JsonUtil.BuildFromString<AssetBundleInfoRoot>(File.ReadAllText(indexPath)) : null) ?? new AssetBundleInfoRoot();
+			AssetBundleInfoRoot oldRoot = (File.Exists(indexPath)
+				? JsonUtil.BuildFromString<AssetBundleInfoRoot>(File.ReadAllText(indexPath)) : null) ?? new AssetBundleInfoRoot();
 			foreach (string key in new ArrayList(root.bundles.Keys))
 			{
 				if (!AssetBundleLoader.IsNeedDownload(key, oldRoot, root)) continue;

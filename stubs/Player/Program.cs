@@ -56,8 +56,9 @@ namespace StandInPlayer
 
 		/// The four category tabs of a costume window: each one's button message sends OnChangeTab to the window, with
 		/// the tab itself (as NGUI's UIButtonMessage passes its own object).
-		static readonly string CostumeTabs = string.Join("|", Enumerable.Range(0, 4).Select(i => "tabObject" + i + ": UIImageButton, BoxCollider;"
-			+ "tabObject" + i + ": UIButtonMessage.target = ; tabObject" + i + ": UIButtonMessage.functionName = OnChangeTab"));
+		static readonly string CostumeTabs = string.Join("|", Enumerable.Range(0, 4).Select(i => "tabObject" + i
+			+ ": UIImageButton, BoxCollider; tabObject" + i + ": UIButtonMessage.target = ; tabObject" + i
+			+ ": UIButtonMessage.functionName = OnChangeTab"));
 
 		public static readonly Dictionary<string, string> Wiring = new Dictionary<string, string>
 		{
@@ -80,7 +81,8 @@ namespace StandInPlayer
 			["gCostumeChartWindow.tabObject"] = CostumeTabs,
 			// The change window's cell: a Costume, whose collider it turns on for a costume that can be worn, and whose
 			// button message (switched off while the change is sent) calls OnChangeClick.
-			["gCostumeChangeWindow.costumePrefab"] = "cos.prefab: Costume, BoxCollider, UIButtonMessage; : UIButtonMessage.functionName = OnChangeClick",
+			["gCostumeChangeWindow.costumePrefab"] = "cos.prefab: Costume, BoxCollider, UIButtonMessage;"
+				+ " : UIButtonMessage.functionName = OnChangeClick",
 			["Costume.costumeAtlas"] = "5",
 			// The charts, by heroin_master_id - 1: heroine 1's study chart, costume 3 then (a line) costume 4.
 			["gCostumeChartWindow.studyChartPrefab"] = "chart_study.prefab: Chart; : Chart.chartType = Study; : Chart.heroinID = 1;"

@@ -312,11 +312,12 @@ namespace UnityEngine
 				foreach (string[] type in parts[1].Split(',').Select(x => x.Trim().Split(' ')).Where(x => x[0].Length > 0))
 				{
 					Component c = go.FindComponent(FindType(type[0])) ?? go.AddComponent(type[0]);
-					string clip = type.Length > 1 && !float.TryParse(type[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? type[1] : "default";
-					float[] args = type.Skip(clip == "default" ? 1 : 2).TakeWhile(x => !x.Contains('@')).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+					bool named = type.Length > 1 && !float.TryParse(type[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _);
+					float[] args = type.Skip(named ? 2 : 1).TakeWhile(x => !x.Contains('@'))
+						.Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
 					if (c is Animation anim && args.Length > 0)
 					{
-						anim.clip = new AnimationClip { name = clip, length = args[0] };
+						anim.clip = new AnimationClip { name = named ? type[1] : "default", length = args[0] };
 						foreach (string e in type.Where(x => x.Contains('@')))
 						{
 							// "Function@time(int)"

@@ -75,7 +75,8 @@ namespace Game.Tests
 			var www = new WWW(ShippedRoot + "sound_download_01.unity3d");
 			StepUntil(() => www.isDone);
 			AssetBundle bundle = www.assetBundle;
-			AssetBundleInfo info = JsonUtil.BuildFromString<AssetBundleInfoRoot>(File.ReadAllText(Application.streamingAssetsPath + "/bundles/AndroidIndex.txt")).Get("sound_download_01");
+			AssetBundleInfo info = JsonUtil.BuildFromString<AssetBundleInfoRoot>(
+				File.ReadAllText(Application.streamingAssetsPath + "/bundles/AndroidIndex.txt")).Get("sound_download_01");
 			var old = new AssetBundleInfo();
 			string file = SoundTests.SoundFolder(run) + "install/sdinstall_download_01_1.txt";
 			try

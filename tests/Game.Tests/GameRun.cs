@@ -98,7 +98,8 @@ namespace Game.Tests
 			if (!Directory.Exists(folder))
 			{
 				Directory.CreateDirectory(folder);
-				foreach (string f in Directory.GetFiles(StandInPlayer.Session.Server.RepliesFolder)) File.Copy(f, Path.Combine(folder, Path.GetFileName(f)));
+				foreach (string f in Directory.GetFiles(StandInPlayer.Session.Server.RepliesFolder))
+					File.Copy(f, Path.Combine(folder, Path.GetFileName(f)));
 				StandInPlayer.Session.Server.RepliesFolder = folder;
 			}
 			File.WriteAllText(Path.Combine(folder, api + ".json"), json);

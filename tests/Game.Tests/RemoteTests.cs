@@ -46,7 +46,8 @@ namespace Game.Tests
 		public void AnUnfinishedTutorialInGameInitStartsTheTutorial()
 		{
 			string init = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", "game_init.json")).Replace("\"finished_step\": 10000", "\"finished_step\": 0");
-			new GameRun(remote: true).Reply("game_init", init).Start("s_title").Do("wait 0.5").Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + Hook + "close");
+			new GameRun(remote: true).Reply("game_init", init).Start("s_title").Do("wait 0.5").Do("send s_title OnStartButton")
+				.Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.True(gTutorial.isTutorial);
 			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
 		}

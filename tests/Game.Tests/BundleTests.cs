@@ -99,13 +99,13 @@ namespace Game.Tests
 		[Fact]
 		public void LoadingWritesTheSoundBundleAndTheNextStartOnTheSameDataDownloadsNothing()
 		{
-			var run = HomeTests.ToHome();
+			var run = new GameRun().Home();
 			string sound = SoundTests.SoundFolder(run);
 			Assert.Equal(9, run.CountLogged("[log] download "));
 			Assert.True(File.Exists(sound + "sd_bg_download_01.ogg"));
 			Assert.True(File.Exists(sound + "install/sdinstall_download_01_1.txt"));
 			Assert.True(run.Logged("InstallDownloadContents. "));
-			run = HomeTests.ToHome(run.DataFolder);
+			run = new GameRun(dataFolder: run.DataFolder).Home();
 			Assert.Equal(0, run.CountLogged("[log] download "));
 			Assert.True(run.Logged("InstallDownloadContents. "));
 		}

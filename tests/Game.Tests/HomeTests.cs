@@ -12,10 +12,10 @@ namespace Game.Tests
 	public class HomeTests
 	{
 		/// A new run of the game (sMain's once-per-run flags cleared) at the title, with the tutorial marked as done
-		/// (the tutorial is another issue's walk), up to the policy page; on the given data folder if one is given.
-		internal static GameRun ToPolicyPage(string dataFolder = null)
+		/// (the tutorial is another issue's walk), up to the policy page.
+		internal static GameRun ToPolicyPage()
 		{
-			var run = new GameRun(dataFolder: dataFolder).Start("s_title");
+			var run = new GameRun().Start("s_title");
 			Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
 			return run.Do("wait 0.5").Do("send s_title OnStartButton");
 		}
@@ -26,10 +26,10 @@ namespace Game.Tests
 			GameObject.Find("__WebView__").SendMessage("CallOnURL", Hook + "close");
 		}
 
-		/// Up to the home screen: the policy page and, on the first entry of a run, the news page are closed.
-		internal static GameRun ToHome(string dataFolder = null)
+		/// Up to the home screen, which opens the news page on the first entry of a run.
+		static GameRun ToNewsPage()
 		{
-			var run = ToPolicyPage(dataFolder).Do("send __WebView__ CallOnURL " + Hook + "close");
+			var run = ToPolicyPage().Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.Equal("s_webview", StandInPlayer.Session.CurrentScene());
 			Assert.Equal(GameSettings.WEBVIEW_URL_NEWS, sWebView.ToAccessUrl);
 			return run;
@@ -56,7 +56,7 @@ namespace Game.Tests
 		[Fact]
 		public void HomeScreenShowsTheCurrentHeroineFromTheMasters()
 		{
-			ToHome();
+			ToNewsPage();
 			HeroinData heroin = Player.GetInstance().current_heroin;
 			Assert.Equal(MasterData.GetMaster<HeroinMaster>(heroin.heroin_master_id).fullname, Label("g_status/_heroinNameLabel"));
 			Assert.Equal(heroin.lv.ToString(), Label("g_status/_heroinLvLabel"));
@@ -67,7 +67,7 @@ namespace Game.Tests
 		[Fact]
 		public void RoutineCheckShowsTheLoginBonusThenTheReceivedItemsThenTheGreeting()
 		{
-			var run = ThroughRoutineCheck(ToHome());
+			var run = ThroughRoutineCheck(ToNewsPage());
 			Assert.Equal("9日連続中！", Label("g_bonus_window/messageLabel1"));
 			Assert.True(UnityEngine.Object.FindObjectOfType<gBonusWindow>().stampObject.All(s => s.activeSelf));
 
@@ -87,7 +87,7 @@ namespace Game.Tests
 		[Fact]
 		public void LoginBonusWindowWithoutOneSlotPerDayShowsNoLabels()
 		{
-			var run = ToHome();
+			var run = ToNewsPage();
 			Engine.Wiring.Remove("gBonusWindow.itemSprite");
 			run.Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.True(run.Logged("Wrogn args."));
@@ -97,7 +97,7 @@ namespace Game.Tests
 		[Fact]
 		public void TalkBalloonClosesOnATapOnlyAfterHalfASecond()
 		{
-			var run = ThroughRoutineCheck(ToHome()).Do("send g_bonus_window OnWindowClose");
+			var run = ThroughRoutineCheck(ToNewsPage()).Do("send g_bonus_window OnWindowClose");
 			GameObject.Find("g_dialog_distribute").SendMessage("OnOk");
 			Assert.True(StepUntil(() => gTalkBalloon.IsPlaying()));
 			run.Do("touch began 10 10");
@@ -122,7 +122,7 @@ namespace Game.Tests
 		public void UnderButtonShopWaitsForTheRoutineCheckThenGoesToTheShopMenu()
 		{
 			// The routine check holds a hit guard while its windows are open.
-			var run = ToHome().Do("send __WebView__ CallOnURL " + Hook + "close").Do("send g_under_buttons OnShop");
+			var run = ToNewsPage().Do("send __WebView__ CallOnURL " + Hook + "close").Do("send g_under_buttons OnShop");
 			Assert.DoesNotContain("s_shop_menu", Engine.LevelRequests);
 			run.Do("send g_bonus_window OnWindowClose").Do("send g_dialog_distribute OnOk").Do("send g_under_buttons OnShop");
 			Assert.DoesNotContain("s_shop_menu", Engine.LevelRequests);
@@ -174,7 +174,7 @@ namespace Game.Tests
 		[Fact]
 		public void LoadingIndicatorShowsWhileTheRoutineCheckRequestRuns()
 		{
-			ToHome();
+			ToNewsPage();
 			CloseWebView();
 			Assert.True(StepUntil(() => StandInPlayer.Session.Find("g_loading_s/loadingObject")?.activeSelf == true));
 			Assert.True(StepUntil(() => gBonusWindow.IsValidGadget));

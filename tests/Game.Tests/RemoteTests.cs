@@ -255,8 +255,7 @@ namespace Game.Tests
 		[Fact]
 		public void RequestTestWithoutRemoteReachesNoHost()
 		{
-			var run = new GameRun().Start("s_title");
-			new GameObject("request_test").AddComponent<RequestTest>();
+			var run = new GameRun().Start("request_test");
 			StepUntil(() => run.CountLogged("失敗したらしい") == 2);
 			Assert.True(run.Logged("SetResponse Cannot connect to destination host"));
 			Assert.Null(Server);

@@ -188,7 +188,7 @@ namespace Game.Tests
 				Assert.Equal(DialogMessage.EmptyFureaiPowerToPresent("item" + item), Label("g_dialog_2btn/_contentsLabel"));
 				// Yes, with the frames run here so that the present animation can be seen while it plays its events.
 				StandInPlayer.Session.Find("g_dialog_2btn").SendMessage("OnYes");
-				for (int i = 0; i < 600 && !gPresentsUse.IsShowStableGadget; i++) Engine.Step();
+				StepUntil(() => gPresentsUse.IsShowStableGadget, 600);
 				Assert.Equal("item_id" + item, StandInPlayer.Session.Find("g_presents_use/itemSprite").GetComponent<UISprite>().spriteName);
 				run.Session.Settle();
 				Assert.Equal(Voice(HeroinMetadata.Heroins[heroine.heroin_master_id].SystemVoiceIDs[6][heroine.mood_type]).voice_text, Label("g_talk_balloon/_textLabel"));

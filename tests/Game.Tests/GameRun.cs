@@ -47,13 +47,19 @@ namespace Game.Tests
 
 		public string Tree(string path = null) { return StandInPlayer.Session.Tree(path); }
 
-		/// From the title (started here unless it is the current scene; in local mode the tutorial counted as done) through
-		/// the policy page and s_loading_l to the home screen, with what it shows on entry closed.
-		public GameRun Home()
+		/// From the title (started here unless it is the current scene; in local mode the tutorial counted as done) to the
+		/// policy page.
+		public GameRun PolicyPage()
 		{
 			if (Application.loadedLevelName != "s_title") Start("s_title");
 			if (BuildConstant.isLocalMode) Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
-			return Do("wait 0.5").Do("send s_title OnStartButton").Do("send __WebView__ CallOnURL " + Hook + "close").ClearHome();
+			return Do("wait 0.5").Do("send s_title OnStartButton");
+		}
+
+		/// From the policy page through s_loading_l to the home screen, with what it shows on entry closed.
+		public GameRun Home()
+		{
+			return PolicyPage().Do("send __WebView__ CallOnURL " + Hook + "close").ClearHome();
 		}
 
 		/// Closes what the home screen shows on entry (the news page, the login bonus, the received items, the

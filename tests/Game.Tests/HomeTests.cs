@@ -11,15 +11,6 @@ namespace Game.Tests
 	/// From the title through the policy page and s_loading_l to the home screen (s_main) and what it shows.
 	public class HomeTests
 	{
-		/// A new run of the game (sMain's once-per-run flags cleared) at the title, with the tutorial marked as done
-		/// (the tutorial is another issue's walk), up to the policy page.
-		internal static GameRun ToPolicyPage()
-		{
-			var run = new GameRun().Start("s_title");
-			Player.GetInstance().user.finished_step = gTutorial.EventUpdate.FINAL_STEP;
-			return run.Do("wait 0.5").Do("send s_title OnStartButton");
-		}
-
 		/// Closes the web page through its hook URL without running further frames.
 		internal static void CloseWebView()
 		{
@@ -29,7 +20,7 @@ namespace Game.Tests
 		/// Up to the home screen, which opens the news page on the first entry of a run.
 		static GameRun ToNewsPage()
 		{
-			var run = ToPolicyPage().Do("send __WebView__ CallOnURL " + Hook + "close");
+			var run = new GameRun().PolicyPage().Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.Equal("s_webview", StandInPlayer.Session.CurrentScene());
 			Assert.Equal(GameSettings.WEBVIEW_URL_NEWS, sWebView.ToAccessUrl);
 			return run;
@@ -44,7 +35,7 @@ namespace Game.Tests
 		[Fact]
 		public void PolicyPageClosedByItsHookGoesThroughLoadingToTheHomeScreen()
 		{
-			var run = ToPolicyPage();
+			var run = new GameRun().PolicyPage();
 			run.Do("send __WebView__ CallOnURL http://example.invalid/other");
 			Assert.Equal("s_webview", StandInPlayer.Session.CurrentScene());
 			GameObject policyView = GameObject.Find("__WebView__");

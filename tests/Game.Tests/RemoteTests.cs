@@ -28,8 +28,7 @@ namespace Game.Tests
 		[Fact]
 		public void LoadingSendsGameInitStoresItsDataAndTheHomeScreenShowsIt()
 		{
-			var run = new GameRun(remote: true).Start("s_title").Do("wait 0.5").Do("send s_title OnStartButton")
-				.Do("send __WebView__ CallOnURL " + Hook + "close");
+			var run = new GameRun(remote: true).PolicyPage().Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.True(Requested("POST /game/game/init/") && Requested("GET /bundles/AndroidIndex.txt"));
 			Assert.False(DataManager.IsLocalMaserMode);
 			Assert.Equal(1, Player.GetInstance().user.player_id);
@@ -46,8 +45,7 @@ namespace Game.Tests
 		public void AnUnfinishedTutorialInGameInitStartsTheTutorial()
 		{
 			string init = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", "game_init.json")).Replace("\"finished_step\": 10000", "\"finished_step\": 0");
-			new GameRun(remote: true).Reply("game_init", init).Start("s_title").Do("wait 0.5").Do("send s_title OnStartButton")
-				.Do("send __WebView__ CallOnURL " + Hook + "close");
+			new GameRun(remote: true).Reply("game_init", init).PolicyPage().Do("send __WebView__ CallOnURL " + Hook + "close");
 			Assert.True(gTutorial.isTutorial);
 			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
 		}

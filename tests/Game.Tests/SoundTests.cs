@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -21,7 +22,7 @@ namespace Game.Tests
 		{
 			new GameRun();
 			NisekoiSoundDriver n = NisekoiSoundDriver.Instance;
-			for (int i = 0; i < 600 && !n.IsInitialized(); i++) Engine.Step();
+			StepUntil(() => n.IsInitialized(), 600);
 			Assert.True(n.IsInitialized());
 			return Driver();
 		}
@@ -103,7 +104,7 @@ namespace Game.Tests
 		{
 			new GameRun().Start("g_status");
 			NisekoiSoundDriver n = NisekoiSoundDriver.Instance;
-			for (int i = 0; i < 600 && !n.IsInitialized(); i++) Engine.Step();
+			StepUntil(() => n.IsInitialized(), 600);
 			// Heroine 1 in mood 2: system voice 0 is master 3.
 			SoundPlayer.PlaySystemVoice(0);
 			Assert.Equal("voice3", SoundPlayer.voiceLabel);

@@ -287,7 +287,7 @@ namespace Game.Tests
 			var first = To("s_main");
 			OpenIAB.TestMakePurchasesSucceed = true;
 			PLPurchase.Instance.Purchase("item_pack_005");
-			for (int i = 0; i < 60 && !first.Logged("purchaseSucceededEvent"); i++) Engine.Step();
+			StepUntil(() => first.Logged("purchaseSucceededEvent"), 60);
 			foreach (GameObject root in Engine.Roots().ToList()) UnityEngine.Object.Destroy(root);
 			Engine.Step();
 

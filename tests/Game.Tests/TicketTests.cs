@@ -198,7 +198,7 @@ namespace Game.Tests
 			Assert.Contains(DialogMessage.EmptyActionPowerToShop().Replace("\n", "\\n"), run.Tree("g_dialog_2btn"));
 			// (the item shop itself is not waited for here)
 			GameObject.Find("g_dialog_2btn").SendMessage("OnYes");
-			for (int i = 0; i < 300 && Engine.LevelRequests.Last() != "s_item_shop"; i++) Engine.Step();
+			GameRun.StepUntil(() => Engine.LevelRequests.Last() == "s_item_shop", 300);
 			Assert.Equal("s_item_shop", Engine.LevelRequests.Last());
 			Assert.Equal(30, Player.GetInstance().GetTicketCount());
 		}
@@ -261,7 +261,7 @@ namespace Game.Tests
 			run = Home();
 			run.Do("send g_under_buttons OnShop");
 			GameObject.Find("btn_b").SendMessage("OnClick");
-			for (int i = 0; i < 300 && Engine.LevelRequests.Last() != "s_item_shop"; i++) Engine.Step();
+			GameRun.StepUntil(() => Engine.LevelRequests.Last() == "s_item_shop", 300);
 			Assert.Equal("s_item_shop", Engine.LevelRequests.Last());
 		}
 
@@ -307,7 +307,7 @@ namespace Game.Tests
 				int a = cards[0].data.ticket_data_id, b = cards[1].data.ticket_data_id, count = Player.GetInstance().GetTicketCount();
 				// Mix, with the frames run here until the mix animation shows its skip button.
 				GameObject.Find("g_mix_set").SendMessage("OnMixClick");
-				for (int i = 0; i < 600 && !scene.skipObject.activeSelf; i++) Engine.Step();
+				GameRun.StepUntil(() => scene.skipObject.activeSelf, 600);
 				Assert.Null(PlayerData.FindData<TicketData>(a));
 				Assert.Null(PlayerData.FindData<TicketData>(b));
 				Assert.Equal(count - 1, Player.GetInstance().GetTicketCount());

@@ -63,13 +63,14 @@ public class sLoadingL : SceneBase
 			{
 				if (!AssetBundleLoader.IsNeedDownload(key, oldRoot, root)) continue;
 				AssetBundleInfo info = root.Get(key);
-				Debug.Log("download " + AssetBundleLoader.MakeBundleURL(key));
-				WWW www = WWW.LoadFromCacheOrDownload(AssetBundleLoader.MakeBundleURL(key), info.revision);
+				string url = AssetBundleLoader.MakeBundleURL(key);
+				Debug.Log("download " + url);
+				WWW www = WWW.LoadFromCacheOrDownload(url, info.revision);
 				yield return www;
 				AssetBundle bundle = www.assetBundle;
 				if (!bundle)
 				{
-					Debug.LogError("bundle not loaded: " + AssetBundleLoader.MakeBundleURL(key) + " " + www.error);
+					Debug.LogError("bundle not loaded: " + url + " " + www.error);
 					continue;
 				}
 				if (info.IsSound())

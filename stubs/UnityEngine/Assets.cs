@@ -44,9 +44,8 @@ namespace UnityEngine
 				: Fetch(url, null, null);
 		}
 
-		static HttpClient Client()
+		static HttpClient Client(string proxy)
 		{
-			string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? "";
 			lock (clients)
 			{
 				if (!clients.TryGetValue(proxy, out HttpClient c))
@@ -70,7 +69,8 @@ namespace UnityEngine
 					: (new byte[0], "Couldn't open file " + path));
 			}
 			// With no proxy (the game-server stand-in) nothing is sent: no request leaves the machine.
-			if ((Environment.GetEnvironmentVariable("http_proxy") ?? "").Length == 0)
+			string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? "";
+			if (proxy.Length == 0)
 				return Task.FromResult((new byte[0], "Cannot connect to destination host"));
 			return Task.Run(async () =>
 			{
@@ -86,7 +86,7 @@ namespace UnityEngine
 								req.Content.Headers.TryAddWithoutValidation(k, v);
 							else req.Headers.TryAddWithoutValidation(k, v);
 						}
-					using (HttpResponseMessage resp = await Client().SendAsync(req))
+					using (HttpResponseMessage resp = await Client(proxy).SendAsync(req))
 					{
 						byte[] body = await resp.Content.ReadAsByteArrayAsync();
 						string error = resp.IsSuccessStatusCode ? null : (int)resp.StatusCode + " " + resp.ReasonPhrase;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using System.Text.Json;
 using UnityEngine;
 
 /// <summary>
@@ -219,229 +220,59 @@ public static class JsonUtil
 		{
 			throw new FormatException("JSON: no text (null)");
 		}
-		int pos = 0;
-		if (json.Length > 0 && json[0] == '\uFEFF')
+		try
 		{
-			pos = 1;
+			string text = json.Length > 0 && json[0] == '\uFEFF' ? json.Substring(1) : json;
+			using (JsonDocument document = JsonDocument.Parse(text))
+			{
+				return ToValue(document.RootElement);
+			}
 		}
-		SkipSpace(json, ref pos);
-		object value = ParseValue(json, ref pos, 0);
-		SkipSpace(json, ref pos);
-		if (pos < json.Length)
+		catch (JsonException e)
 		{
-			throw Error(json, pos, "text after the value");
+			throw new FormatException("JSON: " + e.Message + " in " + Shorten(json));
 		}
-		return value;
 	}
 
-	static object ParseValue(string s, ref int pos, int depth)
+	static object ToValue(JsonElement element)
 	{
-		if (depth > JsonBaseModule.MaxDepth)
+		switch (element.ValueKind)
 		{
-			throw Error(s, pos, "nesting too deep");
-		}
-		if (pos >= s.Length)
-		{
-			throw Error(s, pos, "unexpected end");
-		}
-		char c = s[pos];
-		if (c == '{')
-		{
-			var h = new Hashtable();
-			pos++;
-			SkipSpace(s, ref pos);
-			if (pos < s.Length && s[pos] == '}')
-			{
-				pos++;
+			case JsonValueKind.Object:
+				var h = new Hashtable();
+				foreach (JsonProperty property in element.EnumerateObject())
+				{
+					h[property.Name] = ToValue(property.Value);
+				}
 				return h;
-			}
-			while (true)
-			{
-				SkipSpace(s, ref pos);
-				if (pos >= s.Length || s[pos] != '"')
+			case JsonValueKind.Array:
+				var a = new ArrayList();
+				foreach (JsonElement item in element.EnumerateArray())
 				{
-					throw Error(s, pos, "a key in quotes expected");
+					a.Add(ToValue(item));
 				}
-				string key = ParseString(s, ref pos);
-				SkipSpace(s, ref pos);
-				Expect(s, ref pos, ':');
-				SkipSpace(s, ref pos);
-				h[key] = ParseValue(s, ref pos, depth + 1);
-				SkipSpace(s, ref pos);
-				if (pos < s.Length && s[pos] == ',')
-				{
-					pos++;
-					continue;
-				}
-				Expect(s, ref pos, '}');
-				return h;
-			}
-		}
-		if (c == '[')
-		{
-			var a = new ArrayList();
-			pos++;
-			SkipSpace(s, ref pos);
-			if (pos < s.Length && s[pos] == ']')
-			{
-				pos++;
 				return a;
-			}
-			while (true)
-			{
-				SkipSpace(s, ref pos);
-				a.Add(ParseValue(s, ref pos, depth + 1));
-				SkipSpace(s, ref pos);
-				if (pos < s.Length && s[pos] == ',')
+			case JsonValueKind.String:
+				return element.GetString();
+			case JsonValueKind.Number:
+				int i;
+				long l;
+				if (element.TryGetInt32(out i))
 				{
-					pos++;
-					continue;
+					return i;
 				}
-				Expect(s, ref pos, ']');
-				return a;
-			}
+				if (element.TryGetInt64(out l))
+				{
+					return l;
+				}
+				return element.GetDouble();
+			case JsonValueKind.True:
+				return true;
+			case JsonValueKind.False:
+				return false;
+			default:
+				return null;
 		}
-		if (c == '"')
-		{
-			return ParseString(s, ref pos);
-		}
-		if (c == '-' || (c >= '0' && c <= '9'))
-		{
-			return ParseNumber(s, ref pos);
-		}
-		if (string.CompareOrdinal(s, pos, "true", 0, 4) == 0)
-		{
-			pos += 4;
-			return true;
-		}
-		if (string.CompareOrdinal(s, pos, "false", 0, 5) == 0)
-		{
-			pos += 5;
-			return false;
-		}
-		if (string.CompareOrdinal(s, pos, "null", 0, 4) == 0)
-		{
-			pos += 4;
-			return null;
-		}
-		throw Error(s, pos, "unexpected '" + c + "'");
-	}
-
-	static string ParseString(string s, ref int pos)
-	{
-		var sb = new StringBuilder();
-		pos++;
-		while (pos < s.Length)
-		{
-			char c = s[pos++];
-			if (c == '"')
-			{
-				return sb.ToString();
-			}
-			if (c != '\\')
-			{
-				sb.Append(c);
-				continue;
-			}
-			if (pos >= s.Length)
-			{
-				break;
-			}
-			char e = s[pos++];
-			switch (e)
-			{
-				case '"': sb.Append('"'); break;
-				case '\\': sb.Append('\\'); break;
-				case '/': sb.Append('/'); break;
-				case 'b': sb.Append('\b'); break;
-				case 'f': sb.Append('\f'); break;
-				case 'n': sb.Append('\n'); break;
-				case 'r': sb.Append('\r'); break;
-				case 't': sb.Append('\t'); break;
-				case 'u':
-					int code;
-					if (pos + 4 > s.Length
-						|| !int.TryParse(s.Substring(pos, 4), NumberStyles.HexNumber, Inv, out code))
-					{
-						throw Error(s, pos, "bad \\u escape");
-					}
-					sb.Append((char)code);
-					pos += 4;
-					break;
-				default:
-					throw Error(s, pos - 1, "bad escape '\\" + e + "'");
-			}
-		}
-		throw Error(s, pos, "unterminated string");
-	}
-
-	static object ParseNumber(string s, ref int pos)
-	{
-		int start = pos;
-		bool integer = true;
-		if (s[pos] == '-')
-		{
-			pos++;
-		}
-		while (pos < s.Length)
-		{
-			char c = s[pos];
-			if (c >= '0' && c <= '9')
-			{
-				pos++;
-			}
-			else if (c == '.' || c == 'e' || c == 'E' || c == '+' || c == '-')
-			{
-				integer = false;
-				pos++;
-			}
-			else
-			{
-				break;
-			}
-		}
-		string text = s.Substring(start, pos - start);
-		if (integer)
-		{
-			int i;
-			long l;
-			if (int.TryParse(text, NumberStyles.AllowLeadingSign, Inv, out i))
-			{
-				return i;
-			}
-			if (long.TryParse(text, NumberStyles.AllowLeadingSign, Inv, out l))
-			{
-				return l;
-			}
-		}
-		double d;
-		if (!double.TryParse(text, NumberStyles.Float, Inv, out d))
-		{
-			throw Error(s, start, "bad number '" + text + "'");
-		}
-		return d;
-	}
-
-	static void SkipSpace(string s, ref int pos)
-	{
-		while (pos < s.Length && char.IsWhiteSpace(s[pos]))
-		{
-			pos++;
-		}
-	}
-
-	static void Expect(string s, ref int pos, char c)
-	{
-		if (pos >= s.Length || s[pos] != c)
-		{
-			throw Error(s, pos, "'" + c + "' expected");
-		}
-		pos++;
-	}
-
-	static FormatException Error(string s, int pos, string what)
-	{
-		return new FormatException("JSON: " + what + " at position " + pos + " in " + Shorten(s));
 	}
 
 	static string Shorten(string s)

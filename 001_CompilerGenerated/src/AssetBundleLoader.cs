@@ -140,8 +140,9 @@ public class AssetBundleLoader : MonoBehaviour
 			Directory.CreateDirectory (path + "/sound");
 		if(!Directory.Exists(path + "/sound/install"))
 			Directory.CreateDirectory(path + "/sound/install");
-		// Returns the sound folder; the install subfolder is made here, but not the plist
-		// subfolder used below.
+		if(!Directory.Exists(path + "/sound/plist"))
+			Directory.CreateDirectory(path + "/sound/plist");
+		// Returns the sound folder; the install and plist subfolders used below are made here.
 		path += "/sound";
 		return path;
 	}

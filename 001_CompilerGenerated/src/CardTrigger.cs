@@ -240,9 +240,9 @@ public class CardTrigger : MonoBehaviour {
 		}
 		else 
 		{
-			// CardCancel only acts in SelectWait, so a short slide from CardSelecting leaves the
-			// card where it was and the scroll panel still disabled.
-			CardCancel();
+			// A short slide sends the card back to its resting position; the scroll panel is
+			// unlocked once it arrives.
+			mState = CardTriggerState.BackToOriginalPosition;
 		}
 	}
 	

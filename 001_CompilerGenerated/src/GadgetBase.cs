@@ -182,12 +182,14 @@ public class GadgetBase : AppBehaviour {
 					// parent does not destroy the panel itself.
 					this.gameObject.transform.parent = changeTarget.transform;
 
-					Transform objRoot = oldRoot;
-					while (objRoot.parent != null) {
-						objRoot = objRoot.parent;
+					if (oldRoot != null) {
+						Transform objRoot = oldRoot;
+						while (objRoot.parent != null) {
+							objRoot = objRoot.parent;
+						}
+						objRoot.gameObject.name += " on Destroy";
+						UnityEngine.Object.DestroyObject(objRoot.gameObject);
 					}
-					objRoot.gameObject.name += " on Destroy";
-					UnityEngine.Object.DestroyObject(objRoot.gameObject);
 				}
 			}
 		}

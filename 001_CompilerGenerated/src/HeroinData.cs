@@ -107,9 +107,8 @@ public class HeroinData : PlayerDataBase
 			// Climbs one level at a time while the next level's requirement is met, so a large
 			// gain can raise several levels.
 			var next_heroin_lv_master = HeroinLevelMaster.GetFromHeroinIdAndLv(heroin_master_id, lv + 1);
-			// Assumes a master row exists for lv + 1; at the highest level the lookup result is
-			// read without a null check.
-			if(next_heroin_lv_master.need_friendship_value <= friendship_value) {
+			// At the highest level there is no master row for lv + 1, so the loop stops there.
+			if(next_heroin_lv_master != null && next_heroin_lv_master.need_friendship_value <= friendship_value) {
 				// レベルマスターを見て現在のレベルが上がっていれば更新
 				lv ++;
 				refresh = true;

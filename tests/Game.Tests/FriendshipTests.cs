@@ -148,6 +148,12 @@ namespace Game.Tests
 			int tickets = Player.GetInstance().GetTicketCount();
 			for (int n = 1; n <= 2; n++)
 			{
+				// The second time at the highest level, which has no level above it.
+				if (n == 2)
+				{
+					heroine.lv = MasterData.GetMasters<HeroinLevelMaster>().Max(m => m.heroin_lv);
+					gStatus.GetInstance().RefreshAll();
+				}
 				Stroke(run);
 				Assert.Equal(n, run.CountLogged("OnCountNaderu: 5"));
 				Assert.Equal(n, run.CountLogged("StartTouchDo"));

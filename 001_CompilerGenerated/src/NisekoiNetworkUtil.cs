@@ -104,7 +104,7 @@ public class NisekoiNetworkUtil {
 			}else{
 				if(request.IsSuccesed && request.NonTypedResponse != null)
 				{
-					var response = (NisekoiResponseBase)(object)request.NonTypedResponse;
+					var response = request.NonTypedResponse as NisekoiResponseBase;
 					if(response != null)
 					{
 						var request_time = new DateTime();

@@ -337,8 +337,10 @@ public class SceneManager : MonoBehaviour
 
 		// EndPrevScene sets _scene to null, so the call inside LoadNextScene does nothing the
 		// second time.
-		EndPrevScene();
-		LoadNextScene();
+		if (!_loadnext) {
+			EndPrevScene();
+			LoadNextScene();
+		}
 
 		//! シーン開始
 		if (! StartBeginProcess()) return;

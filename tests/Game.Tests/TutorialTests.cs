@@ -49,9 +49,10 @@ namespace Game.Tests
 			// The data swapped out for the tutorial is back: the dummy tickets, both heroines.
 			Assert.Equal(30, Player.GetInstance().GetTicketCount());
 			Assert.Equal(2, Player.GetInstance().heroins.Count);
-			// After the tutorial: s_loading_l, then the home screen.
+			// After the tutorial: s_loading_l, loaded once, then the home screen.
 			int back = Engine.LevelRequests.LastIndexOf("s_loading_l");
-			Assert.Equal("s_main", Engine.LevelRequests.Skip(back).First(n => n != "s_loading_l"));
+			Assert.Equal("s_main", Engine.LevelRequests[back + 1]);
+			Assert.NotEqual("s_loading_l", Engine.LevelRequests[back - 1]);
 			Assert.Equal(0, run.CountLogged("[error]"));
 		}
 

@@ -215,7 +215,7 @@ public class UIUtil
 			return;
 		
 		var scroll = (obj.GetComponent<UIScrollBar>());
-		scroll.scrollValue = (float)0;
+		scroll.scrollValue = (float)val;
 	}
 
 

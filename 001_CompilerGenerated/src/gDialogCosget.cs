@@ -35,6 +35,9 @@ public	class	gDialogCosget	: GadgetBase
 	private	ICallable	mYesHandler;
 	private	ICallable	mNoHandler;
 
+	private	UIButtonMessage	mYesMessage;
+	private	UIButtonMessage	mNoMessage;
+
 	public	gDialogCosget()
 		{
 	}
@@ -288,16 +291,17 @@ public	class	gDialogCosget	: GadgetBase
 		if(yesButton) {
 			UIButtonMessage	bm	=	null;
 			mYesHandler	=	yesHandler;
-			// A new UIButtonMessage is added on every Init. Reusing the dialog adds another
-			// message component to the same button.
-			bm	=	yesButton.AddComponent<UIButtonMessage>();
+			// Each UIButtonMessage is added on the first Init and reused when the dialog is reused.
+			if(mYesMessage == null)	mYesMessage	=	yesButton.AddComponent<UIButtonMessage>();
+			bm	=	mYesMessage;
 			bm.target	=	gameObject;
 			bm.functionName	=	"OnYesClick";
 		}
 
 		if(noButton) {
 			mNoHandler	=	noHandler;
-			UIButtonMessage	bm	=	noButton.AddComponent<UIButtonMessage>();
+			if(mNoMessage == null)	mNoMessage	=	noButton.AddComponent<UIButtonMessage>();
+			UIButtonMessage	bm	=	mNoMessage;
 			bm.target	=	gameObject;
 			bm.functionName	=	"OnNoClick";
 		}

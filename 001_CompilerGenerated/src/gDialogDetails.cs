@@ -36,6 +36,10 @@ public class gDialogDetails : GadgetBase {
 	private	ICallable	mNoHandler;
 	private	ICallable	mOkHandler;
 
+	private	UIButtonMessage	mYesMessage;
+	private	UIButtonMessage	mNoMessage;
+	private	UIButtonMessage	mOkMessage;
+
 	public	UIAtlas[]	costumeAtlas;
 
 	/// <summary>
@@ -262,7 +266,8 @@ public class gDialogDetails : GadgetBase {
 		if(mYesHandler != null) {
 			// Yes, no and OK buttons are assumed assigned whenever their handler is non-null or
 			// when they are hidden. They are used without a null check.
-			bm	=	yesButton.AddComponent<UIButtonMessage>();
+			if(mYesMessage == null) mYesMessage	=	yesButton.AddComponent<UIButtonMessage>();
+			bm	=	mYesMessage;
 			bm.target	=	gameObject;
 			bm.functionName	=	"OnYesClick";
 
@@ -273,7 +278,8 @@ public class gDialogDetails : GadgetBase {
 
 		mNoHandler	=	noHandler;
 		if(mNoHandler != null) {
-			bm	=	noButton.AddComponent<UIButtonMessage>();
+			if(mNoMessage == null) mNoMessage	=	noButton.AddComponent<UIButtonMessage>();
+			bm	=	mNoMessage;
 			bm.target	=	gameObject;
 			bm.functionName	=	"OnNoClick";
 
@@ -284,7 +290,8 @@ public class gDialogDetails : GadgetBase {
 
 		mOkHandler	=	okHandler;
 		if(mOkHandler != null) {
-			bm	=	okButton.AddComponent<UIButtonMessage>();
+			if(mOkMessage == null) mOkMessage	=	okButton.AddComponent<UIButtonMessage>();
+			bm	=	mOkMessage;
 			bm.target	=	gameObject;
 			bm.functionName	=	"OnOkClick";
 

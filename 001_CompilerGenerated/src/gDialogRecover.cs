@@ -24,6 +24,8 @@ public class gDialogRecover : GadgetBase
 	
 	private ICallable mYesHandler;
 	private ICallable mNoHandler;
+	private UIButtonMessage mYesMessage;
+	private UIButtonMessage mNoMessage;
 	
 	public gDialogRecover()
 	{
@@ -180,16 +182,18 @@ public class gDialogRecover : GadgetBase
 		if(contentsLabel) contentsLabel.text = msg;
 		if(itemSprite) itemSprite.spriteName = string.Format("item_id{0}", item.item_master_id);
 		
-		// Each Init adds another UIButtonMessage to each button; the dialog is destroyed after any
-		// click, which keeps that from stacking on one instance.
+		// Each button gets one UIButtonMessage, which later Init calls on the same instance reuse;
+		// the dialog is destroyed after any click.
 		UIButtonMessage um = null;
 		this.mYesHandler = yesHandler;
-		um = this.yesButton.AddComponent<UIButtonMessage>();
+		if(this.mYesMessage == null) this.mYesMessage = this.yesButton.AddComponent<UIButtonMessage>();
+		um = this.mYesMessage;
 		um.target = this.gameObject;
 		um.functionName = "OnYesClick";
 		
 		this.mNoHandler = noHandler;
-		um = this.noButton.AddComponent<UIButtonMessage>();
+		if(this.mNoMessage == null) this.mNoMessage = this.noButton.AddComponent<UIButtonMessage>();
+		um = this.mNoMessage;
 		um.target = this.gameObject;
 		um.functionName = "OnNoClick";
 

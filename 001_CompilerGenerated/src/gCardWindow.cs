@@ -1044,8 +1044,8 @@ public class gCardWindow : GadgetBase
 		// レベルアップ
 		var nextLevelMaster = HeroinLevelMaster.GetFromHeroinIdAndLv(heroin.heroin_master_id, heroin.lv + 1);
 		// Levels up once the new friendship reaches the next level's requirement, and refills
-		// action points to that level's action_max.
-		if (female_boost && response.HeroinDataUpdate.friendship_value.HasValue && nextLevelMaster.need_friendship_value <= response.HeroinDataUpdate.friendship_value.Value) {
+		// action points to that level's action_max. The highest level has no next row.
+		if (female_boost && response.HeroinDataUpdate.friendship_value.HasValue && nextLevelMaster != null && nextLevelMaster.need_friendship_value <= response.HeroinDataUpdate.friendship_value.Value) {
 			response.LevelUpFlag = true;
 			response.HeroinDataUpdate.lv = nextLevelMaster.heroin_lv;
 			heroin.FureaiRecoveryFull();

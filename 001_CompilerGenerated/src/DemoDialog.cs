@@ -111,11 +111,13 @@ public class DemoDialog : MonoBehaviour
     {
         closed = false;
         callback = cb;
-        // AddComponent runs on every Open, so repeated opens stack UIButtonMessage components on
-        // the same buttons.
-        yesButton = ExtensionsModule.FindDescendant(this, YesButtonName).AddComponent<UIButtonMessage>();
-        noButton = ExtensionsModule.FindDescendant(this, NoButtonName).AddComponent<UIButtonMessage>();
-        okButton = ExtensionsModule.FindDescendant(this, OkButtonName).AddComponent<UIButtonMessage>();
+        // The UIButtonMessage components are added on the first Open and reused by later opens.
+        if (yesButton == null)
+        {
+            yesButton = ExtensionsModule.FindDescendant(this, YesButtonName).AddComponent<UIButtonMessage>();
+            noButton = ExtensionsModule.FindDescendant(this, NoButtonName).AddComponent<UIButtonMessage>();
+            okButton = ExtensionsModule.FindDescendant(this, OkButtonName).AddComponent<UIButtonMessage>();
+        }
         ExtensionsModule.FindDescendant(this, TitleName).GetComponent<UILabel>().text = title;
         ExtensionsModule.FindDescendant(this, BodyName).GetComponent<UILabel>().text = body;
         yesButton.target = gameObject;

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the native sound driver library "SndDrv" (libSndDrv.so) that 002_part/src/SndDrv.cs binds
+ * Stand-in for the native sound driver library "SndDrv" (libSndDrv.so) that src/SndDrv.cs binds
  * with [DllImport("SndDrv")]: a streaming/memory sound engine with BGM, SE and voice. No sound is decoded or
  * played. It keeps only the state the game polls or would see: initialised or not, the sounds loaded into each
  * memory bank (SdMemLoadBankCnt), which stream handles are playing (SdAtHandleStatus), pause and volumes.

@@ -14,4 +14,4 @@ public delegate void WWWDataHandler(WWWData www, Exception e);
 public delegate IEnumerator RequestHandler(RequestBase req, PLServer.DefaultCallHandlerType handler);
 public delegate void ReqCallback(RequestBase req);
 public delegate YieldInstruction ReqRetryCallback();
-public delegate IEnumerator zc(bool success, NisekoiRequestBase request);
+public delegate IEnumerator PurchaseCallback(bool success, NisekoiRequestBase request);

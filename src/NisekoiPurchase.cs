@@ -40,7 +40,7 @@ public class NisekoiPurchase : MonoBehaviour, PLPurchaseHandler
 
 	private bool initialized;
 
-	private zc purchaseCallback;
+	private PurchaseCallback purchaseCallback;
 
 	/// <summary>
 	/// Lazily finds or creates one named, persistent GameObject holding this component, then runs
@@ -449,7 +449,7 @@ public class NisekoiPurchase : MonoBehaviour, PLPurchaseHandler
 	/// <summary>
 	/// Only one purchase may run at a time: a second call while purchaseCallback is set throws.
 	/// </summary>
-	public YieldInstruction Purchase(string productId, zc callback)
+	public YieldInstruction Purchase(string productId, PurchaseCallback callback)
 	{
 		if (!(purchaseCallback == null))
 		{
@@ -459,7 +459,7 @@ public class NisekoiPurchase : MonoBehaviour, PLPurchaseHandler
 		return null;
 	}
 
-	private IEnumerator RunPurchase(string productId, zc callback)
+	private IEnumerator RunPurchase(string productId, PurchaseCallback callback)
 	{
 		// The callback is stored before the store purchase starts, so a receipt or failure that
 		// arrives during Purchase finds it.

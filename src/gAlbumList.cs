@@ -27,7 +27,7 @@ public class gAlbumList : GadgetBase {
 	/// <summary>
 	/// Called by OnItemClick with no null check, so it must be set before any cell is clicked.
 	/// </summary>
-	private CompilerGenerated.zj	_select_callback;			// 選択時のコールバック
+	private CompilerGenerated.AlbumSelectCallback	_select_callback;			// 選択時のコールバック
 
 	[System.NonSerialized] private static readonly string[] TEMPLATE_NAMES = {"system_voice0","system_voice1"};
 
@@ -54,7 +54,7 @@ public class gAlbumList : GadgetBase {
 	/// ガジェットを表示します
 	/// </summary>
 	/// <param name="initcb">初期化処理</param>
-	public static void ShowGadget( CompilerGenerated.zi initcb ) {
+	public static void ShowGadget( CompilerGenerated.AlbumListInitCallback initcb ) {
 		// The init callback runs before Show on both the create and the reuse paths, so the data
 		// is always set before the in-animation.
 		gAlbumList gadget = gAlbumList.GetInstance();
@@ -137,10 +137,10 @@ public class gAlbumList : GadgetBase {
 	/// </summary>
 	/// <param name="heroin_master_id">ヒロインのID _ for HeroinMaster</param>
 	/// <param name="select_call">選択時コールバック</param>
-	public static void Open( int heroin_master_id, CompilerGenerated.zj select_call ) {
+	public static void Open( int heroin_master_id, CompilerGenerated.AlbumSelectCallback select_call ) {
 		// The id and callback are captured here and applied once the gadget exists, which may be
 		// after an asynchronous create.
-		var initcb = new CompilerGenerated.zi( delegate(gAlbumList gadget) {
+		var initcb = new CompilerGenerated.AlbumListInitCallback( delegate(gAlbumList gadget) {
 			gadget.Init( heroin_master_id, select_call );
 		} );
 		gAlbumList.ShowGadget( initcb );
@@ -200,7 +200,7 @@ public class gAlbumList : GadgetBase {
 	/// </summary>
 	/// <param name="heroin_master_id">ヒロインのID _ for HeroinMaster</param>
 	/// <param name="select_call">選択時コールバック</param>
-	private void Init( int heroin_master_id, CompilerGenerated.zj select_call ) {
+	private void Init( int heroin_master_id, CompilerGenerated.AlbumSelectCallback select_call ) {
 		_select_callback = select_call;
 		// =============================
 		// 異なるヒロインの時は再設定する
@@ -292,7 +292,7 @@ public class gAlbumList : GadgetBase {
 				UIUtil.SetLabelText( grid_obj_n, VOICE_LABEL_NAME, voice_name );	// アルバム名
 
 				// シーン制御
-				var on_click = new CompilerGenerated.aba(delegate(int clicked_id) {
+				var on_click = new CompilerGenerated.ClickCallableFactory(delegate(int clicked_id) {
 					return new CallbackCallable(() => {	// アルバムボタンが押された時
 						this.OnItemClick( clicked_id );
 					});

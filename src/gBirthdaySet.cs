@@ -36,7 +36,7 @@ public class gBirthdaySet : GadgetBase {
 	}
 	
 	// -------------------------------------
-	public static void ShowGadget(CompilerGenerated.zk initcb) {
+	public static void ShowGadget(CompilerGenerated.BirthdaySetInitCallback initcb) {
 		var gadget = GetInstance();
 		if(gadget == null) {
 			GadgetManager.GetInstance().CreateGadget(gBirthdaySet.GADGET_SCENE_NAME, created => {
@@ -102,7 +102,7 @@ public class gBirthdaySet : GadgetBase {
 		} else {
 			// Callers wait for okHandler or cancelHandler; neither runs until a button is pressed.
 			SoundPlayer.PlaySE(24);
-			var initcb = new CompilerGenerated.zk( delegate(gBirthdaySet gadget) {
+			var initcb = new CompilerGenerated.BirthdaySetInitCallback( delegate(gBirthdaySet gadget) {
 				gadget.okHandler = okhandler;
 				gadget.cancelHandler = cancelhandler;
 				gadget.purchasePrice = price;

@@ -9,8 +9,8 @@ namespace CompilerGenerated
 	public delegate IEnumerator CoroutineDelegate();
 	public delegate void StringHandler(string arg);
 	public delegate void AlbumSelectedHandler(object album_id);
-	public delegate void zi(gAlbumList gadget);
-	public delegate void zj(int album_id);
-	public delegate void zk(gBirthdaySet gadget);
-	public delegate ICallable aba(int id);
+	public delegate void AlbumListInitCallback(gAlbumList gadget);
+	public delegate void AlbumSelectCallback(int album_id);
+	public delegate void BirthdaySetInitCallback(gBirthdaySet gadget);
+	public delegate ICallable ClickCallableFactory(int id);
 }

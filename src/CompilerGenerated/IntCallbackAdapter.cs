@@ -4,7 +4,7 @@ using Boo.Lang.Runtime;
 namespace CompilerGenerated
 {
 	/// <summary>
-	/// Lets an AlbumSelectedHandler serve as a zj. The album id is boxed on the way through.
+	/// Lets an AlbumSelectedHandler serve as an AlbumSelectCallback. The album id is boxed on the way through.
 	/// </summary>
 	[Serializable]
 	internal sealed class IntCallbackAdapter
@@ -22,9 +22,9 @@ namespace CompilerGenerated
 			closure.Invoke(arg0);
 		}
 
-		public static zj Adapt(AlbumSelectedHandler from)
+		public static AlbumSelectCallback Adapt(AlbumSelectedHandler from)
 		{
-			return new zj(new IntCallbackAdapter(from).Invoke);
+			return new AlbumSelectCallback(new IntCallbackAdapter(from).Invoke);
 		}
 	}
 }

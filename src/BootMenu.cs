@@ -43,13 +43,13 @@ public class BootMenu : GUITouchScroll
 	}
 
 	[BootMenuItem(Name="StartMain", Index=2)]
-	protected void Method1()
+	protected void StartMain()
 	{
 		Application.LoadLevel("s_main");
 	}
 
 	[BootMenuItem(Name="Title", Index=3)]
-	protected void Method2()
+	protected void Title()
 	{
 		Application.LoadLevel("s_garvetra_logo");
 	}
@@ -82,7 +82,7 @@ public class BootMenu : GUITouchScroll
 	}
 
 	[BootMenuItem(Name="Web(news)", Index=4)]
-	protected void Method3()
+	protected void WebNews()
 	{
 		BootMenu bootMenu = this;
 		bootMenu.wv.LoadURL("http://api.demo.example/news/");
@@ -90,7 +90,7 @@ public class BootMenu : GUITouchScroll
 	}
 
 	[BootMenuItem(Name="Web(serial-code)", Index=5)]
-	protected void Method4()
+	protected void WebSerialCode()
 	{
 		BootMenu bootMenu = this;
 		bootMenu.wv.LoadURL("http://api.demo.example/serial-code/");
@@ -98,7 +98,7 @@ public class BootMenu : GUITouchScroll
 	}
 
 	[BootMenuItem(Name="Web(help)", Index=6)]
-	protected void Method5()
+	protected void WebHelp()
 	{
 		BootMenu bootMenu = this;
 		bootMenu.wv.LoadURL("http://api.demo.example/help/");
@@ -106,19 +106,19 @@ public class BootMenu : GUITouchScroll
 	}
 
 	[BootMenuItem(Name="IAP/IABTest", Index=7)]
-	protected void Method6()
+	protected void OpenIabTest()
 	{
 		Application.LoadLevel("OpenIAB-test");
 	}
 
 	[BootMenuItem(Name="NIAP/NIABTest", Index=8)]
-	protected void Method7()
+	protected void PurchaseTest()
 	{
 		Application.LoadLevel("NisekoiIAPTest");
 	}
 
 	[BootMenuItem(Name="DownloadTest", Index=9)]
-	protected void Method8()
+	protected void DownloadTest()
 	{
 		Application.LoadLevel("DownloadTest");
 	}

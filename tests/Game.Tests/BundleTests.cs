@@ -25,7 +25,7 @@ namespace Game.Tests
 		{
 			var run = new GameRun();
 			run.Session.Start("boot_menu", 0);
-			run.Do("send boot_menu Method8");
+			run.Do("send boot_menu DownloadTest");
 			Assert.Equal("DownloadTest", StandInPlayer.Session.CurrentScene());
 			string idx = File.ReadAllText(Path.Combine(run.DataFolder, "localSoundTestIndex.idx"));
 			Assert.Contains("\"chr01_003\"", idx);
@@ -42,7 +42,7 @@ namespace Game.Tests
 			var run = new GameRun(remote: true);
 			AssetBundleLoader.SetBundleURLRoot(null); // unset, as in a new process
 			run.Session.Start("boot_menu", 0);
-			run.Do("send boot_menu Method8");
+			run.Do("send boot_menu DownloadTest");
 			int errors = run.CountLogged("[error]");
 			run.Do("frames 10");
 			Assert.Equal(errors + 10, run.CountLogged("[error]")); // the index URL has no root: one failed try a frame

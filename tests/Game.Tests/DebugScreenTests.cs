@@ -29,7 +29,7 @@ namespace Game.Tests
 		{
 			var run = new GameRun();
 			run.Session.Start("boot_menu", 0);
-			StandInPlayer.Session.Find("boot_menu").SendMessage("Method1");
+			StandInPlayer.Session.Find("boot_menu").SendMessage("StartMain");
 			Engine.Step();
 			Assert.Equal(new[] { "boot_menu", "s_main" }, Engine.LevelRequests);
 		}

@@ -32,8 +32,7 @@ public class UIUtil
 		var child = (obj.transform.Find(path));
 		if (child == null)
 		{
-			 string __temp1 = ("Child not found. obj name:" + obj.name + ", path:" + path);
-		    Debug.LogWarning(__temp1);
+			Debug.LogWarning("Child not found. obj name:" + obj.name + ", path:" + path);
 			return null;
 		}
 		return child.gameObject;
@@ -61,13 +60,12 @@ public class UIUtil
 		foreach(string path in path_arr)
 		{
 			obj = UIUtil.TryGetChildObject(root, path);
-			if (!((obj == null)))
+			if (obj != null)
 			{
 				return obj;
 			}
 		}
-		 string __temp1 = ("Child not found. obj name:" + root.name + ", first_path:" + path_arr[0]);
-		Debug.LogWarning(__temp1);
+		Debug.LogWarning("Child not found. obj name:" + root.name + ", first_path:" + path_arr[0]);
 		return null;
 	}
 
@@ -75,14 +73,13 @@ public class UIUtil
 
 	public static void SetLabelText(GameObject obj, string text)
 	{
-		if (!(!((obj == null))))
+		if (obj == null)
 			return;
 		
 		var label = (obj.GetComponent<UILabel>());
 		if (label == null)
 		{
-			 string __temp1 = ("UILabel not found. object name:" + obj.name);
-		    Debug.LogWarning(__temp1);
+			Debug.LogWarning("UILabel not found. object name:" + obj.name);
 		}
 		else
 		{
@@ -101,14 +98,13 @@ public class UIUtil
 
 	public static void SetLabelColor(GameObject obj, Color color)
 	{
-		if (!(!((obj == null))))
+		if (obj == null)
 			return;
 		
 		var label = (obj.GetComponent<UILabel>());
 		if (label == null)
 		{
-			 string __temp1 = ("UILabel not found. object name:" + obj.name);
-		    Debug.LogWarning(__temp1);
+			Debug.LogWarning("UILabel not found. object name:" + obj.name);
 		}
 		else
 		{
@@ -127,14 +123,13 @@ public class UIUtil
 
 	public static void LabelMakePixelPerfect(GameObject obj)
 	{
-		if (!(!((obj == null))))
+		if (obj == null)
 			return;
 		
 		var label = (obj.GetComponent<UILabel>());
 		if (label == null)
 		{
-			 string __temp1 = ("UILabel not found. object name:" + obj.name);
-		    Debug.LogWarning(__temp1);
+			Debug.LogWarning("UILabel not found. object name:" + obj.name);
 		}
 		else
 		{
@@ -151,8 +146,7 @@ public class UIUtil
 			var obj_tra = (root.transform.Find(path));
 			if (obj_tra == null)
 			{
-				 string __temp1 = ("Child not found. root name:" + root.name + ", path:" + path);
-			    Debug.LogWarning(__temp1);
+				Debug.LogWarning("Child not found. root name:" + root.name + ", path:" + path);
 			}
 			else
 			{
@@ -185,14 +179,13 @@ public class UIUtil
 
 	public static void DoRepositionGrid(GameObject obj)
 	{
-		if (!(!((obj == null))))
+		if (obj == null)
 			return;
 		
 		var grid = (obj.GetComponent<UIGrid>());
 		if (grid == null)
 		{
-			 string __temp1 = ("UIGrid not found. object name:" + obj.name);
-		    Debug.LogWarning(__temp1);
+			Debug.LogWarning("UIGrid not found. object name:" + obj.name);
 		}
 		else
 		{
@@ -211,7 +204,7 @@ public class UIUtil
 
 	public static void SetScrollBarValue(GameObject obj, int val)
 	{
-		if (!(!((obj == null))))
+		if (obj == null)
 			return;
 		
 		var scroll = (obj.GetComponent<UIScrollBar>());
@@ -256,8 +249,7 @@ public class UIUtil
 			var anime = (obj.GetComponent<UnityEngine.Animation>());
 			if (anime == null)
 			{
-				 string __temp1 = ("animation not found. object name:" + obj.name);
-			    Debug.LogWarning(__temp1);
+				Debug.LogWarning("animation not found. object name:" + obj.name);
 			    yield return null;
 			    yield break;
 			}
@@ -272,8 +264,7 @@ public class UIUtil
 			}
 			if (anime_name == (string)null)
 			{
-				 string __temp1 = ("in animation not found. object name:" + obj.name);
-			    Debug.LogWarning(__temp1);
+				Debug.LogWarning("in animation not found. object name:" + obj.name);
 			    yield return null;
 			    yield break;
 			}
@@ -378,8 +369,7 @@ public class UIUtil
 		var slider = (obj.GetComponent<UISlider>());
 		if (slider == null)
 		{
-			 string __temp1 = ("UISlider not found. object name:" + obj.name);
-		    Debug.LogWarning(__temp1);
+			Debug.LogWarning("UISlider not found. object name:" + obj.name);
 		}
 		else
 		{
@@ -395,14 +385,13 @@ public class UIUtil
 
 	public static void SetSpriteName(GameObject obj, string spritename)
 	{
-		if (!(!((obj == null))))
+		if (obj == null)
 			return;
 		
 		var sprite = (obj.GetComponent<UISprite>());
 		if (sprite == null)
 		{
-			 string __temp1 = ("UISprite not found. object name:" + obj.name);
-		    Debug.LogWarning(__temp1);
+			Debug.LogWarning("UISprite not found. object name:" + obj.name);
 		}
 		else
 		{
@@ -410,8 +399,7 @@ public class UIUtil
 			string[] sprite_names = atlas.GetListOfSprites(spritename).ToArray();
 			if (sprite_names == null || sprite_names.Length == 0)
 			{
-				 string __temp4 = ("Sprite not found. atlas name=" + atlas.name + ", sprite name=" + spritename);
-			    Debug.LogWarning(__temp4);
+				Debug.LogWarning("Sprite not found. atlas name=" + atlas.name + ", sprite name=" + spritename);
 			    // When the requested name matches nothing, the sprite falls back to one name taken
 			    // from the full sprite list, so it never keeps an unknown name.
 			    spritename = atlas.GetListOfSprites().Pop();
@@ -431,29 +419,25 @@ public class UIUtil
 
 	public static void SetAtlas(GameObject obj, UIAtlas atlas, string spritename)
 	{
-		string __temp1 = ("Empty obj.");
-		if (!((obj != null)))
-			throw new Boo.Lang.Runtime.AssertionFailedException(__temp1);
+		if (obj == null)
+			throw new Boo.Lang.Runtime.AssertionFailedException("Empty obj.");
 		
 		var sprite = (obj.GetComponent<UISprite>());
 		if (sprite == null)
 		{
-			 string __temp2 = ("UISprite not found. object name:" + obj.name);
-		    Debug.LogWarning(__temp2);
+			Debug.LogWarning("UISprite not found. object name:" + obj.name);
 		}
 		else
 		{
 			if ((atlas == null))
 			{
-				 string __temp3 = ("Empty atlas.");
-		    	Debug.LogWarning(__temp3);
+				Debug.LogWarning("Empty atlas.");
 				atlas = sprite.atlas;
 			}
 			string[] sprite_names = atlas.GetListOfSprites(spritename).ToArray();
 			if (sprite_names == null || sprite_names.Length == 0)
 			{
-				 string __temp4 = ("Sprite not found. atlas name=" + atlas.name + ", sprite name=" + spritename);
-			    Debug.LogWarning(__temp4);
+				Debug.LogWarning("Sprite not found. atlas name=" + atlas.name + ", sprite name=" + spritename);
 			    spritename = atlas.GetListOfSprites().Pop();
 			}
 			// The new atlas is attached as the replacement of the sprite's current atlas, not
@@ -473,15 +457,13 @@ public class UIUtil
 
 	public static void ReleaseAtlas(GameObject obj)
 	{
-		string __temp1 = ("Empty obj.");
-		if (!((obj != null)))
-			throw new Boo.Lang.Runtime.AssertionFailedException(__temp1);
+		if (obj == null)
+			throw new Boo.Lang.Runtime.AssertionFailedException("Empty obj.");
 		
 		var sprite = (obj.GetComponent<UISprite>());
 		if (sprite == null)
 		{
-			 string __temp2 = ("UISprite not found. object name:" + obj.name);
-		    Debug.LogWarning(__temp2);
+			Debug.LogWarning("UISprite not found. object name:" + obj.name);
 		}
 		else
 		{
@@ -501,8 +483,7 @@ public class UIUtil
 		var coll = (obj.GetComponent<Collider>());
 		if (coll == null)
 		{
-			 string __temp1 = ("Collider not found. object name:" + obj.name);
-		    Debug.LogWarning(__temp1);
+			Debug.LogWarning("Collider not found. object name:" + obj.name);
 			return null;
 		}
 		if ((coll.enabled == valid))
@@ -548,8 +529,7 @@ public class UIUtil
 		var cp = (obj.GetComponent<T>());
 		if (cp == null)
 		{
-			 string __temp1 = ("Component not found. component name:" + typeof(T) + ", object name:" + obj.name);
-		    Debug.LogWarning(__temp1);
+			Debug.LogWarning("Component not found. component name:" + typeof(T) + ", object name:" + obj.name);
 			return null;
 		}
 		return UIUtil.SetComponentEnable_Base(cp, valid);
@@ -562,8 +542,7 @@ public class UIUtil
 		var img_btt = (obj.GetComponent<UIImageButton>());
 		if (img_btt == null)
 		{
-			 string __temp1 = ("UIImageButton not found. object name:" + obj.name);
-		    Debug.LogWarning(__temp1);
+			Debug.LogWarning("UIImageButton not found. object name:" + obj.name);
 			return;
 		}
 		var enb = (img_btt.isEnabled);
@@ -707,41 +686,37 @@ public class AssetBundleAtlasLoader
 		UIAtlas atlas = null;
 		// Each bundle loads once per loader; later paths naming the same bundle reuse the cached
 		// atlas and only wait one frame.
-		if ((!((asset_bundle_dic as Dictionary<string, UIAtlas>).TryGetValue(asset_bundle_name, out atlas))))
+		if (!asset_bundle_dic.TryGetValue(asset_bundle_name, out atlas))
 		{
 			Action<bool> finish_cb = delegate(bool v)
 			{
 				if ((v))
 				{
-					 string __temp1 = ("AssetBundleLoad:" + v + ", name=" + asset_bundle_name);
-	    			Debug.Log(__temp1);
+					Debug.Log("AssetBundleLoad:" + v + ", name=" + asset_bundle_name);
 				}
 				else
 				{
-					 string __temp1 = ("Failed AssetBundleLoad! " + asset_bundle_name);
-	    			Debug.LogError(__temp1);
+					Debug.LogError("Failed AssetBundleLoad! " + asset_bundle_name);
 				}
 			};
 			yield return AssetBundleLoader.Instance.LoadBundle(asset_bundle_name, finish_cb);
 			var prefab = AssetBundleLoader.Instance.Load<UnityEngine.GameObject>(asset_bundle_name, asset_bundle_name);
 			if ((prefab == null))
 			{
-				 string __temp1 = ("prefab is null. name=" + asset_bundle_name);
-		    	Debug.LogError(__temp1);
+				Debug.LogError("prefab is null. name=" + asset_bundle_name);
 				yield break;
 			}
 			atlas = prefab.GetComponent<UIAtlas>();
 			if ((atlas == null))
 			{
-				 string __temp1 = ("atlas is null. name=" + asset_bundle_name);
-		    	Debug.LogError(__temp1);
+				Debug.LogError("atlas is null. name=" + asset_bundle_name);
 				yield break;
 			}
 			// The atlas prefab is hidden and its bundle unloaded right after the atlas is taken;
 			// the cached atlas in the dictionary is what later calls reuse.
 			prefab.SetActive(false);
 			AssetBundleLoader.Instance.UnloadBundle(asset_bundle_name);
-			(asset_bundle_dic as Dictionary<string, UIAtlas>).Add(asset_bundle_name, atlas);
+			asset_bundle_dic.Add(asset_bundle_name, atlas);
 		}
 		else
 		{
@@ -763,10 +738,9 @@ public class AssetBundleAtlasLoader
 
 	public IEnumerator StartFinishProcess()
 	{
-		foreach(KeyValuePair<string, UIAtlas> row in (asset_bundle_dic as Dictionary<string, UIAtlas>))
+		foreach(KeyValuePair<string, UIAtlas> row in asset_bundle_dic)
 		{
-			 string __temp2 = ("UnloadBundle. " + row.Key);
-	    	Debug.Log(__temp2);
+			Debug.Log("UnloadBundle. " + row.Key);
 		}
 		// Dropping the cache means the next load for any bundle goes to the loader again.
 		asset_bundle_dic = (new Dictionary<string, UIAtlas>());

@@ -443,7 +443,7 @@ public class sNaderu : SceneBase
     private bool Check()
     {
         HeroinData data = Player.GetInstance().current_heroin;
-        if (!((data != null)))
+        if (data == null)
         {
             throw new AssertionFailedException("current_heroin != null".ToString());
         }

@@ -180,9 +180,9 @@ public class AssetBundleLoader : MonoBehaviour
 			yield return req;
 			if (req.asset != null) {	
 				
-				string msg = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("exists?", File.Exists(filePath)), " "),fileKey).ToString();
+				string msg = "exists?" + File.Exists(filePath) + " " + fileKey;
 				Debug.LogWarning(msg);
-				string msg2 = RuntimeServices.op_Addition("old? ", (oldBundleInfo.Get (fileKey) < bundleInfo.Get (fileKey))).ToString();
+				string msg2 = "old? " + (oldBundleInfo.Get (fileKey) < bundleInfo.Get (fileKey));
 				Debug.LogWarning(msg2);
 				File.WriteAllBytes(filePath,  (req.asset as TextAsset).bytes);
 				
@@ -191,7 +191,7 @@ public class AssetBundleLoader : MonoBehaviour
 					succesedCallback(File.Exists(filePath));
 				
 			}else{
-				string msg = RuntimeServices.op_Addition("req.asset == null ", fileKey).ToString();
+				string msg = "req.asset == null " + fileKey;
 				Debug.LogError(msg);
 				if (succesedCallback != null)
 					succesedCallback(false);
@@ -239,9 +239,9 @@ public class AssetBundleLoader : MonoBehaviour
 				
 				if (oldAssetBundleInfo.Get (fileKey) < assetBundleInfo.Get (fileKey) || !File.Exists (filePath)) {
 					
-					string msg = RuntimeServices.op_Addition("exists?", File.Exists(filePath)).ToString();
+					string msg = "exists?" + File.Exists(filePath);
 					Debug.LogWarning(msg);
-					string msg2 = RuntimeServices.op_Addition("old? ", (oldAssetBundleInfo.Get (fileKey) < assetBundleInfo.Get (fileKey))).ToString();
+					string msg2 = "old? " + (oldAssetBundleInfo.Get (fileKey) < assetBundleInfo.Get (fileKey));
 					Debug.LogWarning(msg2);
 					
 					return true;

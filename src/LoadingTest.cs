@@ -33,7 +33,7 @@ public class LoadingTest : SceneBase
 
 	internal void OnBundleLoaded(bool successed)
 	{
-		Debug.LogWarning(RuntimeServices.op_Addition("successed? ", successed).ToString());
+		Debug.LogWarning("successed? " + successed);
 	}
 
 	private IEnumerator LoadContents(UISlider slider)

@@ -95,13 +95,13 @@ public class UserData : PlayerDataBase
 		get { return !string.IsNullOrEmpty(PlayerPrefs.GetString("UserData#SentFoxTitleLtv", null));  }
 		// Stores the bool as text; setting false still writes a non-empty string, which the getter
 		// reads as true.
-		set { PlayerPrefs.SetString("UserData#SentFoxTitleLtv", RuntimeServices.op_Addition(string.Empty, value)); }
+		set { PlayerPrefs.SetString("UserData#SentFoxTitleLtv", string.Empty + value); }
 	}
 
 	public static bool SentFoxTutorialLtv
 	{
 		get { return !string.IsNullOrEmpty(PlayerPrefs.GetString("UserData#SentFoxTutorialLtv", null)); }
-		set { PlayerPrefs.SetString("UserData#SentFoxTutorialLtv", RuntimeServices.op_Addition(string.Empty, value)); }
+		set { PlayerPrefs.SetString("UserData#SentFoxTutorialLtv", string.Empty + value); }
 	}
 
 }

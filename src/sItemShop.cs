@@ -146,14 +146,14 @@ public class sItemShop : SceneBase
 				clone_btn_idx = checked(current + 1);
 				int index = current;
 				string clone_btn_name = string.Format(sItemShop.CLONE_ITEM_SLOT_NAME_FORMAT, index);
-				GameObject clone_btn_obj = UIUtil.TryGetChildObject(this.gameObject, RuntimeServices.op_Addition(sItemShop.ITEM_SLOT_PATH, clone_btn_name));
+				GameObject clone_btn_obj = UIUtil.TryGetChildObject(this.gameObject, sItemShop.ITEM_SLOT_PATH + clone_btn_name);
 				if (clone_btn_obj != null)
 				{
 					return clone_btn_obj;
 				}
 				int src_idx = index % sItemShop.BTN_NAMES.Length;
 				string src_btn_name = string.Format(sItemShop.CLONE_ITEM_SLOT_NAME_FORMAT, src_idx);
-				GameObject src_btn_obj = UIUtil.GetChildObject(this.gameObject, RuntimeServices.op_Addition(sItemShop.ITEM_SLOT_PATH, src_btn_name));
+				GameObject src_btn_obj = UIUtil.GetChildObject(this.gameObject, sItemShop.ITEM_SLOT_PATH + src_btn_name);
 				return UIUtil.CloneGameObject(src_btn_obj, clone_btn_name);
 			};
 
@@ -162,7 +162,7 @@ public class sItemShop : SceneBase
 			foreach (int btn_idx in Builtins.range(0, BTN_NAMES.Length))
 			{
 				string btn_name = BTN_NAMES[btn_idx];
-				GameObject btn_obj = UIUtil.TryGetChildObject(this.gameObject, RuntimeServices.op_Addition(ITEM_SLOT_PATH, btn_name));
+				GameObject btn_obj = UIUtil.TryGetChildObject(this.gameObject, ITEM_SLOT_PATH + btn_name);
 				if (btn_obj == null)
 				{
 					break;
@@ -175,7 +175,7 @@ public class sItemShop : SceneBase
 			for (int i = 0; ; i = checked(i + 1))
 			{
 				string btn_name2 = string.Format(CLONE_ITEM_SLOT_NAME_FORMAT, i);
-				GameObject slot_obj = UIUtil.TryGetChildObject(gameObject, RuntimeServices.op_Addition(ITEM_SLOT_PATH, btn_name2));
+				GameObject slot_obj = UIUtil.TryGetChildObject(gameObject, ITEM_SLOT_PATH + btn_name2);
 				if (slot_obj == null)
 				{
 					break;
@@ -277,7 +277,7 @@ public class sItemShop : SceneBase
 			{
 				return;
 			}
-			Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("OnItemClick(", id.ToString()), ")"));
+			Debug.Log("OnItemClick(" + id.ToString() + ")");
 			StartCoroutine(StartItemClick(id));
 		}
 

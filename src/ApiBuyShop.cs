@@ -158,7 +158,7 @@ public class ApiBuyShop : NisekoiRequestBase
 	/// </summary>
 	public void SetDebugResponse(SvResponse response)
 	{
-		Debug.Log(("SetDummyResponse").ToString());
+		Debug.Log("SetDummyResponse");
 		buildedResponseObject = response;
 	}
 

@@ -157,7 +157,7 @@ public class ApiDoItem : NisekoiRequestBase
 	/// </summary>
 	public void SetDebugResponse(SvResponse response)
 	{
-		Debug.Log(("SetDummyResponse").ToString());
+		Debug.Log("SetDummyResponse");
 		buildedResponseObject = response;
 	}
 

@@ -156,7 +156,7 @@ public class ApiDoTouch : NisekoiRequestBase
 	/// </summary>
 	public void SetDebugResponse(SvResponse response)
 	{
-		Debug.Log(("SetDummyResponse").ToString());
+		Debug.Log("SetDummyResponse");
 		buildedResponseObject = response;
 	}
 

@@ -158,7 +158,7 @@ public class ApiMixTicket : NisekoiRequestBase
 	/// </summary>
 	public void SetDebugResponse(SvResponse response)
 	{
-		Debug.Log(("SetDummyResponse").ToString());
+		Debug.Log("SetDummyResponse");
 		buildedResponseObject = response;
 	}
 

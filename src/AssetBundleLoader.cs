@@ -252,7 +252,7 @@ public class AssetBundleLoader : MonoBehaviour
 
 		// Any bundle whose current revision is not in Unity's cache is needed.
 		if (!Caching.IsVersionCached (MakeBundleURL(key),assetBundleInfo.revision)){
-			string msg = "oldAssetBundle".ToString();
+			string msg = "oldAssetBundle";
 			Debug.LogWarning(msg);
 			return true;
 		}

@@ -17,7 +17,7 @@ public class DataManager
 
 	public static	bool	IsLocalMaserMode {
 		get {
-			string	message = "DataManager. not initialize it.".ToString();
+			string	message = "DataManager. not initialize it.";
 			// Reading the mode before Init throws instead of returning a default.
 			if(!(_initialize)) { throw new Boo.Lang.Runtime.AssertionFailedException( message ); }
 			return _local_master_mode;
@@ -26,7 +26,7 @@ public class DataManager
 
 	public static	bool	IsDummyDataMode {
 		get {
-			string	message = "DataManager. not initialize it.".ToString();
+			string	message = "DataManager. not initialize it.";
 			if(!(_initialize)) { throw new Boo.Lang.Runtime.AssertionFailedException( message ); }
 			return _dummy_data_mode;
 		}
@@ -42,7 +42,7 @@ public class DataManager
 		// Later calls are ignored, even with different flags.
 		if (_initialize) return;
 
-		string	message = "リモートモード時はダミーデータは使用できません".ToString();
+		string	message = "リモートモード時はダミーデータは使用できません";
 		// Dummy data requires local masters; that combination throws before any state is set.
 		if (!local_master_mode) {
 			if (dummy_data_mode) throw new Boo.Lang.Runtime.AssertionFailedException( message );
@@ -63,14 +63,14 @@ public class DataManager
 
 	static void	LoadLocalMasterDatas()
 	{
-		string	message = "LoadLocalMasterData".ToString();
+		string	message = "LoadLocalMasterData";
 		Debug.Log( message );
 		
 		// マスターデータクリア
 		MasterData.Reset();
 		
 		// ヒロイン(システムマスター)
-		message = "LoadLocalMasterData: HeroinMaster".ToString();
+		message = "LoadLocalMasterData: HeroinMaster";
 		Debug.Log( message );
 		// HeroinMaster
 		{
@@ -81,7 +81,7 @@ public class DataManager
 		}
 		
 		// ヒロインレベル(システムマスター)
-		message = "LoadLocalMasterData: HeroinLevelMaster".ToString();
+		message = "LoadLocalMasterData: HeroinLevelMaster";
 		Debug.Log( message );
 		// HeroinLevelMaster
 		{
@@ -90,7 +90,7 @@ public class DataManager
 		}
 
 		// 着せ替え(システムマスター)
-		message = "LoadLocalMasterData: HeroinCostumeMaster".ToString();
+		message = "LoadLocalMasterData: HeroinCostumeMaster";
 		Debug.Log( message );
 		// HeroinCostumeMaster
 		{
@@ -99,7 +99,7 @@ public class DataManager
 		}
 		
 		// 着せ替え選択肢(システムマスター)
-		message = "LoadLocalMasterData: HeroinItemConditionMaster".ToString();
+		message = "LoadLocalMasterData: HeroinItemConditionMaster";
 		Debug.Log( message );
 		// HeroinItemConditionMaster
 		{
@@ -108,7 +108,7 @@ public class DataManager
 		}
 		
 		// ボイス(システムマスター)
-		message = "LoadLocalMasterData: HeroinVoiceMaster".ToString();
+		message = "LoadLocalMasterData: HeroinVoiceMaster";
 		Debug.Log( message );
 		// HeroinVoiceMaster
 		{
@@ -117,7 +117,7 @@ public class DataManager
 		}
 		
 		// ふれあい(システムマスター)
-		message = "LoadLocalMasterData: HeroinMoodMaster".ToString();
+		message = "LoadLocalMasterData: HeroinMoodMaster";
 		Debug.Log( message );
 		// HeroinMoodMaster
 		{
@@ -126,7 +126,7 @@ public class DataManager
 		}
 		
 		// メインアイテム情報(システムマスター)
-		message = "LoadLocalMasterData: ItemMaster".ToString();
+		message = "LoadLocalMasterData: ItemMaster";
 		Debug.Log( message );
 		// ItemMaster
 		{
@@ -135,7 +135,7 @@ public class DataManager
 		}
 		
 		// チケット(システムマスター)
-		message = "LoadLocalMasterData: TicketMaster".ToString();
+		message = "LoadLocalMasterData: TicketMaster";
 		Debug.Log( message );
 		// TicketMaster
 		{
@@ -144,7 +144,7 @@ public class DataManager
 		}
 		
 		// アルバム情報(システムマスター)
-		message = "LoadLocalMasterData: AlbumMaster".ToString();
+		message = "LoadLocalMasterData: AlbumMaster";
 		Debug.Log( message );
 		// AlbumMaster
 		{
@@ -153,7 +153,7 @@ public class DataManager
 		}
 		
 		// チケットパック(システムマスター)
-		message = "LoadLocalMasterData: TicketPackMaster".ToString();
+		message = "LoadLocalMasterData: TicketPackMaster";
 		Debug.Log( message );
 		// TicketPackMaster
 		{
@@ -162,7 +162,7 @@ public class DataManager
 		}
 		
 		// ショップ情報(システムマスター)
-		message = "LoadLocalMasterData: ShopMaster".ToString();
+		message = "LoadLocalMasterData: ShopMaster";
 		Debug.Log( message );
 		// ShopMaster
 		{
@@ -171,7 +171,7 @@ public class DataManager
 		}
 		
 		// ログインボーナス(システムマスター)
-		message = "LoadLocalMasterData: LoginBonusMaster".ToString();
+		message = "LoadLocalMasterData: LoginBonusMaster";
 		Debug.Log( message );
 		// LoginBonusMaster
 		{
@@ -179,7 +179,7 @@ public class DataManager
 			MasterData.SetMasters<LoginBonusMaster>( arrayOfHashtable, null);
 		}
 
-		message = "LoadLocalMasterData End".ToString();
+		message = "LoadLocalMasterData End";
 		Debug.Log( message );
 	}
 
@@ -189,10 +189,10 @@ public class DataManager
 	static	void	CreateDatas()
 	{
 		if(!(_dummy_data_mode)) {
-			string	message = "CreateDatas".ToString();
+			string	message = "CreateDatas";
 			Debug.Log( message );
 		} else {
-			string	message = "CreateDatas(dummy)".ToString();
+			string	message = "CreateDatas(dummy)";
 			Debug.Log( message );
 		}
 
@@ -212,7 +212,7 @@ public class DataManager
 		}
 		if (uds == null)
 		{
-			string	createMessage = "playerdata create".ToString();
+			string	createMessage = "playerdata create";
 			Debug.Log( createMessage );
 		}
 		// Always replaced with fresh defaults; DateTime.MinValue marks times as unset.
@@ -229,7 +229,7 @@ public class DataManager
 		// 初期値(ローカルデータによる設定)
 		//--------------------------------------------
 		if (_local_master_mode) {
-			string	costumeMessage = "CreateDatas: Initialize HeroinCostumeData".ToString();
+			string	costumeMessage = "CreateDatas: Initialize HeroinCostumeData";
 			Debug.Log( costumeMessage );
 			
 			// Every heroine starts at level 1 with zero stats and owns her dev default costume.
@@ -276,7 +276,7 @@ public class DataManager
 		// デバッグ用
 		//--------------------------------------------
 		if (_dummy_data_mode) {
-			string	itemMessage = "CreateDatas: Dummy ItemDatas".ToString();
+			string	itemMessage = "CreateDatas: Dummy ItemDatas";
 			Debug.Log( itemMessage );
 			
 			// Item data IDs are assigned from 1 in master order, one item per ItemMaster row.
@@ -297,7 +297,7 @@ public class DataManager
 		// デバッグ用
 		//--------------------------------------------
 		if (_dummy_data_mode) {
-			string	ticketMessage = "CreateDatas: Dummy TicketDatas".ToString();
+			string	ticketMessage = "CreateDatas: Dummy TicketDatas";
 			Debug.Log( ticketMessage );
 			
 			// 登録関数
@@ -346,7 +346,7 @@ public class DataManager
 		}
 
 		//--------------------------------------------
-		string	endMessage = "CreateDatas End".ToString();
+		string	endMessage = "CreateDatas End";
 		Debug.Log( endMessage );
 	}
 }

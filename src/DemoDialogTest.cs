@@ -10,7 +10,7 @@ public class DemoDialogTest : MonoBehaviour
 {
     public void Start()
     {
-        UnityEngine.Debug.Log("start".ToString());
+        UnityEngine.Debug.Log("start");
         TestA();
     }
     /// <summary>

@@ -119,7 +119,7 @@ public class LoadingTest : SceneBase
 
 		// Written as UTF-8 without a byte-order mark.
 		File.WriteAllText(new StringBuilder().Append(Application.persistentDataPath).Append("/localSoundTestIndex.idx").ToString(), JsonBaseModule.ToJson(root), new UTF8Encoding(false));
-		Debug.LogWarning("hogehoge~~~~~~".ToString());
+		Debug.LogWarning("hogehoge~~~~~~");
 		AssetBundleLoader.Create(root);
 		// Waits for the load to finish before Load is called below.
 		yield return AssetBundleLoader.Instance.LoadBundle("chr01_003", this.OnBundleLoaded);

@@ -591,7 +591,7 @@ public class ApiBuyTicket : NisekoiRequestBase
 	/// </summary>
 	public void SetDebugResponse(SvResponse response)
 	{
-		Debug.Log (("SetDummyResponse").ToString());
+		Debug.Log ("SetDummyResponse");
 		// This bypasses SetResponse, so requestStatus is not changed; the caller has to set the
 		// status a real call would have produced.
 		buildedResponseObject = response;
@@ -810,7 +810,7 @@ public class ApiCostumeGet : NisekoiRequestBase
 	/// </summary>
 	public void SetDebugResponse(SvResponse response)
 	{
-		Debug.Log (("SetDummyResponse").ToString());
+		Debug.Log ("SetDummyResponse");
 		buildedResponseObject = response;
 	}
 
@@ -1031,7 +1031,7 @@ public class ApiEquipCostume : NisekoiRequestBase
 	/// </summary>
 	public void SetDebugResponse(SvResponse response)
 	{
-		Debug.Log (("SetDummyResponse").ToString());
+		Debug.Log ("SetDummyResponse");
 		buildedResponseObject = response;
 	}
 
@@ -1247,7 +1247,7 @@ public class ApiStatusUpdate : NisekoiRequestBase
 	/// </summary>
 	public void SetDebugResponse(SvResponse response)
 	{
-		Debug.Log (("SetDummyResponse").ToString());
+		Debug.Log ("SetDummyResponse");
 		// The status is left untouched; set it to match the dummy reply if callers branch on it.
 		buildedResponseObject = response;
 	}
@@ -1449,7 +1449,7 @@ public class ApiDoTutorial : NisekoiRequestBase
 	/// </summary>
 	public void SetDebugResponse(SvResponse response)
 	{
-		Debug.Log (("SetDummyResponse").ToString());
+		Debug.Log ("SetDummyResponse");
 		buildedResponseObject = response;
 	}
 };
@@ -1656,7 +1656,7 @@ public class ApiGetRanking : NisekoiRequestBase
 	/// </summary>
 	public void SetDebugResponse(SvResponse response)
 	{
-		Debug.Log (("SetDummyResponse").ToString());
+		Debug.Log ("SetDummyResponse");
 		// The status is left untouched, so code reading ThisWeek after an injected reply must not
 		// rely on requestStatus.
 		buildedResponseObject = response;

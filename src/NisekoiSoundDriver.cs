@@ -135,7 +135,7 @@ public class NisekoiSoundDriver : UnityEngine.MonoBehaviour
 	//-------------------DL追加コンテンツ---------------------
 	// DL追加コンテンツをインストールする
 	public void InstallDownloadContents() {
-		var str = "InstallDownloadContents.".ToString();
+		var str = "InstallDownloadContents.";
 		UnityEngine.Debug.Log(str);
 
 		// Records the count before installing so completion can be judged against this baseline.

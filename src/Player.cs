@@ -425,7 +425,7 @@ public class Player : AppBehaviour
             // The special effect plays only when the gift raised her mood and the new mood is 4.
             if ( heroin_data.mood_type > boostMoodType && heroin_data.mood_type == 4 )
             {
-                String debugString = "DereDere!!".ToString();
+                String debugString = "DereDere!!";
                 Debug.Log(debugString);
                 yield return StartCoroutine(gInlineEffect.StartEffect(gInlineEffect.EffectType.DERE_STATE));
             }

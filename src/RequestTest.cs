@@ -24,7 +24,7 @@ public class RequestTest : MonoBehaviour
         Hashtable decoded = null;
         if (req.IsSuccesed)
         {
-        UnityEngine.Debug.Log((req.GetType() + ":成功したらしい").ToString());
+        UnityEngine.Debug.Log(req.GetType() + ":成功したらしい");
 
             // Converted before the null check below, so ToHashtable receives null when the
             // response is missing.
@@ -36,13 +36,13 @@ public class RequestTest : MonoBehaviour
             }
             else
             {
-                UnityEngine.Debug.LogError("成功だけど、API固有responseないね".ToString());
+                UnityEngine.Debug.LogError("成功だけど、API固有responseないね");
             }
             return false;
         }
         else
         {
-            UnityEngine.Debug.LogError((req.GetType() + ":失敗したらしい").ToString());
+            UnityEngine.Debug.LogError(req.GetType() + ":失敗したらしい");
             if (req.IsGameError)
             {
                 decoded = JsonBaseModule.ToHashtable(req.NonTypedResponse);
@@ -52,15 +52,15 @@ public class RequestTest : MonoBehaviour
             {
                 if (req.IsInvalidJsonError)
                 {
-                    UnityEngine.Debug.LogError("Received broken json !!".ToString());
+                    UnityEngine.Debug.LogError("Received broken json !!");
                 }
                 if (req.IsCanceled)
                 {
-                    UnityEngine.Debug.LogError("API is Canceled".ToString());
+                    UnityEngine.Debug.LogError("API is Canceled");
                 }
                 if (req.IsTimeout)
                 {
-                    UnityEngine.Debug.LogError("Timeout.".ToString());
+                    UnityEngine.Debug.LogError("Timeout.");
                 }
                 // Only non-game errors are sent to the shared handler; game errors are just logged
                 // above.
@@ -186,7 +186,7 @@ public class RequestTest : MonoBehaviour
                     {
                         requestStatus = NisekoiRequestStatus.UnknownGameError;
                     }
-                    UnityEngine.Debug.Log((requestStatus + "").ToString());
+                    UnityEngine.Debug.Log(requestStatus + "");
                 }
             }
             else
@@ -231,7 +231,7 @@ public class RequestTest : MonoBehaviour
         /// </summary>
         public void SetDebugResponse(TestRequestResponse response)
         {
-            UnityEngine.Debug.Log("SetDummyResponse".ToString());
+            UnityEngine.Debug.Log("SetDummyResponse");
             buildedResponseObject = response;
         }
 	}
@@ -250,14 +250,14 @@ public class RequestTest : MonoBehaviour
         // under "test".
         req.test = field;
         req.Dump();
-        UnityEngine.Debug.Log("B:Start=======================".ToString());
+        UnityEngine.Debug.Log("B:Start=======================");
         yield return PLServer.Request(req);
-        UnityEngine.Debug.Log("B:Finish======================".ToString());
+        UnityEngine.Debug.Log("B:Finish======================");
         Callback(req);
-        UnityEngine.Debug.Log("B:RetryTest===================".ToString());
+        UnityEngine.Debug.Log("B:RetryTest===================");
         // 何かの拍子にエラーになったaPIを再度たたくことができる
         yield return req.RetryCall();
-        UnityEngine.Debug.Log("B:RetryFinish=================".ToString());
+        UnityEngine.Debug.Log("B:RetryFinish=================");
         Callback(req);
     }
     
@@ -276,10 +276,10 @@ public class RequestTest : MonoBehaviour
         var req = new TestRequest();
         req.test = field;
         req.Dump();
-        UnityEngine.Debug.Log("A:Start=======================".ToString());
+        UnityEngine.Debug.Log("A:Start=======================");
         // Callback style, not awaited, so PatternA and PatternB requests run at the same time.
         PLServer.Request(req, request => {
-            UnityEngine.Debug.Log("A:Finish======================".ToString());
+            UnityEngine.Debug.Log("A:Finish======================");
             Callback((TestRequest)request);
         });
     }

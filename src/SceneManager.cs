@@ -152,7 +152,7 @@ public class SceneManager : MonoBehaviour
 
 	//! マネージャーの初期化
 	void InitManager() {
-		Debug.Log(("Init SceneManager").ToString());
+		Debug.Log("Init SceneManager");
 
 		//! UIの初期化
 		InitUI();
@@ -410,7 +410,7 @@ public class SceneManager : MonoBehaviour
 		// Only one change at a time: a request while a transition is running is logged and
 		// dropped, not queued.
 		if (_unstable == b) {
-			Debug.LogWarning(("!_unstable").ToString());
+			Debug.LogWarning("!_unstable");
 			return;
 		}
 

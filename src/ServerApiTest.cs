@@ -37,7 +37,7 @@ public class ServerApiTest : MonoBehaviour
         Hashtable hash = null;
         if (req.IsSuccesed)
         {
-        UnityEngine.Debug.Log((req.GetType() + ":成功したらしい").ToString());
+        UnityEngine.Debug.Log(req.GetType() + ":成功したらしい");
 
             hash = JsonBaseModule.ToHashtable(req.NonTypedResponse);
             if (req.NonTypedResponse != null)
@@ -47,13 +47,13 @@ public class ServerApiTest : MonoBehaviour
             }
             else
             {
-                UnityEngine.Debug.LogError("成功だけど、API固有responseないね".ToString());
+                UnityEngine.Debug.LogError("成功だけど、API固有responseないね");
             }
             return false;
         }
         else
         {
-            UnityEngine.Debug.LogError((req.GetType() + ":失敗したらしい").ToString());
+            UnityEngine.Debug.LogError(req.GetType() + ":失敗したらしい");
             if (req.IsGameError)
             {
                 hash = JsonBaseModule.ToHashtable(req.NonTypedResponse);
@@ -63,15 +63,15 @@ public class ServerApiTest : MonoBehaviour
             {
                 if(req.IsInvalidJsonError)
                 {
-                    UnityEngine.Debug.LogError("Received broken json !!".ToString());
+                    UnityEngine.Debug.LogError("Received broken json !!");
                 }
                 if (req.IsCanceled)
                 {
-                    UnityEngine.Debug.LogError("API is Canceled".ToString());
+                    UnityEngine.Debug.LogError("API is Canceled");
                 }
                 if (req.IsTimeout)
                 {
-                    UnityEngine.Debug.LogError("Timeout.".ToString());
+                    UnityEngine.Debug.LogError("Timeout.");
                 }
                 req.DefaultErrorHandler();
             }

@@ -637,7 +637,7 @@ public class gCostumeGetWindow : GadgetBase
 				// The update must carry heroin_master_id so UpdateData can find the heroin, and
 				// when it is missing the id is taken from the response's HeroinData.
 				if (!resonse.HeroinDataUpdate.heroin_master_id.HasValue){
-					string msg = "HeroinDataUpdate heroin_master_id not HasValue".ToString();
+					string msg = "HeroinDataUpdate heroin_master_id not HasValue";
 					Debug.LogWarning(msg);
 					resonse.HeroinDataUpdate.heroin_master_id = resonse.HeroinData.heroin_master_id;
 				}
@@ -734,7 +734,7 @@ public class gCostumeGetWindow : GadgetBase
 		{
 			ApiEquipCostume.SvResponse response = request.Response;
 			if (!response.HeroinDataUpdate.heroin_master_id.HasValue){
-				string msg = "HeroinDataUpdate heroin_master_id not HasValue".ToString();
+				string msg = "HeroinDataUpdate heroin_master_id not HasValue";
 				Debug.LogWarning(msg);
 				response.HeroinDataUpdate.heroin_master_id = response.HeroinData.heroin_master_id;
 			}

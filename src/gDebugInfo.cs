@@ -105,7 +105,7 @@ public class gDebugInfo : GadgetBase
 	{
         if ( this._label == null )
         { 
-            string msg = "Empty label.".ToString();
+            string msg = "Empty label.";
             Debug.LogWarning( msg );
         }
 	}

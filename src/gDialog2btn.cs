@@ -228,7 +228,7 @@ public class gDialog2btn : GadgetBase
 		// Only OK and Yes clear the tutorial cursor, not No.
 		gTutorial.ActionCursorDeactive();
 
-		var msg = "Dialog2Btn, OnOk".ToString() ;
+		var msg = "Dialog2Btn, OnOk";
 		Debug.Log ( msg.ToString() );
 		// The handler runs before Close, while the dialog still exists.
 		if( this._okHandler != null ) this._okHandler.Call ( new object[0] );
@@ -239,7 +239,7 @@ public class gDialog2btn : GadgetBase
 	{
 		gTutorial.ActionCursorDeactive();
 
-		var msg = "Dialog2Btn, OnYes".ToString() ;
+		var msg = "Dialog2Btn, OnYes";
 		Debug.Log ( msg.ToString() );
 		if( this._yesHandler != null ) this._yesHandler.Call ( new object[0] );
 		Close ();
@@ -247,7 +247,7 @@ public class gDialog2btn : GadgetBase
 
 	public void OnNo()
 	{
-		var msg = "Dialog2Btn, OnNo".ToString();
+		var msg = "Dialog2Btn, OnNo";
 		Debug.Log ( msg.ToString() );
 		if( this._noHandler != null ) this._noHandler.Call ( new object[0] );
 		Close ();

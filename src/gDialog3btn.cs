@@ -73,7 +73,7 @@ public class gDialog3btn : GadgetBase
 
 	public void OnCancel()
 	{
-		var msg = "Dialog3Btn, OnCancel".ToString() ;
+		var msg = "Dialog3Btn, OnCancel";
 		Debug.Log ( msg.ToString() );
 		// The handler runs before the destroy.
 		if( this._cancelHandler != null ) this._cancelHandler.Call ( new object[0] );
@@ -82,7 +82,7 @@ public class gDialog3btn : GadgetBase
 
 	public void OnCoin()
 	{
-		var msg = "Dialog3Btn, OnCoin".ToString() ;
+		var msg = "Dialog3Btn, OnCoin";
 		Debug.Log ( msg.ToString() );
 		if( this._coinHandler != null ) this._coinHandler.Call ( new object[0] );
 		Close ();
@@ -90,7 +90,7 @@ public class gDialog3btn : GadgetBase
 
 	public void OnYen()
 	{
-		var msg = "Dialog3Btn, OnYen".ToString() ;
+		var msg = "Dialog3Btn, OnYen";
 		Debug.Log ( msg.ToString() );
 		if( this._yenHandler != null ) this._yenHandler.Call ( new object[0] );
 		Close ();

@@ -169,7 +169,7 @@ public class	gDialogDistribute	: GadgetBase
 
 	public void OnOk()
 	{
-		Debug.Log("DialogDistribute, OnOk".ToString());
+		Debug.Log("DialogDistribute, OnOk");
 
 		// The handler runs before Close, so it runs while the dialog still exists.
 		if (_okHandler != null) _okHandler.Call(new object[0]);

@@ -1625,7 +1625,7 @@ public class gTutorial : GadgetBase
 		// リストアップ
 		//----------------------------------------------
 		{
-			string	_txt	= "***** tutorial action process".ToString() ;
+			string	_txt	= "***** tutorial action process";
 			Debug.Log( _txt );
 		}
 		yield return null;
@@ -1649,7 +1649,7 @@ public class gTutorial : GadgetBase
 			}
 		}
 		{
-			string	_txt	= "***** tutorial action process action".ToString() ;
+			string	_txt	= "***** tutorial action process action";
 			Debug.Log( _txt );
 		}
 
@@ -1837,7 +1837,7 @@ public class gTutorial : GadgetBase
 			CursorActive( evAction.isCursorVisible, evAction.isCursorBottom );
 
 			{
-				string	_txt	= "***** tutorial action start touch".ToString() ;
+				string	_txt	= "***** tutorial action start touch";
 				Debug.Log( _txt );
 			}
 			mState		= (int)TutorialState.ACTIONTOUCH;
@@ -1873,7 +1873,7 @@ public class gTutorial : GadgetBase
 			}
 
 			{
-				string	_txt	= "***** tutorial action end".ToString() ;
+				string	_txt	= "***** tutorial action end";
 				Debug.Log( _txt );
 			}
 

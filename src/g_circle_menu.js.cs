@@ -159,7 +159,7 @@ public class gCircleMenu : GadgetBase
 	{
 		if (IsStable)
 		{
-			string text = "OnCancel".ToString();
+			string text = "OnCancel";
 			Debug.Log(text);
 			// With a null cancel callback, an outside click neither cancels nor closes the menu.
 			if (_oncancel != null)

@@ -73,11 +73,11 @@ public class sMain : SceneBase
 		// Waits until both status and character gadgets report stable before the scene begins.
 		while ((!gStatus.IsShowStableGadget) || (!gCharacter.IsShowStableGadget))
 		{
-			string obj = "step".ToString();
+			string obj = "step";
 			UnityEngine.Debug.Log(obj);
 			yield return null;
 		}
-		string obj2 = "EndBeginProcess: main".ToString();
+		string obj2 = "EndBeginProcess: main";
 		UnityEngine.Debug.Log(obj2);
 	}
 
@@ -121,7 +121,7 @@ public class sMain : SceneBase
 			yield return null;
 		}
 
-		string obj = "start routine check".ToString();
+		string obj = "start routine check";
 		UnityEngine.Debug.Log(obj);
 		// Started by name so StartEndProcess can stop it with StopCoroutine by the same name.
 		StartCoroutine("RoutineCheck");
@@ -289,7 +289,7 @@ public class sMain : SceneBase
 			yield return null;
 		}
 		
-		string obj = "RoutineCheck".ToString();
+		string obj = "RoutineCheck";
 		UnityEngine.Debug.Log(obj);
 		
 		// Scheduled before the request so a failing check still waits 300 s before retrying.

@@ -445,7 +445,7 @@ public class sNaderu : SceneBase
         HeroinData data = Player.GetInstance().current_heroin;
         if (data == null)
         {
-            throw new AssertionFailedException("current_heroin != null".ToString());
+            throw new AssertionFailedException("current_heroin != null");
         }
 
         if (data.GetFureaiValueWithRecoveryDate() <= 0)
@@ -598,7 +598,7 @@ public class sNaderu : SceneBase
     /// </summary>
     private IEnumerator StartTouchDo(int heroin_master_id)
     {
-        string info_str = "StartTouchDo".ToString();
+        string info_str = "StartTouchDo";
         Debug.Log(info_str);
 
         this.NaderuValid = false;
@@ -646,7 +646,7 @@ public class sNaderu : SceneBase
             {
                 if (!(response.HeroinDataUpdate.heroin_master_id.HasValue))
                 {
-                    string info_str2 = "HeroinDataUpdate heroin_master_id not HasValue".ToString();
+                    string info_str2 = "HeroinDataUpdate heroin_master_id not HasValue";
                     Debug.LogWarning(info_str2);
                     // Fills in the missing id so the later UpdateData<HeroinData> targets this
                     // heroin.
@@ -668,7 +668,7 @@ public class sNaderu : SceneBase
             }
             else
             {
-                string info_str2 = "VoiceData Empty!".ToString();
+                string info_str2 = "VoiceData Empty!";
                 Debug.LogWarning(info_str2);
             }
             // ------------------------------------------------ チケット
@@ -679,7 +679,7 @@ public class sNaderu : SceneBase
 
                 if (!(svud.ticket_master_id.HasValue))
                 {
-                    string info_str2 = "TicketData Empty!".ToString();
+                    string info_str2 = "TicketData Empty!";
                     Debug.LogWarning(info_str2);
                 }
                 else
@@ -695,7 +695,7 @@ public class sNaderu : SceneBase
                 {
                 SoundPlayer.PlaySE(23);
 
-                string str = "NewVoice!!".ToString();
+                string str = "NewVoice!!";
                 Debug.Log(str);
                 yield return StartCoroutine(gInlineEffect.StartEffect(gInlineEffect.EffectType.NEW_VOICE));
                 }
@@ -718,7 +718,7 @@ public class sNaderu : SceneBase
             }
             else
             {
-                string info_str2 = "Voice Empty!".ToString();
+                string info_str2 = "Voice Empty!";
                 Debug.LogWarning(info_str2);
 
                 gTalkBalloon.OpenTalkBalloon("Empty", null);
@@ -796,7 +796,7 @@ public class sNaderu : SceneBase
             // The DereDere effect plays only when the mood rose and landed on 4.
             if (data.mood_type > pre_mood_type && data.mood_type == 4)
             {
-                string str = "DereDere!!".ToString();
+                string str = "DereDere!!";
                 Debug.Log(str);
                 yield return StartCoroutine(gInlineEffect.StartEffect(gInlineEffect.EffectType.DERE_STATE));
             }
@@ -913,7 +913,7 @@ public class sNaderu : SceneBase
         }
         else
         {
-            string info_str = "Empty voice.".ToString();
+            string info_str = "Empty voice.";
             Debug.LogWarning(info_str);
         }
 

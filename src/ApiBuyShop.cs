@@ -47,7 +47,7 @@ public class ApiBuyShop : NisekoiRequestBase
 	/// </summary>
 	public sealed override void SetResponse(WWWData www, Exception e)
 	{
-		Debug.Log(("SetResponse " + www.error).ToString());
+		Debug.Log("SetResponse " + www.error);
 		base.requestStatus = NisekoiRequestStatus.UnknownGameError;
 		base.HttpStatus = 200;
 		// Transport success means an empty error string and a null exception.
@@ -148,7 +148,7 @@ public class ApiBuyShop : NisekoiRequestBase
 				catch (Exception)
 				{
 				}
-				Debug.LogError(("API WWW Error, http status " + HttpStatus).ToString());
+				Debug.LogError("API WWW Error, http status " + HttpStatus);
 			}
 		}
 	}

@@ -56,8 +56,7 @@ public class ApiCall
         }
         catch (Exception ex)
         {
-            string str = "interrept " + www.GetHashCode();
-            Debug.LogWarning(str);
+            Debug.LogWarning("interrept " + www.GetHashCode());
             // The callback runs before Dispose, so it may still read the response; it must not
             // keep the WWW for later use.
             callback(www, ex);
@@ -277,8 +276,7 @@ public class ApiCall
 
         public TimeoutException(string msg, string name, DateTime start, DateTime end) : base(msg)
         {
-            var str = msg.ToString();
-            Debug.LogWarning(str);
+            Debug.LogWarning(msg.ToString());
             this.startTime = start;
             this.endTime = end;
             this.apiName = name;
@@ -292,8 +290,7 @@ public class ApiCall
 
         public WWWException(string msg, string name) : base(msg)      
         {
-            var str = msg.ToString();
-            Debug.LogWarning(str);
+            Debug.LogWarning(msg.ToString());
             apiName = name;
         }
     }

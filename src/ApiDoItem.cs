@@ -49,7 +49,7 @@ public class ApiDoItem : NisekoiRequestBase
 	/// </summary>
 	public sealed override void SetResponse(WWWData www, Exception e)
 	{
-		Debug.Log(("SetResponse " + www.error).ToString());
+		Debug.Log("SetResponse " + www.error);
 		base.requestStatus = NisekoiRequestStatus.UnknownGameError;
 		base.HttpStatus = 200;
 		// An empty or null error string with no exception counts as transport success.
@@ -147,7 +147,7 @@ public class ApiDoItem : NisekoiRequestBase
 				catch (Exception)
 				{
 				}
-				Debug.LogError(("API WWW Error, http status " + HttpStatus).ToString());
+				Debug.LogError("API WWW Error, http status " + HttpStatus);
 			}
 		}
 	}

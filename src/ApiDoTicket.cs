@@ -48,7 +48,7 @@ public class ApiDoTicket : NisekoiRequestBase
 	/// </summary>
 	public sealed override void SetResponse(WWWData www, Exception e)
 	{
-		Debug.Log(("SetResponse " + www.error).ToString());
+		Debug.Log("SetResponse " + www.error);
 		base.requestStatus = NisekoiRequestStatus.UnknownGameError;
 		base.HttpStatus = 200;
 		// Parsing happens only when the transport reported no error string and no exception.
@@ -147,7 +147,7 @@ public class ApiDoTicket : NisekoiRequestBase
 				catch (Exception)
 				{
 				}
-				Debug.LogError(("API WWW Error, http status " + HttpStatus).ToString());
+				Debug.LogError("API WWW Error, http status " + HttpStatus);
 			}
 		}
 	}

@@ -47,7 +47,7 @@ public class ApiDoTouch : NisekoiRequestBase
 	/// </summary>
 	public sealed override void SetResponse(WWWData www, Exception e)
 	{
-		Debug.Log(("SetResponse " + www.error).ToString());
+		Debug.Log("SetResponse " + www.error);
 		base.requestStatus = NisekoiRequestStatus.UnknownGameError;
 		base.HttpStatus = 200;
 		if (string.IsNullOrEmpty(www.error) && null == e)
@@ -146,7 +146,7 @@ public class ApiDoTouch : NisekoiRequestBase
 				catch (Exception)
 				{
 				}
-				Debug.LogError(("API WWW Error, http status " + HttpStatus).ToString());
+				Debug.LogError("API WWW Error, http status " + HttpStatus);
 			}
 		}
 	}

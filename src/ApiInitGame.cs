@@ -38,7 +38,7 @@ public class ApiInitGame : NisekoiRequestBase
 	/// </summary>
 	public sealed override void SetResponse(WWWData www, Exception e)
 	{
-		Debug.Log(("SetResponse " + www.error).ToString());
+		Debug.Log("SetResponse " + www.error);
 		// Defaults are set first, so every path below ends with a defined status, even one that
 		// matches no case.
 		base.requestStatus = NisekoiRequestStatus.UnknownGameError;
@@ -147,7 +147,7 @@ public class ApiInitGame : NisekoiRequestBase
 				catch (Exception)
 				{
 				}
-				Debug.LogError(("API WWW Error, http status " + HttpStatus).ToString());
+				Debug.LogError("API WWW Error, http status " + HttpStatus);
 			}
 		}
 	}

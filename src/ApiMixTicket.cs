@@ -48,7 +48,7 @@ public class ApiMixTicket : NisekoiRequestBase
 	/// </summary>
 	public sealed override void SetResponse(WWWData www, Exception e)
 	{
-		Debug.Log(("SetResponse " + www.error).ToString());
+		Debug.Log("SetResponse " + www.error);
 		base.requestStatus = NisekoiRequestStatus.UnknownGameError;
 		base.HttpStatus = 200;
 		// Parsing is attempted only with no error string and no exception.
@@ -148,7 +148,7 @@ public class ApiMixTicket : NisekoiRequestBase
 				catch (Exception)
 				{
 				}
-				Debug.LogError(("API WWW Error, http status " + HttpStatus).ToString());
+				Debug.LogError("API WWW Error, http status " + HttpStatus);
 			}
 		}
 	}

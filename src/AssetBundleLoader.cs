@@ -86,8 +86,7 @@ public class AssetBundleLoader : MonoBehaviour
 		
 		bool isError = !String.IsNullOrEmpty(www.error);
 		if (isError) {
-			string str = new StringBuilder().Append(www.error).ToString();
-			Debug.LogError(str);
+			Debug.LogError(new StringBuilder().Append(www.error).ToString());
 		}else{ 
 			// The callback receives false on error and no bundle is stored.
 			assetBundleTable[name] = www.assetBundle;
@@ -180,10 +179,8 @@ public class AssetBundleLoader : MonoBehaviour
 			yield return req;
 			if (req.asset != null) {	
 				
-				string msg = "exists?" + File.Exists(filePath) + " " + fileKey;
-				Debug.LogWarning(msg);
-				string msg2 = "old? " + (oldBundleInfo.Get (fileKey) < bundleInfo.Get (fileKey));
-				Debug.LogWarning(msg2);
+				Debug.LogWarning("exists?" + File.Exists(filePath) + " " + fileKey);
+				Debug.LogWarning("old? " + (oldBundleInfo.Get (fileKey) < bundleInfo.Get (fileKey)));
 				File.WriteAllBytes(filePath,  (req.asset as TextAsset).bytes);
 				
 				
@@ -191,8 +188,7 @@ public class AssetBundleLoader : MonoBehaviour
 					succesedCallback(File.Exists(filePath));
 				
 			}else{
-				string msg = "req.asset == null " + fileKey;
-				Debug.LogError(msg);
+				Debug.LogError("req.asset == null " + fileKey);
 				if (succesedCallback != null)
 					succesedCallback(false);
 				
@@ -239,10 +235,8 @@ public class AssetBundleLoader : MonoBehaviour
 				
 				if (oldAssetBundleInfo.Get (fileKey) < assetBundleInfo.Get (fileKey) || !File.Exists (filePath)) {
 					
-					string msg = "exists?" + File.Exists(filePath);
-					Debug.LogWarning(msg);
-					string msg2 = "old? " + (oldAssetBundleInfo.Get (fileKey) < assetBundleInfo.Get (fileKey));
-					Debug.LogWarning(msg2);
+					Debug.LogWarning("exists?" + File.Exists(filePath));
+					Debug.LogWarning("old? " + (oldAssetBundleInfo.Get (fileKey) < assetBundleInfo.Get (fileKey)));
 					
 					return true;
 				}
@@ -252,8 +246,7 @@ public class AssetBundleLoader : MonoBehaviour
 
 		// Any bundle whose current revision is not in Unity's cache is needed.
 		if (!Caching.IsVersionCached (MakeBundleURL(key),assetBundleInfo.revision)){
-			string msg = "oldAssetBundle";
-			Debug.LogWarning(msg);
+			Debug.LogWarning("oldAssetBundle");
 			return true;
 		}
 

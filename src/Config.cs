@@ -97,8 +97,7 @@ public class Config : JsonBase {
 
 	static public void	Save()
 	{
-		string json = "Config.Save() {" + Config.instance.ToJson() + "}";
-		Debug.Log( json );
+		Debug.Log("Config.Save() {" + Config.instance.ToJson() + "}");
 
 		// 保存
 		Hashtable hash = Config.GetInstance().ToHashtable();
@@ -122,8 +121,7 @@ public class Config : JsonBase {
 				// file has its fields replaced by SetDefault.
 				Config.instance.BuildFromJsonHash( data );
 
-				string json = "Config.Load() {" + Config.instance.ToJson() + "}";
-				Debug.Log( json );
+				Debug.Log("Config.Load() {" + Config.instance.ToJson() + "}");
 				
 				// バージョンチェック
 				if( Config.instance.version != Config.CONFIG_VERSION ) {
@@ -168,8 +166,7 @@ public class Config : JsonBase {
 		player_id = 0;
 		device_id = null;
 		
-		string json = "Config.SetDefault() {" + Config.instance.ToJson() + "}";
-		Debug.Log( json );
+		Debug.Log("Config.SetDefault() {" + Config.instance.ToJson() + "}");
 	
 	}
 	

@@ -189,11 +189,9 @@ public class DataManager
 	static	void	CreateDatas()
 	{
 		if(!(_dummy_data_mode)) {
-			string	message = "CreateDatas";
-			Debug.Log( message );
+			Debug.Log("CreateDatas");
 		} else {
-			string	message = "CreateDatas(dummy)";
-			Debug.Log( message );
+			Debug.Log("CreateDatas(dummy)");
 		}
 
 		//--------------------------------------------
@@ -206,14 +204,12 @@ public class DataManager
 		// case.
 		if (PlayerData.Load(path))
 		{
-			string	loadMessage = ("playerdata load sccess! path=" + path).ToString();
-			Debug.Log( loadMessage );
+			Debug.Log("playerdata load sccess! path=" + path);
 			uds = PlayerData.FindData<UserData>(0);
 		}
 		if (uds == null)
 		{
-			string	createMessage = "playerdata create";
-			Debug.Log( createMessage );
+			Debug.Log("playerdata create");
 		}
 		// Always replaced with fresh defaults; DateTime.MinValue marks times as unset.
 		uds = new UserData();
@@ -229,8 +225,7 @@ public class DataManager
 		// 初期値(ローカルデータによる設定)
 		//--------------------------------------------
 		if (_local_master_mode) {
-			string	costumeMessage = "CreateDatas: Initialize HeroinCostumeData";
-			Debug.Log( costumeMessage );
+			Debug.Log("CreateDatas: Initialize HeroinCostumeData");
 			
 			// Every heroine starts at level 1 with zero stats and owns her dev default costume.
 			// This runs only with local masters.
@@ -276,8 +271,7 @@ public class DataManager
 		// デバッグ用
 		//--------------------------------------------
 		if (_dummy_data_mode) {
-			string	itemMessage = "CreateDatas: Dummy ItemDatas";
-			Debug.Log( itemMessage );
+			Debug.Log("CreateDatas: Dummy ItemDatas");
 			
 			// Item data IDs are assigned from 1 in master order, one item per ItemMaster row.
 			int	data_id = 1;
@@ -297,8 +291,7 @@ public class DataManager
 		// デバッグ用
 		//--------------------------------------------
 		if (_dummy_data_mode) {
-			string	ticketMessage = "CreateDatas: Dummy TicketDatas";
-			Debug.Log( ticketMessage );
+			Debug.Log("CreateDatas: Dummy TicketDatas");
 			
 			// 登録関数
 			Action<int,int>	registTicket =
@@ -346,7 +339,6 @@ public class DataManager
 		}
 
 		//--------------------------------------------
-		string	endMessage = "CreateDatas End";
-		Debug.Log( endMessage );
+		Debug.Log("CreateDatas End");
 	}
 }

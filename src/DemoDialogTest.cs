@@ -21,7 +21,7 @@ public class DemoDialogTest : MonoBehaviour
     {
         DemoDialog.Open("Title", "body, body, body", delegate(DemoDialog.Result r)
 	    {
-            UnityEngine.Debug.Log(("r = " + r).ToString());
+            UnityEngine.Debug.Log("r = " + r);
             StartCoroutine(TestB());
         });
     }
@@ -29,6 +29,6 @@ public class DemoDialogTest : MonoBehaviour
     {
         // "\b" in this literal is a backspace escape, not a line break.
         yield return DemoDialog.Open("title-title", "body\nbody\body");
-        UnityEngine.Debug.Log(("Dialog.LastResult = " + DemoDialog.LastResult).ToString());
+        UnityEngine.Debug.Log("Dialog.LastResult = " + DemoDialog.LastResult);
     }
 }

@@ -291,8 +291,7 @@ public class DialogMessage {
 			return DialogMessage.CanNotPresentBecauseMax();
 		default:
 			// Unmapped types are logged for debugging but still give the player a generic refusal.
-			string message = ("Unknow item_type. item_type=" + item_type).ToString();
-			UnityEngine.Debug.LogWarning(message);
+			UnityEngine.Debug.LogWarning("Unknow item_type. item_type=" + item_type);
 			return "プレゼント出来ませんでした。";
 		}
 	}

@@ -93,8 +93,7 @@ public class HeroinData : PlayerDataBase
 			if(hlm.heroin_master_id == heroin_master_id && hlm.heroin_lv == lv)
 				return hlm;
 		}
-		string str = "HeroinLevelMaster nof found. heroin_master_id=" + heroin_master_id + ", heroin_lv=" + lv;
-		UnityEngine.Debug.LogError(str);
+		UnityEngine.Debug.LogError("HeroinLevelMaster nof found. heroin_master_id=" + heroin_master_id + ", heroin_lv=" + lv);
 		// Callers like action_max read from the result, so a missing master row fails there.
 		return null;
 	}

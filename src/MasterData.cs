@@ -57,8 +57,7 @@ public partial class MasterData {
 	/// </summary>
 	public static void SetMastersDictionary(Type T, Dictionary<int, BasicMasterData> masters)
 	{
-		String s = "[MasterData:" + T + "]"+ "SetMastersDictionary num = " + masters.Count + "\n";
-		UnityEngine.Debug.Log(s);
+		UnityEngine.Debug.Log("[MasterData:" + T + "]"+ "SetMastersDictionary num = " + masters.Count + "\n");
 		masterRoot[T] = masters;
 		modified = true;
 	}
@@ -69,8 +68,7 @@ public partial class MasterData {
 	/// loaded.
 	/// </summary>
 	public static void SetMasters<T>(T[] masters, int[] deletes) where T : BasicMasterData{
-		var s = "[MasterData:"+typeof(T)+"]"+"SetMasters num = " + masters.Length + "\n";
-		UnityEngine.Debug.Log(s);
+		UnityEngine.Debug.Log("[MasterData:"+typeof(T)+"]"+"SetMasters num = " + masters.Length + "\n");
 		foreach (var master in masters)
 		{
 			SetMaster(master);
@@ -179,15 +177,13 @@ public partial class MasterData {
     /// </summary>
     private static string GetMasterClassName(Type cls)
     {
-        var s = (Activator.CreateInstance(cls) as BasicMasterData).classname.ToString();
-        UnityEngine.Debug.Log(s);
+        UnityEngine.Debug.Log((Activator.CreateInstance(cls) as BasicMasterData).classname.ToString());
         return (Activator.CreateInstance(cls) as BasicMasterData).classname;
     }
 
     private static Hashtable[] GetDictionaryArray(Type type)
     {
-				var s = "[MasterData] get masterdata for save "+type+"\n";
-				UnityEngine.Debug.Log(s);
+				UnityEngine.Debug.Log("[MasterData] get masterdata for save "+type+"\n");
         if (!masterRoot.ContainsKey(type))
         {
             return new Hashtable[0];
@@ -210,8 +206,7 @@ public partial class MasterData {
         Hashtable[] v;
         if (dict.ContainsKey(key))
         {
-            var s = "" + dict[key];
-            UnityEngine.Debug.Log(s);
+            UnityEngine.Debug.Log("" + dict[key]);
             Object[] v_ = dict[key] as Object[];
             LinkedList<Hashtable> l = new LinkedList<Hashtable>();
             foreach (object maybe_hash in v_)

@@ -448,7 +448,7 @@ public class ApiBuyTicket : NisekoiRequestBase
 			// Zero is the default of NisekoiResponseBase.Status, so a reply without a "status"
 			// field reads as 0 and is not logged here.
 			if (0 != Response.Status) {
-				Debug.Log (("Response.Status: " + Response.Status).ToString());
+				Debug.Log ("Response.Status: " + Response.Status);
 			}
 
 			// Only the server's own status field decides success here; a reply that parses but
@@ -509,7 +509,7 @@ public class ApiBuyTicket : NisekoiRequestBase
 					this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 					break;
 			}
-			Debug.Log (("statusCode: " + this.requestStatus).ToString());
+			Debug.Log ("statusCode: " + this.requestStatus);
 		}
 		else {
 			// 999 marks a transport failure (a cancel, a timeout or an HTTP error), as opposed to
@@ -692,7 +692,7 @@ public class ApiCostumeGet : NisekoiRequestBase
 			}
 
 			if (0 != Response.Status) {
-				Debug.Log (("Response.Status: " + Response.Status).ToString());
+				Debug.Log ("Response.Status: " + Response.Status);
 			}
 
 			switch (Response.Status)
@@ -743,7 +743,7 @@ public class ApiCostumeGet : NisekoiRequestBase
 					this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 					break;
 			}
-			Debug.Log (("statusCode: " + this.requestStatus).ToString());
+			Debug.Log ("statusCode: " + this.requestStatus);
 		}
 		else {
 			code = 999;
@@ -911,7 +911,7 @@ public class ApiEquipCostume : NisekoiRequestBase
 			}
 
 			if (0 != Response.Status) {
-				Debug.Log (("Response.Status: " + Response.Status).ToString());
+				Debug.Log ("Response.Status: " + Response.Status);
 			}
 
 			switch (Response.Status)
@@ -962,7 +962,7 @@ public class ApiEquipCostume : NisekoiRequestBase
 					this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 					break;
 			}
-			Debug.Log (("statusCode: " + this.requestStatus).ToString());
+			Debug.Log ("statusCode: " + this.requestStatus);
 		}
 		else {
 			code = 999;
@@ -1118,7 +1118,7 @@ public class ApiStatusUpdate : NisekoiRequestBase
 			}
 
 			if (0 != Response.Status) {
-				Debug.Log (("Response.Status: " + Response.Status).ToString());
+				Debug.Log ("Response.Status: " + Response.Status);
 			}
 
 			switch (Response.Status)
@@ -1169,7 +1169,7 @@ public class ApiStatusUpdate : NisekoiRequestBase
 					this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 					break;
 			}
-			Debug.Log (("statusCode: " + this.requestStatus).ToString());
+			Debug.Log ("statusCode: " + this.requestStatus);
 		}
 		else {
 			code = 999;
@@ -1329,7 +1329,7 @@ public class ApiDoTutorial : NisekoiRequestBase
 			}
 			
 			if (0 != Response.Status) {
-				Debug.Log (("Response.Status: " + Response.Status).ToString());
+				Debug.Log ("Response.Status: " + Response.Status);
 			}
 			
 			switch (Response.Status)
@@ -1380,7 +1380,7 @@ public class ApiDoTutorial : NisekoiRequestBase
 				this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 				break;
 			}
-			Debug.Log (("statusCode: " + this.requestStatus).ToString());
+			Debug.Log ("statusCode: " + this.requestStatus);
 		}
 		else {
 			code = 999;
@@ -1533,7 +1533,7 @@ public class ApiGetRanking : NisekoiRequestBase
 			}
 
 			if (0 != Response.Status) {
-				Debug.Log (("Response.Status: " + Response.Status).ToString());
+				Debug.Log ("Response.Status: " + Response.Status);
 			}
 
 			switch (Response.Status)
@@ -1584,7 +1584,7 @@ public class ApiGetRanking : NisekoiRequestBase
 					this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 					break;
 			}
-			Debug.Log (("statusCode: " + this.requestStatus).ToString());
+			Debug.Log ("statusCode: " + this.requestStatus);
 		}
 		else {
 			code = 999;

@@ -18,57 +18,47 @@ public class NisekoiNetworkUtil {
 		
 		if(req.IsSuccesed)
 		{
-			var Message = "" + req.GetType() + ":" + "成功したらしい";
-			Debug.Log(Message);
+			Debug.Log("" + req.GetType() + ":" + "成功したらしい");
 			
 			h = JsonBaseModule.ToHashtable(req.NonTypedResponse);
 			// Converted before the null check, so h may come from a null response.
 			if(req.NonTypedResponse != null)
 			{
-				var message2 = "" + "APIレスポンス" + JsonUtil.HashToString(h);
-				Debug.Log(message2);
+				Debug.Log("" + "APIレスポンス" + JsonUtil.HashToString(h));
 			}else{
-				var message = "" + "成功だけど、API固有responseないね";
-				Debug.LogError(message);
+				Debug.LogError("" + "成功だけど、API固有responseないね");
 			}
 		}
 		else
 		{
-			var Message = "" + req.GetType() + ":" + "失敗したらしい";
-			Debug.LogWarning(Message);
+			Debug.LogWarning("" + req.GetType() + ":" + "失敗したらしい");
 			
 			if(req.IsGameError)
 			{
 				h = JsonBaseModule.ToHashtable(req.NonTypedResponse);
-				var message = "" + "responseです。" + JsonUtil.HashToString(h);
-				Debug.LogWarning(message);
+				Debug.LogWarning("" + "responseです。" + JsonUtil.HashToString(h));
 			}
 			else
 			{
 				if(req.IsHttpError)
 				{
-					var message = "" + "HTTP " + req.HttpStatus;
-					Debug.LogWarning(message);
+					Debug.LogWarning("" + "HTTP " + req.HttpStatus);
 				}
 				if(req.IsInvalidJsonError)
 				{
-					var message = "" + "Received broken json !!";
-					Debug.LogWarning(message);
+					Debug.LogWarning("" + "Received broken json !!");
 				}
 				if(req.IsCanceled)
 				{
-					var message = "" + "API is Canceled";
-					Debug.LogWarning(message);
+					Debug.LogWarning("" + "API is Canceled");
 				}
 				if(req.IsTimeout)
 				{
-					var message = "" + "Timeout.";
-					Debug.LogWarning(message);
+					Debug.LogWarning("" + "Timeout.");
 				}
 				if(req.IsHttpError)
 				{
-					var message = "" + "Http Error.";
-					Debug.LogWarning(message);
+					Debug.LogWarning("" + "Http Error.");
 				}
 			}
 		}	
@@ -118,8 +108,7 @@ public class NisekoiNetworkUtil {
 							request_time = DateTime.Parse(request.RawTime);
 							var next_span = request_time - dt;
 							var prev_span = user_data.request_time - user_data.server_time;
-							var message = "RequestTime=" + request_time.ToString() + ", ResponseTime=" + dt.ToString();
-							Debug.Log(message);
+							Debug.Log("RequestTime=" + request_time.ToString() + ", ResponseTime=" + dt.ToString());
 
 							// Keeps the pair with the smallest client-minus-server gap. Example: a
 							// stored gap of 3s and a new gap of 1s replaces it; a new gap of 5s
@@ -129,17 +118,14 @@ public class NisekoiNetworkUtil {
 							{
 								user_data.server_time = dt;
 								user_data.request_time = request_time;
-								var message2 = "ServerTime refresh: span=" + next_span.ToString();
-								Debug.Log(message2);
+								Debug.Log("ServerTime refresh: span=" + next_span.ToString());
 							}else{
-								var message2 = "ServerTime norefresh: span=" + next_span.ToString();
-								Debug.Log(message2);
+								Debug.Log("ServerTime norefresh: span=" + next_span.ToString());
 							}
 						}
 						
 					}else{
-						var message = "Unknow Rsponse Type";
-						Debug.LogWarning(message);
+						Debug.LogWarning("Unknow Rsponse Type");
 					}
 				}
 				break;

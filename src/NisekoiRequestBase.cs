@@ -148,8 +148,7 @@ NisekoiRequestBase self_ = this;{
 	/// </summary>
 	public void SetDebugStatus(NisekoiRequestStatus status) { 
 		
-		var message = "SetDebugStatus";
-		Debug.Log(message);
+		Debug.Log("SetDebugStatus");
 		
 		requestStatus = status;
 	}

@@ -86,8 +86,7 @@ public class NisekoiSoundDriver : UnityEngine.MonoBehaviour
 	//-------------------ボイス---------------------
 	// ボイスを再生する
 	public void PlayVoice(string label) {
-		var str = new StringBuilder().Append("VoicePlay. ").Append(label).ToString();
-		UnityEngine.Debug.Log(str);
+		UnityEngine.Debug.Log(new StringBuilder().Append("VoicePlay. ").Append(label).ToString());
 
 		sd.VoicePlay(label);
 	}
@@ -96,8 +95,7 @@ public class NisekoiSoundDriver : UnityEngine.MonoBehaviour
 	public void StopVoice(int ms) {
 		sd.VoiceStop(ms);
 		
-		var str = new StringBuilder().Append("VoiceStop. ").Append(ms).Append("ms").ToString();
-		UnityEngine.Debug.Log(str);
+		UnityEngine.Debug.Log(new StringBuilder().Append("VoiceStop. ").Append(ms).Append("ms").ToString());
 	}
 
 	// ボイスの音量を設定する
@@ -105,8 +103,7 @@ public class NisekoiSoundDriver : UnityEngine.MonoBehaviour
 		sd.SetVoiceVol(83);	// これは固定で良い
 		sd.SetAppVoiceVol((int)(vol * 100.0f));
 		
-		var str = new StringBuilder().Append("SetVoiceVolume. ").Append(vol).Append("vol").ToString();
-		UnityEngine.Debug.Log(str);
+		UnityEngine.Debug.Log(new StringBuilder().Append("SetVoiceVolume. ").Append(vol).Append("vol").ToString());
 	}
 	
 	//-------------------SE再生---------------------
@@ -135,15 +132,13 @@ public class NisekoiSoundDriver : UnityEngine.MonoBehaviour
 	//-------------------DL追加コンテンツ---------------------
 	// DL追加コンテンツをインストールする
 	public void InstallDownloadContents() {
-		var str = "InstallDownloadContents.";
-		UnityEngine.Debug.Log(str);
+		UnityEngine.Debug.Log("InstallDownloadContents.");
 
 		// Records the count before installing so completion can be judged against this baseline.
 		loadedCnt = sd.MemLoadCnt();
 		requestCnt = sd.SoundInstall();
 		
-		var str2 = new StringBuilder().Append("InstallDownloadContents. ").Append(loadedCnt).Append(", ").Append(requestCnt).ToString();
-		UnityEngine.Debug.Log(str2);
+		UnityEngine.Debug.Log(new StringBuilder().Append("InstallDownloadContents. ").Append(loadedCnt).Append(", ").Append(requestCnt).ToString());
 	}
 
 	// DL追加コンテンツのインストール状況を取得する

@@ -60,8 +60,7 @@ public abstract partial class PLServer : MonoBehaviour {
     {
         if (holder == null)
         {
-            string str = "Create PLServer Holder";
-            Debug.Log(str);
+            Debug.Log("Create PLServer Holder");
 
             holder = new GameObject();
             holder.name = "" + typeof(PLServer);
@@ -71,8 +70,7 @@ public abstract partial class PLServer : MonoBehaviour {
         // destroyed instance stop, so its pending requests never get a response.
         if (instance)
         {
-            string str = "Destroy " + instance.GetType();
-            Debug.LogError(str);
+            Debug.LogError("Destroy " + instance.GetType());
             GameObject.Destroy(instance);
         }
 
@@ -266,8 +264,7 @@ public abstract class RequestBase : JsonBase
 
     public void Dump()
     {
-        string str = GetType() + " : " + JsonBaseModule.ToJson(this);
-        Debug.Log(str);
+        Debug.Log(GetType() + " : " + JsonBaseModule.ToJson(this));
     }
 
     public ReqRetryCallback RetryCall

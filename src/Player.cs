@@ -322,8 +322,7 @@ public class Player : AppBehaviour
             {
                 // If the update lacks the heroine id, the id captured at the start is filled in so
                 // UpdateData can still find the record to change.
-                String message = "HeroinDataUpdate heroin_master_id not HasValue";
-                Debug.LogWarning(message);
+                Debug.LogWarning("HeroinDataUpdate heroin_master_id not HasValue");
                 response.HeroinDataUpdate.heroin_master_id = heroin_master_id;
             }
             PlayerData.UpdateData<HeroinData>(response.HeroinDataUpdate);
@@ -425,8 +424,7 @@ public class Player : AppBehaviour
             // The special effect plays only when the gift raised her mood and the new mood is 4.
             if ( heroin_data.mood_type > boostMoodType && heroin_data.mood_type == 4 )
             {
-                String debugString = "DereDere!!";
-                Debug.Log(debugString);
+                Debug.Log("DereDere!!");
                 yield return StartCoroutine(gInlineEffect.StartEffect(gInlineEffect.EffectType.DERE_STATE));
             }
             gTutorial.ActionEnd(19);

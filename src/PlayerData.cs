@@ -136,8 +136,7 @@ public partial class PlayerData
 	
 	static Hashtable[] GetDictionaryArray( Type type )
 	{
-		string text = "[PlayerData] get playerdata for save " + type + "\n";
-		Debug.Log(text);
+		Debug.Log("[PlayerData] get playerdata for save " + type + "\n");
 		if (!_data_root.ContainsKey(type))
 		{
 			return new Hashtable[0];
@@ -150,8 +149,7 @@ public partial class PlayerData
 	{
 		if (dict.ContainsKey(key))
 		{
-			string text = string.Empty + dict[key];
-			Debug.Log(text);
+			Debug.Log(string.Empty + dict[key]);
 			object obj2 = dict[key];
 			// A stored value that is not an object array gives null here.
 			object[] array = obj2 as object[];
@@ -167,8 +165,7 @@ public partial class PlayerData
 	static string GetClassName( Type cls )
 	{
 		string text = (Activator.CreateInstance(cls, new object[0]) as PlayerDataBase).classname;
-		string text2 = text.ToString();
-		Debug.Log(text2);
+		Debug.Log(text.ToString());
 		return (Activator.CreateInstance(cls, new object[0]
 		                                 ) as PlayerDataBase).classname;
 	}
@@ -274,8 +271,7 @@ public partial class PlayerData
 			{
 				string msg = "Wrong!";
 				if( !( name == f.Name ) ) throw new AssertionFailedException ( msg );
-				string msg2 = "UpdateDo " + dst_type.ToString() + "." + name + "=" + valueSrc.ToString();
-				Debug.Log ( msg2 );
+				Debug.Log("UpdateDo " + dst_type.ToString() + "." + name + "=" + valueSrc.ToString());
 				f.SetValue( dst, valueSrc );
 			}
 		}

@@ -136,7 +136,7 @@ public class RequestTest : MonoBehaviour
                 {
                     if (Response.Status != 0)
                     {
-                        UnityEngine.Debug.Log(("" + Response.Status).ToString());
+                        UnityEngine.Debug.Log("" + Response.Status);
                     }
                     if (Response.Status == 200)
                     {
@@ -220,7 +220,7 @@ public class RequestTest : MonoBehaviour
                         //httpエラーじゃないとき
                         //webviewなどの特殊状況？
                     }
-                    UnityEngine.Debug.LogError(("API WWW Error, http status " + HttpStatus).ToString());
+                    UnityEngine.Debug.LogError("API WWW Error, http status " + HttpStatus);
                 }
             }
         }

@@ -290,7 +290,7 @@ public class SceneManager : MonoBehaviour
 		// A scene already registered through OnAwakeScene is reused as it is; LoadLevelAdditive
 		// runs only for names not yet present.
 		if (!_scene_dic.ContainsKey(_nextName)) {
-			Debug.Log(("LoadScene: " + _nextName).ToString());
+			Debug.Log("LoadScene: " + _nextName);
 			Application.LoadLevelAdditive(_nextName);
 		}
 
@@ -453,7 +453,7 @@ public class SceneManager : MonoBehaviour
 
 			if (_scene_dic.TryGetValue(_nextName, out g)) {
 				_next = g.GetComponent<SceneBase>();
-				string s = (("Unknow next scene! " + _nextName)).ToString();
+				string s = "Unknow next scene! " + _nextName;
 				// A registered object with no SceneBase component stops the transition with an
 				// assertion.
 				if (_next == null) throw new Boo.Lang.Runtime.AssertionFailedException(s);
@@ -509,6 +509,6 @@ public class SceneManager : MonoBehaviour
 public class DummyScene : SceneBase
 {
 	public override void AwakeMain() {
-		Debug.Log(("Scene Awake. scene_name:" + gameObject.name).ToString());
+		Debug.Log("Scene Awake. scene_name:" + gameObject.name);
 	}
 }

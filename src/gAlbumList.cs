@@ -355,8 +355,7 @@ public class gAlbumList : GadgetBase {
 	/// アルバム情報のユニークID
 	/// </param>
 	public void OnItemClick( int id ) {
-		string log = "OnItemClick: " + id;
-		Debug.Log( log );
+		Debug.Log("OnItemClick: " + id);
 		_select_callback( id );
 	}
 

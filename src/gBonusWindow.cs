@@ -179,8 +179,7 @@ public class gBonusWindow : GadgetBase
 			}
 			else
 			{
-				string msg = "Unknow PresetType. " + lbm.heroin_item_type;
-				Debug.LogWarning(msg);
+				Debug.LogWarning("Unknow PresetType. " + lbm.heroin_item_type);
 			}
 		}
 	
@@ -191,8 +190,7 @@ public class gBonusWindow : GadgetBase
 			// index 0 again.
 			mStampIndex = (loginDays-1) % maxLoginDays; // 0 origin for data daysから配列indexへの変換
 		}else{
-			string msg = "Wrogn args.";
-			Debug.LogWarning(msg);
+			Debug.LogWarning("Wrogn args.");
 			return;
 		}
 
@@ -209,8 +207,7 @@ public class gBonusWindow : GadgetBase
 			else
 			{
 				{
-					string wmsg = "Empty bonus.";
-					Debug.LogWarning(wmsg);
+					Debug.LogWarning("Empty bonus.");
 					itemSprite[i].spriteName = string.Empty;
 				}
 				if(i == mStampIndex)	itemMsg = string.Empty;

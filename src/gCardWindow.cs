@@ -931,8 +931,7 @@ public class gCardWindow : GadgetBase
 				
 				// HeroinMasterIdが返ってこない場合の回避
 				if (apiresult.HeroinDataUpdate.heroin_master_id.HasValue == false) {
-					var warn = "HeroinDataUpdate heroin_master_id not HasValue";
-					Debug.LogWarning(warn);
+					Debug.LogWarning("HeroinDataUpdate heroin_master_id not HasValue");
 					apiresult.HeroinDataUpdate.heroin_master_id = heroin.heroin_master_id;
 				}
 				

@@ -364,8 +364,7 @@ public class gCostumeChangeWindow : GadgetBase
 				// 各々で数値（ヒロインマスターID・初回装備）が返ってきていないため、抜ける
 				if( result.HeroinDataUpdate.heroin_master_id == null )
 				{
-					var message = "HeroinDataUpdate heroin_master_id not HasValue";
-                    Debug.LogWarning(message);
+					Debug.LogWarning("HeroinDataUpdate heroin_master_id not HasValue");
 
 					// Takes the id from HeroinData when HeroinDataUpdate lacks it, so UpdateData
 					// has a key to update with.

@@ -637,8 +637,7 @@ public class gCostumeGetWindow : GadgetBase
 				// The update must carry heroin_master_id so UpdateData can find the heroin, and
 				// when it is missing the id is taken from the response's HeroinData.
 				if (!resonse.HeroinDataUpdate.heroin_master_id.HasValue){
-					string msg = "HeroinDataUpdate heroin_master_id not HasValue";
-					Debug.LogWarning(msg);
+					Debug.LogWarning("HeroinDataUpdate heroin_master_id not HasValue");
 					resonse.HeroinDataUpdate.heroin_master_id = resonse.HeroinData.heroin_master_id;
 				}
 				PlayerData.UpdateData<HeroinData>(resonse.HeroinDataUpdate);
@@ -734,8 +733,7 @@ public class gCostumeGetWindow : GadgetBase
 		{
 			ApiEquipCostume.SvResponse response = request.Response;
 			if (!response.HeroinDataUpdate.heroin_master_id.HasValue){
-				string msg = "HeroinDataUpdate heroin_master_id not HasValue";
-				Debug.LogWarning(msg);
+				Debug.LogWarning("HeroinDataUpdate heroin_master_id not HasValue");
 				response.HeroinDataUpdate.heroin_master_id = response.HeroinData.heroin_master_id;
 			}
 			PlayerData.UpdateData<HeroinData>(response.HeroinDataUpdate);

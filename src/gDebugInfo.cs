@@ -105,8 +105,7 @@ public class gDebugInfo : GadgetBase
 	{
         if ( this._label == null )
         { 
-            string msg = "Empty label.";
-            Debug.LogWarning( msg );
+            Debug.LogWarning("Empty label.");
         }
 	}
 

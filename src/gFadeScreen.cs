@@ -124,8 +124,7 @@ public class gFadeScreen : GadgetBase
 		DateTime begin_date = now_date ;
 		double   v          = 0.0 ;
 
-		string text= "gFadeScreen:StartShow";
-		Debug.Log(text);
+		Debug.Log("gFadeScreen:StartShow");
 		yield return null ;
 		
 		while( v < FADE_TIME ) {

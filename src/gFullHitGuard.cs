@@ -49,8 +49,7 @@ public class gFullHitGuard : GadgetBase
 			delegate() {
 				// Extra releases are logged and the count is held at 0 rather than going negative.
 				if( --_enable_count < 0 ) {
-					string str = "!!Wrong DecFullHitGuardCount: " + _enable_count ;
-					Debug.LogWarning(str);
+					Debug.LogWarning("!!Wrong DecFullHitGuardCount: " + _enable_count);
 
 					_enable_count = 0 ;
 				}

@@ -265,8 +265,7 @@ public class gInlineEffect : GadgetBase
 		string outanime_name = this.GetOutAnimationName(anime) ;
 		if( outanime_name != null )
 		{
-			string str = "Hide Effect." ;
-			Debug.Log(str);
+			Debug.Log("Hide Effect.");
 			// Play with no name starts the Animation's default clip.
 			anime.Play() ;
 			

@@ -55,7 +55,6 @@ public class gLevelup : GadgetBase
 		
 		GadgetManager.GetInstance().DestroyGadget(GADGET_SCENE_NAME);
 
-		var str = "end levelup effect." ;
-		Debug.Log(str);
+		Debug.Log("end levelup effect.");
 	}
 }

@@ -314,8 +314,7 @@ public partial class gShopSelectWindow : GadgetBase
 		// reset in this class, so the same instance accepts a pick only once.
 		if(mSelectPackBanner != null)
 		{
-			string log = "Duplicate Select packBanner.";
-			Debug.LogWarning(log);
+			Debug.LogWarning("Duplicate Select packBanner.");
 			return;
 		}
 

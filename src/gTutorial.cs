@@ -732,8 +732,7 @@ public class gTutorial : GadgetBase
 			mEvent			= (int)mEvents[ mEventIndex ];
 			mState			= (int)TutorialState.INIT;
 			{
-				string	_txt	= ("***** tutorial event : " + mEvent).ToString() ;
-				Debug.Log( _txt );
+				Debug.Log("***** tutorial event : " + mEvent);
 			}
 
 			//----------------------------------------------
@@ -909,8 +908,7 @@ public class gTutorial : GadgetBase
 				//----------------------------------------------
 				EventAction	evAction	= (EventAction)mEventDetails[ mEventIndex ];
 				{
-					string	_txt	= ("***** tutorial action : " + evAction.action).ToString() ;
-					Debug.Log( _txt );
+					Debug.Log("***** tutorial action : " + evAction.action);
 				}
 
 				//----------------------------------------------
@@ -1625,8 +1623,7 @@ public class gTutorial : GadgetBase
 		// リストアップ
 		//----------------------------------------------
 		{
-			string	_txt	= "***** tutorial action process";
-			Debug.Log( _txt );
+			Debug.Log("***** tutorial action process");
 		}
 		yield return null;
 
@@ -1649,8 +1646,7 @@ public class gTutorial : GadgetBase
 			}
 		}
 		{
-			string	_txt	= "***** tutorial action process action";
-			Debug.Log( _txt );
+			Debug.Log("***** tutorial action process action");
 		}
 
 		mState		= (int)TutorialState.ACTION;
@@ -1798,8 +1794,7 @@ public class gTutorial : GadgetBase
 		{
 			EventAction	evAction	= (EventAction)mEventDetails[ mEventIndex ];
 			{
-				string	_txt	= ("***** tutorial action start : " + evAction.action).ToString() ;
-				Debug.Log( _txt );
+				Debug.Log("***** tutorial action start : " + evAction.action);
 			}
 			foreach( ActionObject actObj in mActObjs )
 			{
@@ -1837,8 +1832,7 @@ public class gTutorial : GadgetBase
 			CursorActive( evAction.isCursorVisible, evAction.isCursorBottom );
 
 			{
-				string	_txt	= "***** tutorial action start touch";
-				Debug.Log( _txt );
+				Debug.Log("***** tutorial action start touch");
 			}
 			mState		= (int)TutorialState.ACTIONTOUCH;
 		}
@@ -1873,8 +1867,7 @@ public class gTutorial : GadgetBase
 			}
 
 			{
-				string	_txt	= "***** tutorial action end";
-				Debug.Log( _txt );
+				Debug.Log("***** tutorial action end");
 			}
 
 			//----------------------------------------------

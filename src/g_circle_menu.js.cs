@@ -159,8 +159,7 @@ public class gCircleMenu : GadgetBase
 	{
 		if (IsStable)
 		{
-			string text = "OnCancel";
-			Debug.Log(text);
+			Debug.Log("OnCancel");
 			// With a null cancel callback, an outside click neither cancels nor closes the menu.
 			if (_oncancel != null)
 			{

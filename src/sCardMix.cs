@@ -106,8 +106,7 @@ public class sCardMix : SceneBase
 
 	public void OnMixStart(Card cardA, Card cardB)
 	{
-		string str = Convert.ToString("OnMixStart");
-		Debug.Log(str);
+		Debug.Log(Convert.ToString("OnMixStart"));
 		StartCoroutine(StartMix(cardA, cardB));
 	}
 
@@ -175,8 +174,7 @@ public class sCardMix : SceneBase
 			{
 				throw new AssertionFailedException("WebAPIの戻り値にカード情報なし");
 			}
-			string str = "mix result, cardid=" + cardResultID;
-			Debug.Log(str);
+			Debug.Log("mix result, cardid=" + cardResultID);
 		}
 		if (request.IsSuccesed)
 		{

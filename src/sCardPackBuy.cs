@@ -108,8 +108,7 @@ public class sCardPackBuy : SceneBase
 
 	public void OnPackBuyStart(PackBanner packBanner)
 	{
-		string str = Convert.ToString("OnPackBuyStart");
-		Debug.Log(str);
+		Debug.Log(Convert.ToString("OnPackBuyStart"));
 		// Ignores repeated taps while a purchase is already in progress.
 		if (mState == sCardPackBuy.PackBuyState.ApiWait)
 		{

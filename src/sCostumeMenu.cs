@@ -92,8 +92,7 @@ public class sCostumeMenu : SceneBase
 		}
 		else
 		{
-			string str = "Unknow Buttons id:" + id;
-			Debug.LogWarning(str);
+			Debug.LogWarning("Unknow Buttons id:" + id);
 		}
 	}
 }

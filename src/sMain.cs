@@ -73,12 +73,10 @@ public class sMain : SceneBase
 		// Waits until both status and character gadgets report stable before the scene begins.
 		while ((!gStatus.IsShowStableGadget) || (!gCharacter.IsShowStableGadget))
 		{
-			string obj = "step";
-			UnityEngine.Debug.Log(obj);
+			UnityEngine.Debug.Log("step");
 			yield return null;
 		}
-		string obj2 = "EndBeginProcess: main";
-		UnityEngine.Debug.Log(obj2);
+		UnityEngine.Debug.Log("EndBeginProcess: main");
 	}
 
 	public override void StartScene()
@@ -121,8 +119,7 @@ public class sMain : SceneBase
 			yield return null;
 		}
 
-		string obj = "start routine check";
-		UnityEngine.Debug.Log(obj);
+		UnityEngine.Debug.Log("start routine check");
 		// Started by name so StartEndProcess can stop it with StopCoroutine by the same name.
 		StartCoroutine("RoutineCheck");
 
@@ -289,8 +286,7 @@ public class sMain : SceneBase
 			yield return null;
 		}
 		
-		string obj = "RoutineCheck";
-		UnityEngine.Debug.Log(obj);
+		UnityEngine.Debug.Log("RoutineCheck");
 		
 		// Scheduled before the request so a failing check still waits 300 s before retrying.
 		_next_check_tikcs = DateTime.Now.AddSeconds(300);

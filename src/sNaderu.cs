@@ -380,8 +380,7 @@ public class sNaderu : SceneBase
         var count = ++ _atta_count; 
         var heart_no = count - 1;
 
-        String str = "OnCountNaderu: " + _atta_count;
-        Debug.Log(str);
+        Debug.Log("OnCountNaderu: " + _atta_count);
 
         int x = (int)(_position.x * 640 / Screen.width);
         int y = (int)(_position.y * (int)PLScreen.USED_HEIGHT / Screen.height);
@@ -598,8 +597,7 @@ public class sNaderu : SceneBase
     /// </summary>
     private IEnumerator StartTouchDo(int heroin_master_id)
     {
-        string info_str = "StartTouchDo";
-        Debug.Log(info_str);
+        Debug.Log("StartTouchDo");
 
         this.NaderuValid = false;
         // ------------------------------------------------
@@ -646,8 +644,7 @@ public class sNaderu : SceneBase
             {
                 if (!(response.HeroinDataUpdate.heroin_master_id.HasValue))
                 {
-                    string info_str2 = "HeroinDataUpdate heroin_master_id not HasValue";
-                    Debug.LogWarning(info_str2);
+                    Debug.LogWarning("HeroinDataUpdate heroin_master_id not HasValue");
                     // Fills in the missing id so the later UpdateData<HeroinData> targets this
                     // heroin.
                     response.HeroinDataUpdate.heroin_master_id = heroin_master_id;
@@ -668,8 +665,7 @@ public class sNaderu : SceneBase
             }
             else
             {
-                string info_str2 = "VoiceData Empty!";
-                Debug.LogWarning(info_str2);
+                Debug.LogWarning("VoiceData Empty!");
             }
             // ------------------------------------------------ チケット
             TicketMaster ticket_data = null;
@@ -679,8 +675,7 @@ public class sNaderu : SceneBase
 
                 if (!(svud.ticket_master_id.HasValue))
                 {
-                    string info_str2 = "TicketData Empty!";
-                    Debug.LogWarning(info_str2);
+                    Debug.LogWarning("TicketData Empty!");
                 }
                 else
                 {
@@ -695,8 +690,7 @@ public class sNaderu : SceneBase
                 {
                 SoundPlayer.PlaySE(23);
 
-                string str = "NewVoice!!";
-                Debug.Log(str);
+                Debug.Log("NewVoice!!");
                 yield return StartCoroutine(gInlineEffect.StartEffect(gInlineEffect.EffectType.NEW_VOICE));
                 }
             }
@@ -718,8 +712,7 @@ public class sNaderu : SceneBase
             }
             else
             {
-                string info_str2 = "Voice Empty!";
-                Debug.LogWarning(info_str2);
+                Debug.LogWarning("Voice Empty!");
 
                 gTalkBalloon.OpenTalkBalloon("Empty", null);
             }
@@ -796,8 +789,7 @@ public class sNaderu : SceneBase
             // The DereDere effect plays only when the mood rose and landed on 4.
             if (data.mood_type > pre_mood_type && data.mood_type == 4)
             {
-                string str = "DereDere!!";
-                Debug.Log(str);
+                Debug.Log("DereDere!!");
                 yield return StartCoroutine(gInlineEffect.StartEffect(gInlineEffect.EffectType.DERE_STATE));
             }
 
@@ -913,8 +905,7 @@ public class sNaderu : SceneBase
         }
         else
         {
-            string info_str = "Empty voice.";
-            Debug.LogWarning(info_str);
+            Debug.LogWarning("Empty voice.");
         }
 
         var ticket_masters = MasterData.GetMastersDictionary<TicketMaster>();

@@ -197,8 +197,7 @@ public class sPresent : SceneBase
             return;  // プレゼントできないことを示すメッセージ
         }
 
-        String wk_str = "OnItemClick(" + id.ToString() + ")"; 
-        Debug.Log(wk_str);
+        Debug.Log("OnItemClick(" + id.ToString() + ")");
 
         // ダイアログの表示
         System.Action btn = delegate(){                                                                 //アクション作る

@@ -35,8 +35,7 @@ public class sShopMenu : SceneBase
             break;
 
             default:
-            string msg = "Unknow Buttons id:" + id;
-            Debug.LogWarning(msg);
+            Debug.LogWarning("Unknow Buttons id:" + id);
             break;
             }
         };

@@ -18,7 +18,7 @@ gStatus.ShowGadget();
 gStatus.StartInitialize();
 表示して、表示内容を更新する。
 
-gStatus gStatus = (object)GadgetManager.GetInstance().GetGadgetObject(gStatus.GADGET_SCENE_NAME) as gStatus;
+gStatus gStatus = GadgetManager.GetInstance().GetGadgetObject(gStatus.GADGET_SCENE_NAME) as gStatus;
 インスタンスを取得可能
 
 gStatus.IsValidGadget
@@ -101,7 +101,7 @@ public class gStatus : GadgetBase
 	
 	public static gStatus GetInstance()
 	{
-		gStatus gadget = (object)GadgetManager.GetInstance().GetGadgetObject(GADGET_SCENE_NAME) as gStatus;
+		gStatus gadget = GadgetManager.GetInstance().GetGadgetObject(GADGET_SCENE_NAME) as gStatus;
 		return gadget;
 	}
 

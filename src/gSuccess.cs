@@ -79,7 +79,7 @@ public class gSuccess : GadgetBase {
 	
 	public static gSuccess GetInstance()
 	{
-		gSuccess gadget = (object)GadgetManager.GetInstance().GetGadgetObject(GADGET_SCENE_NAME) as gSuccess;
+		gSuccess gadget = GadgetManager.GetInstance().GetGadgetObject(GADGET_SCENE_NAME) as gSuccess;
 		return gadget;
 	}
 

@@ -51,7 +51,7 @@ public class gTalkBalloon : GadgetBase {
 
     public static void CloseTalkBalloon()
 	{
-		gTalkBalloon gadget = (object)GadgetManager.GetInstance().GetGadgetObject(SCENE_NAME) as gTalkBalloon;
+		gTalkBalloon gadget = GadgetManager.GetInstance().GetGadgetObject(SCENE_NAME) as gTalkBalloon;
 		if(gadget != null) {
 			gadget.Close();
 		}
@@ -59,7 +59,7 @@ public class gTalkBalloon : GadgetBase {
 
 	public static bool IsPlaying()
 	{
-		gTalkBalloon gadget = (object)GadgetManager.GetInstance().GetGadgetObject(SCENE_NAME) as gTalkBalloon;
+		gTalkBalloon gadget = GadgetManager.GetInstance().GetGadgetObject(SCENE_NAME) as gTalkBalloon;
 		return (gadget != null) ? true : false;
 	}
 

@@ -13,7 +13,7 @@ public class gCircleMenu : GadgetBase
 	{
 		// Waits one frame before checking the open animation, so the tutorial step starts only
 		// after the ring has finished animating in.
-		yield return (object)null;
+		yield return null;
 		if ((bool)(gTutorial.isTutorial))
 		{
 			UnityEngine.Transform tf = gameObject.transform.Find(POSITION_ROOT);
@@ -24,7 +24,7 @@ public class gCircleMenu : GadgetBase
 				{
 					while (anime.isPlaying)
 					{
-						yield return (object)null;
+						yield return null;
 					}
 				}
 			}

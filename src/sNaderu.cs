@@ -917,7 +917,7 @@ public class sNaderu : SceneBase
         {
             if (ticket_idx-- == 0)
             {
-                ticket_master = (TicketMaster)(object)pair.Value;
+                ticket_master = (TicketMaster)pair.Value;
                 break;
             }
         }

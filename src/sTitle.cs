@@ -137,7 +137,7 @@ public class sTitle : SceneBase
 	{
 		// The collider stays off from AwakeMain until the fade time has passed, so taps during the
 		// fade are ignored.
-		yield return (object)new WaitForSeconds(FADE_TIME);
+		yield return new WaitForSeconds(FADE_TIME);
 		if (true == _startButtonObject)
 		{
 			BoxCollider button_collider = (BoxCollider)(_startButtonObject.GetComponent(typeof(BoxCollider)));
@@ -159,7 +159,7 @@ public class sTitle : SceneBase
 	internal IEnumerator ShowVersionText()
 	{
 		// The revision code is only set after Revision.Read finishes.
-		yield return (object)StartCoroutine(Revision.Read());
+		yield return StartCoroutine(Revision.Read());
 		string version_text = "aaaaa 1.0.1(14-01-19 18:24) - (" + Revision.code + ")";
 		_version_label.text = version_text;
 	}
@@ -167,10 +167,10 @@ public class sTitle : SceneBase
 	internal IEnumerator ReplayBgmWhenReady()
 	{
 		// Checks every frame until the BGM plays, resetting the volume and replaying each time.
-		yield return (object)null;
+		yield return null;
 		while ((bool)!SoundPlayer.IsBGMPlaying())
 		{
-			yield return (object)null;
+			yield return null;
 			SoundPlayer.InitVolume();
 			SoundPlayer.ReplayBGM();
 		}

@@ -25,7 +25,7 @@ public class sVoiceAlbum : SceneBase
 		// Scene teardown waits until both gadgets are gone.
 		while (gAlbumList.IsValidGadget || gVoiceAlbum.IsValidGadget)
 		{
-			yield return (object)null;
+			yield return null;
 		}
 	}
 
@@ -56,10 +56,10 @@ public class sVoiceAlbum : SceneBase
 			});
 			gAlbumList.Open(albumState.SelectedHeroin.heroin_master_id, CompilerGenerated.IntCallbackAdapter.Adapt(selected_handler));
 			// One frame passes before IsValidGadget is first checked.
-			yield return (object)null;
+			yield return null;
 			while ((bool)gAlbumList.IsValidGadget)
 			{
-				yield return (object)null;
+				yield return null;
 				continue;
 			}
 			if (_end || selection.SelectedAlbumId == 0)
@@ -67,10 +67,10 @@ public class sVoiceAlbum : SceneBase
 				break;
 			}
 			gVoiceAlbum.Open(albumState.SelectedHeroin.heroin_master_id, selection.SelectedAlbumId);
-			yield return (object)null;
+			yield return null;
 			while ((bool)gVoiceAlbum.IsValidGadget)
 			{
-				yield return (object)null;
+				yield return null;
 				continue;
 			}
 		}

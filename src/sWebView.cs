@@ -115,7 +115,7 @@ public class sWebView : SceneBase
 		webViewState.WebViewComponent.SetVisibility(true);
 		while (!webViewState.IsDone)
 		{
-			yield return (object)null;
+			yield return null;
 		}
 		// Runs only after the view is done, whichever path finished it.
 		sMain.ResetCheckTicks();

@@ -344,42 +344,42 @@ public class Player : AppBehaviour
             // otherwise 14; for example, giving item 11 (mood 1) to a heroine at mood 3 plays 15.
             Action<int> playMoodSE = delegate(int moodType) {
                 if (moodType < boostMoodType)
-                    SoundPlayer.PlaySE(15);
-                else SoundPlayer.PlaySE(14);
+                    SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_MOOD_DOWN);
+                else SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_MOOD_UP);
             };
 
             //サウンド再生
             switch (item_master_id)
             {
                 case 3:
-                    SoundPlayer.PlaySE(26);
+                    SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_GAUGE_UP);
                     break;           
                 case 4:
-                    SoundPlayer.PlaySE(26);
+                    SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_GAUGE_UP);
                     break;           
                 case 1:
-                    SoundPlayer.PlaySE(26);
+                    SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_GAUGE_UP);
                     break;           
                 case 2:
-                    SoundPlayer.PlaySE(26);
+                    SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_GAUGE_UP);
                     break;           
                 case 5:
-                    SoundPlayer.PlaySE(19);
+                    SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_BOOST);
                     break;           
                 case 12:
-                    SoundPlayer.PlaySE(19);
+                    SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_BOOST);
                     break;           
                 case 6:
-                    SoundPlayer.PlaySE(19);
+                    SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_BOOST);
                     break;           
                 case 13:
-                    SoundPlayer.PlaySE(19);
+                    SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_BOOST);
                     break;           
                 case 7:
-                    SoundPlayer.PlaySE(19);
+                    SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_BOOST);
                     break;           
                 case 14:
-                    SoundPlayer.PlaySE(19);
+                    SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_BOOST);
                     break;           
                 case 8:
                     // Items 8 to 11 set mood 4, 3, 2 and 1 in turn, matching the ChangeMoodType

@@ -101,7 +101,7 @@ public class gBirthdaySet : GadgetBase {
 			}
 		} else {
 			// Callers wait for okHandler or cancelHandler; neither runs until a button is pressed.
-			SoundPlayer.PlaySE(24);
+			SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_OPEN_DIALOG);
 			var initcb = new CompilerGenerated.BirthdaySetInitCallback( delegate(gBirthdaySet gadget) {
 				gadget.okHandler = okhandler;
 				gadget.cancelHandler = cancelhandler;

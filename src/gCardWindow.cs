@@ -789,7 +789,7 @@ public class gCardWindow : GadgetBase
 				var lastIndex = Mathf.FloorToInt((draggablePanelLastX - draggablePanelX) / grid.cellWidth);
 				var nowIndex = Mathf.FloorToInt((draggablePanelObject.transform.localPosition.x - draggablePanelX) / grid.cellWidth);
 				if (lastIndex != nowIndex) {
-					SoundPlayer.PlaySE(16);
+					SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_MOVE_TICKET);
 				}
 				draggablePanelLastX = draggablePanelObject.transform.localPosition.x;
 			}
@@ -1119,7 +1119,7 @@ public class gCardWindow : GadgetBase
 	void ComboAnimationPlay()
 	{
 		AppBehaviour.SafeProc proc = gFullHitGuard.EnableHitGuard(this);
-		SoundPlayer.PlaySE(34);
+		SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_COMBO);
 
 		mState = CardWindowState.ComboAnimation;
 		
@@ -1141,11 +1141,11 @@ public class gCardWindow : GadgetBase
 	void SuccessAnimationPlay()
 	{
 		AppBehaviour.SafeProc proc = gFullHitGuard.EnableHitGuard(this);
-		SoundPlayer.PlaySE(17);
+		SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_USE_TICKET);
 		if (mSuccessLevel == SuccessLevel.GreatSuccess) {
-			SoundPlayer.PlaySystemVoice(2);
+			SoundPlayer.PlaySystemVoice(SystemVoiceType.RESULT_GOOD);
 		} else {
-			SoundPlayer.PlaySystemVoice(3);
+			SoundPlayer.PlaySystemVoice(SystemVoiceType.RESULT_NORMAL);
 		}
 
 		mState = CardWindowState.SuccessAnimation;
@@ -1230,7 +1230,7 @@ public class gCardWindow : GadgetBase
 	void OnParamUpEffectPlay()
 	{
 		mIsEffectPlaying = true;
-		SoundPlayer.PlaySE(20);
+		SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_PARAMETER_UP);
 
 		gParameter gadget = gParameter.GetInstance();
 		if (gadget) {
@@ -1266,7 +1266,7 @@ public class gCardWindow : GadgetBase
 		
 		// アクション値が 0 になった場合はボイスを再生
 		if (nowHeroin.GetActionValueWithRecoveryDate() <= 0) {
-			SoundPlayer.PlaySystemVoice(5);
+			SoundPlayer.PlaySystemVoice(SystemVoiceType.POWER_EMPTY);
 		}
 
 		gTutorial.ActionEnd(11);
@@ -1435,7 +1435,7 @@ public class gCardWindow : GadgetBase
 				ct.onCardSnapFinish = OnCardMixSnapFinish;
 				ct.CardSnap(root.transform.position, root.transform.localScale);
 
-				SoundPlayer.PlaySE(8);
+				SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_DECIDE);
 			}
 			mMixCardObjs[index] = obj;
 			
@@ -1448,7 +1448,7 @@ public class gCardWindow : GadgetBase
 		int index = int.Parse(obj.name);
 		if (index < 0) return;
 
-		SoundPlayer.PlaySE(10);
+		SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_CANCEL);
 
 		if (mMixCardObjs[index]) {
 			Destroy(mMixCardObjs[index]);

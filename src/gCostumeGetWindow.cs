@@ -652,11 +652,11 @@ public class gCostumeGetWindow : GadgetBase
 			gParameter.ForceUpdate();
 			gStatus.GetInstance().RefreshVoice();
 
-			if (mSelectCostume.getType == 2) SoundPlayer.PlayJingle(5);
+			if (mSelectCostume.getType == 2) SoundPlayer.PlayJingle((int)SoundPlayer.SoundID.JINGLE_COSTUME_GET);
 			// A voice (type 1) has nothing to equip, so the window closes as soon as the exchange
 			// succeeds.
 			if (mSelectCostume.getType == 1){ // ボイスチェンジは装着前に閉じる.
-				SoundPlayer.PlayJingle(6);
+				SoundPlayer.PlayJingle((int)SoundPlayer.SoundID.JINGLE_LOGIN_BONUS);
 				GetClose();
 			}
 		}else{

@@ -197,7 +197,7 @@ public class gDialogRecover : GadgetBase
 		um.target = this.gameObject;
 		um.functionName = "OnNoClick";
 
-		SoundPlayer.PlaySE(24);
+		SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_OPEN_DIALOG);
 	}
 
 	public void OnYesClick()

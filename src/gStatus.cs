@@ -359,7 +359,7 @@ public class gStatus : GadgetBase
 			}
 
 			if (_view_level < heroin_data_next.lv) {
-				SoundPlayer.PlayJingle(7);
+				SoundPlayer.PlayJingle((int)SoundPlayer.SoundID.JINGLE_LEVEL_UP);
 				// The level-up ends the tutorial's petting step, so its level-up dialog step is waiting
 				// when the dialog opens; sNaderu's ActionEnd() after the dialog ends that one.
 				gTutorial.ActionEnd((int)gTutorial.TutorialAction.FUREAI_NADERU);

@@ -701,7 +701,7 @@ public class gTutorial : GadgetBase
 		mSceneName		= curSceneName;
 
 		// BGM
-		SoundPlayer.PlayBGM( 4 );
+		SoundPlayer.PlayBGM( (int)SoundPlayer.SoundID.BGM_TUTORIAL );
 		
 		StartCoroutine( ExecProcess( curSceneName ) );
 	}
@@ -1118,7 +1118,7 @@ public class gTutorial : GadgetBase
 	{
 		if( mEvent == (int)TutorialEvent.NAVI && mState == (int)TutorialState.NAVI )
 		{
-			SoundPlayer.PlaySE( 8 );
+			SoundPlayer.PlaySE( (int)SoundPlayer.SoundID.SE_DECIDE );
 
 			EventNavi	evNavi	= (EventNavi)mEventDetails[ mEventIndex ];
 			if( IsNaviMessageEnd( evNavi.message ) )	mState		= (int)TutorialState.END;

@@ -136,7 +136,7 @@ public class gTutorialBirthday : GadgetBase
 		buttonMessage.target = this.gameObject;
 		buttonMessage.functionName = "OnOkClick";
 		// 決定音
-		SoundPlayer.PlaySE(24);
+		SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_OPEN_DIALOG);
 	}
 
 	public void OnOkClick()

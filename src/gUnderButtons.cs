@@ -151,12 +151,12 @@ public class gUnderButtons : GadgetBase
 			// Tapping the button of the current scene goes back to s_main with a different sound.
 			if (SceneManager.GetInstance().GetCurrentSceneName() != "s_heroin")
 			{
-				SoundPlayer.PlaySE(8);
+				SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_DECIDE);
 				SceneManager.GetInstance().ChangeScene("s_heroin", SceneManager.TransitionMode.Instant);
 			}
 			else
 			{
-				SoundPlayer.PlaySE(10);
+				SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_CANCEL);
 				SceneManager.GetInstance().ChangeScene("s_main", SceneManager.TransitionMode.Instant);
 			}
 			// The count returns here to its value before the tap. Any blocking that lasts longer
@@ -181,12 +181,12 @@ public class gUnderButtons : GadgetBase
 			IncHitGuard();
 			if (SceneManager.GetInstance().GetCurrentSceneName() != "s_costume_menu")
 			{
-				SoundPlayer.PlaySE(8);
+				SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_DECIDE);
 				SceneManager.GetInstance().ChangeScene("s_costume_menu", SceneManager.TransitionMode.Instant);
 			}
 			else
 			{
-				SoundPlayer.PlaySE(10);
+				SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_CANCEL);
 				SceneManager.GetInstance().ChangeScene("s_main", SceneManager.TransitionMode.Instant);
 			}
 			DecHitGuard();
@@ -209,12 +209,12 @@ public class gUnderButtons : GadgetBase
 			IncHitGuard();
 			if (SceneManager.GetInstance().GetCurrentSceneName() != "s_friendship_menu")
 			{
-				SoundPlayer.PlaySE(8);
+				SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_DECIDE);
 				SceneManager.GetInstance().ChangeScene("s_friendship_menu", SceneManager.TransitionMode.Instant);
 			}
 			else
 			{
-				SoundPlayer.PlaySE(10);
+				SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_CANCEL);
 				SceneManager.GetInstance().ChangeScene("s_main", SceneManager.TransitionMode.Instant);
 			}
 			DecHitGuard();
@@ -239,12 +239,12 @@ public class gUnderButtons : GadgetBase
 			{
 				// Set only when entering the action menu, not when leaving it.
 				isPlayOpenVoice = true;
-				SoundPlayer.PlaySE(8);
+				SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_DECIDE);
 				SceneManager.GetInstance().ChangeScene("s_action_menu", SceneManager.TransitionMode.Instant);
 			}
 			else
 			{
-				SoundPlayer.PlaySE(10);
+				SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_CANCEL);
 				SceneManager.GetInstance().ChangeScene("s_main", SceneManager.TransitionMode.Instant);
 			}
 			DecHitGuard();
@@ -267,12 +267,12 @@ public class gUnderButtons : GadgetBase
 			IncHitGuard();
 			if (SceneManager.GetInstance().GetCurrentSceneName() != "s_shop_menu")
 			{
-				SoundPlayer.PlaySE(8);
+				SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_DECIDE);
 				SceneManager.GetInstance().ChangeScene("s_shop_menu", SceneManager.TransitionMode.Instant);
 			}
 			else
 			{
-				SoundPlayer.PlaySE(10);
+				SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_CANCEL);
 				SceneManager.GetInstance().ChangeScene("s_main", SceneManager.TransitionMode.Instant);
 			}
 			DecHitGuard();
@@ -292,12 +292,12 @@ public class gUnderButtons : GadgetBase
 		IncHitGuard();
 		if (SceneManager.GetInstance().GetCurrentSceneName() != "s_menu")
 		{
-			SoundPlayer.PlaySE(8);
+			SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_DECIDE);
 			SceneManager.GetInstance().ChangeScene("s_menu", SceneManager.TransitionMode.Instant);
 		}
 		else
 		{
-			SoundPlayer.PlaySE(10);
+			SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_CANCEL);
 			SceneManager.GetInstance().ChangeScene("s_main", SceneManager.TransitionMode.Instant);
 		}
 		DecHitGuard();

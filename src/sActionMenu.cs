@@ -20,7 +20,7 @@ public class sActionMenu : SceneBase
 		// plays at most once per request.
 		if (gUnderButtons.isPlayOpenVoice && num > 0)
 		{
-			SoundPlayer.PlaySystemVoice(1);
+			SoundPlayer.PlaySystemVoice(SystemVoiceType.ACTION);
 		}
 		gUnderButtons.isPlayOpenVoice = false;
 	}

@@ -416,7 +416,7 @@ public class sNaderu : SceneBase
         // The sound plays only on the first heart of each group of five.
         if (heart_no == 0)
         {
-            SoundPlayer.PlaySE(33);
+            SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_FLOW_HEART);
         }
     }
 
@@ -688,7 +688,7 @@ public class sNaderu : SceneBase
             {
                 if (play_voice_master != null && play_voice_master.general_voice_flag == 0 ) //カスタムボイスのときだけ「NewVoice」ボイスを再生する
                 {
-                SoundPlayer.PlaySE(23);
+                SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_GET_VOICE);
 
                 Debug.Log("NewVoice!!");
                 yield return StartCoroutine(gInlineEffect.StartEffect(gInlineEffect.EffectType.NEW_VOICE));
@@ -769,12 +769,12 @@ public class sNaderu : SceneBase
 
             if (data.mood_type > pre_mood_type)
             {
-                SoundPlayer.PlaySE(14);
+                SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_MOOD_UP);
 
             }
             else
             {
-                SoundPlayer.PlaySE(11);
+                SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_EXP_UP);
             }
             // ------------------------------------------------           
 
@@ -787,7 +787,7 @@ public class sNaderu : SceneBase
             }
 
             // The DereDere effect plays only when the mood rose and landed on 4.
-            if (data.mood_type > pre_mood_type && data.mood_type == 4)
+            if (data.mood_type > pre_mood_type && data.mood_type == Mood.Love)
             {
                 Debug.Log("DereDere!!");
                 yield return StartCoroutine(gInlineEffect.StartEffect(gInlineEffect.EffectType.DERE_STATE));
@@ -834,7 +834,7 @@ public class sNaderu : SceneBase
             // なでるプレイボーイス    
             if (data.fureai_value <= 0)
             {
-                SoundPlayer.PlaySystemVoice(5);
+                SoundPlayer.PlaySystemVoice(SystemVoiceType.POWER_EMPTY);
             }
           
             // ------------------------------------------------ 

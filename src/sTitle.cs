@@ -212,7 +212,7 @@ public class sTitle : SceneBase
 		{
 			_version_label.text = string.Format("version {0}", "1.0.1");
 		}
-		SoundPlayer.PlayBGM(0);
+		SoundPlayer.PlayBGM((int)SoundPlayer.SoundID.BGM_TITLE);
 		ExtensionsModule.StartCoroutine(this, new CompilerGenerated.CoroutineDelegate(ReplayBgmWhenReady));
 	}
 }

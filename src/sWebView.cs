@@ -119,7 +119,7 @@ public class sWebView : SceneBase
 		}
 		// Runs only after the view is done, whichever path finished it.
 		sMain.ResetCheckTicks();
-		SoundPlayer.PlaySE(10);
+		SoundPlayer.PlaySE((int)SoundPlayer.SoundID.SE_CANCEL);
 		SceneManager.GetInstance().ChangeScene(_to_next_scene, SceneManager.TransitionMode.Instant);
 	}
 

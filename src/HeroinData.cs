@@ -237,8 +237,8 @@ public class HeroinData : PlayerDataBase
 	// ふれあい回数加算処理
 	// ヒロインごとに日をまたぐとリセットされる機能があるらしいがそれの実装はしていない	// 2013.01.22(火)
 	public void IncFureaiCount() {
-		// Only a mood above FEVER stops counting, so counting at FEVER can raise mood_type past
-		// it.
+		// mood_type holds a Mood value (Anger 1 to Love 4), so stopping only above FEVER (3) lets
+		// the count raise the mood up to Love and no further.
 		if(mood_type > (int)MOOD_TYPE.FEVER) return;
 		fureai_count ++;
 		// Every 10 touches raise the mood by one step and reset the count.

@@ -84,25 +84,22 @@ public class BootMenu : GUITouchScroll
 	[BootMenuItem(Name="Web(news)", Index=4)]
 	protected void WebNews()
 	{
-		BootMenu bootMenu = this;
-		bootMenu.wv.LoadURL("http://api.demo.example/news/");
-		bootMenu.wv.SetVisibility(true);
+		wv.LoadURL("http://api.demo.example/news/");
+		wv.SetVisibility(true);
 	}
 
 	[BootMenuItem(Name="Web(serial-code)", Index=5)]
 	protected void WebSerialCode()
 	{
-		BootMenu bootMenu = this;
-		bootMenu.wv.LoadURL("http://api.demo.example/serial-code/");
-		bootMenu.wv.SetVisibility(true);
+		wv.LoadURL("http://api.demo.example/serial-code/");
+		wv.SetVisibility(true);
 	}
 
 	[BootMenuItem(Name="Web(help)", Index=6)]
 	protected void WebHelp()
 	{
-		BootMenu bootMenu = this;
-		bootMenu.wv.LoadURL("http://api.demo.example/help/");
-		bootMenu.wv.SetVisibility(true);
+		wv.LoadURL("http://api.demo.example/help/");
+		wv.SetVisibility(true);
 	}
 
 	[BootMenuItem(Name="IAP/IABTest", Index=7)]

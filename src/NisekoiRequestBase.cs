@@ -58,7 +58,7 @@ public abstract class NisekoiRequestBase : RequestBase {
 	/// </summary>
 	public bool IsGameError {
 		get { 
-NisekoiRequestBase self_ = this;return ((self_.IsSuccesed || self_.IsHttpError || self_.IsTimeout || self_.IsCanceled || self_.IsInvalidJsonError ) ? 0 : 1) != 0; }
+			return ((IsSuccesed || IsHttpError || IsTimeout || IsCanceled || IsInvalidJsonError ) ? 0 : 1) != 0; }
 	}
 
 	public bool IsInvalidJsonError {
@@ -101,9 +101,8 @@ NisekoiRequestBase self_ = this;return ((self_.IsSuccesed || self_.IsHttpError |
 	/// Any of these statuses means the client must update or be corrected before going on.
 	/// </summary>
 	public bool IsUpdateRequest {
-get {
-NisekoiRequestBase self_ = this;
-			return self_.IsWrongDataVersion || self_.IsEmptyCbvVersion || self_.IsMaintenanceMode || self_.IsWrongClock;
+		get {
+			return IsWrongDataVersion || IsEmptyCbvVersion || IsMaintenanceMode || IsWrongClock;
 		} }
 	
 	/// <summary>
@@ -116,29 +115,27 @@ NisekoiRequestBase self_ = this;
 	/// Sealed so every request fills these fields the same way before sending.
 	/// </summary>
 	public sealed override void SetEssentialParameters() { 
-NisekoiRequestBase self_ = this;{
-		self_.SessionId = UserData.SessionId;
-		self_.AppViewerId = UserData.AppViewerId;
-		self_.DeviceId = UserData.DeviceId;
+		SessionId = UserData.SessionId;
+		AppViewerId = UserData.AppViewerId;
+		DeviceId = UserData.DeviceId;
 		// With no stored device id, a new GUID is made and saved to config, so later requests
 		// reuse it.
-		if(string.IsNullOrEmpty(self_.DeviceId))
+		if(string.IsNullOrEmpty(DeviceId))
 		{
 			Config.instance.device_id = System.Guid.NewGuid().ToString();
-			self_.DeviceId = Config.instance.device_id;
+			DeviceId = Config.instance.device_id;
 			Config.Save();
 		}
-		self_.PlatformType = UserData.PlatformType;
-		self_.MasterVersion = UserData.MasterVersion;
-		self_.ResourceVersion = UserData.ResourceVersion;
-		self_.CBV = UserData.CBV;
-		self_.PlayerId = UserData.PlayerId;
+		PlatformType = UserData.PlatformType;
+		MasterVersion = UserData.MasterVersion;
+		ResourceVersion = UserData.ResourceVersion;
+		CBV = UserData.CBV;
+		PlayerId = UserData.PlayerId;
 		// Time is server-adjusted; RawTime is the local clock, which the clock sync later compares
 		// with the server time.
-		self_.Time = DateUtil.DateTimeFromServerNow.ToString("yyyy-MM-dd HH:mm:ss zzz");
-		self_.RawTime = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss zzz");
+		Time = DateUtil.DateTimeFromServerNow.ToString("yyyy-MM-dd HH:mm:ss zzz");
+		RawTime = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss zzz");
 	}
-	 }
 
 	public void DefaultErrorHandler() { 
 	}

@@ -405,11 +405,9 @@ public class SceneManager : MonoBehaviour
 	* @brief シーンを変更します。
 	*/
 	public void ChangeScene(string next, TransitionMode mode) {
-		bool b = true;
-
 		// Only one change at a time: a request while a transition is running is logged and
 		// dropped, not queued.
-		if (_unstable == b) {
+		if (_unstable) {
 			Debug.LogWarning("!_unstable");
 			return;
 		}

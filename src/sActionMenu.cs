@@ -50,7 +50,6 @@ public class sActionMenu : SceneBase
 
 	public override void Process()
 	{
-		sActionMenu sActionMenu = this;
 		if (!closed)
 		{
 			// The window may take frames to appear, so its absence only counts as closed after it
@@ -65,15 +64,15 @@ public class sActionMenu : SceneBase
 				closed = true;
 				if (gCardWindow.result == gCardWindow.CardWindowResult.Present)
 				{
-					sActionMenu.OpenPresentScene();
+					OpenPresentScene();
 				}
 				else if (gCardWindow.result == gCardWindow.CardWindowResult.Item)
 				{
-					sActionMenu.OpenItemScene();
+					OpenItemScene();
 				}
 				else
 				{
-					sActionMenu.BackToMainScene();
+					BackToMainScene();
 				}
 			}
 		}

@@ -52,7 +52,6 @@ public class sCardMix : SceneBase
 
 	public override void Process()
 	{
-		sCardMix sCardMix = this;
 		if (mState == sCardMix.MixState.MixSetOpen)
 		{
 			if (gMixSet.GetInstance() != null && gCardWindow.GetInstance() != null)
@@ -90,7 +89,7 @@ public class sCardMix : SceneBase
 				{
 					// Without a touch target the touch step is taken at once so the scene cannot
 					// stall.
-					sCardMix.OnTouchScreen();
+					OnTouchScreen();
 				}
 			}
 		}

@@ -60,8 +60,7 @@ public class sCostumeMenu : SceneBase
 
 	private void OnCircleMenuCancel()
 	{
-		sCostumeMenu sCostumeMenu = this;
-		sCostumeMenu.OnCancel();
+		OnCancel();
 	}
 
 	private void OnCancel()
@@ -71,24 +70,23 @@ public class sCostumeMenu : SceneBase
 
 	private void OnCircleMenuHit(int id)
 	{
-		sCostumeMenu sCostumeMenu = this;
 		int num = id;
 		// Button ids 7 to 10 map to change, get, album and chart; any other id is only logged.
 		if (num == 7)
 		{
-			sCostumeMenu.OnCosChange();
+			OnCosChange();
 		}
 		else if (num == 8)
 		{
-			sCostumeMenu.OnCosGet();
+			OnCosGet();
 		}
 		else if (num == 9)
 		{
-			sCostumeMenu.OnAlbum();
+			OnAlbum();
 		}
 		else if (num == 10)
 		{
-			sCostumeMenu.OnCosChart();
+			OnCosChart();
 		}
 		else
 		{

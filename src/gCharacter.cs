@@ -267,9 +267,6 @@ public class gCharacter : GadgetBase {
         //通常以上で機嫌チェック
         if (mood > (int)Mood.Anger)
         {
-            // Re-reads the current heroine, so the periods and the result written below come from
-            // it and not from the argument passed in.
-            heroin = Player.GetInstance().current_heroin;
             if (heroin.last_fureai_date != null)
             {
                 System.DateTime last_fureai_date = DateUtil.Parse(heroin.last_fureai_date, System.DateTime.MinValue);
@@ -302,9 +299,9 @@ public class gCharacter : GadgetBase {
                     // but 90 < 180. The loop never goes below BAD.
                     while (mood > (int)Mood.Anger)
                     {
-                        minutes += _mood_down_minutes_list[mood];
-                        if (DateUtil.DateTimeFromServerNow > last_fureai_date.AddMinutes(minutes))
+                        if (DateUtil.DateTimeFromServerNow > last_fureai_date.AddMinutes(minutes + _mood_down_minutes_list[mood]))
                         {
+                            minutes += _mood_down_minutes_list[mood];
                             --mood;
                         }
                         else
@@ -312,12 +309,16 @@ public class gCharacter : GadgetBase {
                             break;
                         }
                     }
+                    // The spent periods move the date on, so the next call counts only from the lowered mood.
+                    if (minutes > 0)
+                    {
+                        heroin.last_fureai_date = last_fureai_date.AddMinutes(minutes).ToString(DateUtil.Format);
+                    }
                 }
             }
         }
 
-        // The decayed mood is written back to the heroine data, so the next call starts from the
-        // lowered value.
+        // The decayed mood is written back to the heroine data.
         heroin.mood_type = mood;
         return mood;
     }

@@ -176,6 +176,7 @@ public class gStatus : GadgetBase
 	/// </summary>
 	public void StartInit()
 	{
+		this.CosgetButtonVisible = false;
 		this.RefreshAll();
 		this.IsShow = true;
 	}
@@ -189,12 +190,8 @@ public class gStatus : GadgetBase
 
 		set
 		{
-			// SetActive is called only when the value changes; the first call with false does
-			// nothing because the field starts as false.
-			if (_cosget_button_visible != value) {
-				_cosget_button_visible = value;
-				_cosget_menu_button.SetActive(_cosget_button_visible);
-			}
+			_cosget_button_visible = value;
+			_cosget_menu_button.SetActive(_cosget_button_visible);
 		}
 	}
 

@@ -266,8 +266,7 @@ public class gInlineEffect : GadgetBase
 		if( outanime_name != null )
 		{
 			Debug.Log("Hide Effect.");
-			// Play with no name starts the Animation's default clip.
-			anime.Play() ;
+			anime.Play(outanime_name) ;
 			
 			while( anime.isPlaying ) yield return null;
 		}

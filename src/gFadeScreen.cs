@@ -153,8 +153,7 @@ public class gFadeScreen : GadgetBase
 		GameObject fade  = fade_t.gameObject ;
 		
 		UIPanel fade_panel = fade.GetComponent<UIPanel>() ;
-		// Alpha is set to 0 and then the loop starts near 1, so the panel may flash for one frame.
-		fade_panel.alpha   = 0.0f ;
+		fade_panel.alpha   = 1.0f ;
 		fade.SetActive(true) ;
 		
 		DateTime now_date   = DateTime.Now ;
@@ -170,7 +169,7 @@ public class gFadeScreen : GadgetBase
 			v  = span.Ticks ;
 			v /= 10000000 ;
 			v /= FADE_TIME ;
-			v  = System.Math.Max(v, 0.0) ;
+			v  = System.Math.Min(v, 1.0) ;
 			
 			fade_panel.alpha = 1.0f - (float) v ;
 			

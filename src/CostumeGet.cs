@@ -253,8 +253,11 @@ public class CostumeGet : MonoBehaviour
 			}
 		}
 		
-		// Fully collected rows return before the stats, sliders and favorite handler are set, so
-		// those keep their earlier values.
+		// Assigned, not added, so repeated SetCostume calls keep a single handler.
+		if (favoriteCheckBox) favoriteCheckBox.onStateChange = OnCheckboxStateChange;
+
+		// Fully collected rows return before the stats and sliders are set, so those keep their
+		// earlier values.
 		if (have) return true; // 所持しているコスチュームは購入データよりも優先
 
 		// マスターデータ ← ボイスマスターリスト
@@ -317,9 +320,6 @@ public class CostumeGet : MonoBehaviour
 			}
 			girlsSlider.sliderValue = val;
 		}
-
-		// Assigned, not added, so repeated SetCostume calls keep a single handler.
-		if (favoriteCheckBox) favoriteCheckBox.onStateChange = OnCheckboxStateChange;
 
 		return true;
 	}

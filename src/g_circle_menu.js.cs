@@ -61,12 +61,10 @@ public class gCircleMenu : GadgetBase
 			GameObject gameObject = transform2.gameObject;
 			gameObject.SetActive(false);
 			int childCount = transform2.childCount;
-			// childCount is read once before the loop, but reparenting removes children from
-			// transform2. Because GetChild(k) moves forward while the list shrinks, every other
-			// child is skipped.
+			// Each move takes the child out of transform2, so the first one is always the next.
 			for (int k = 0; k < childCount; k++)
 			{
-				UnityEngine.Transform child = transform2.GetChild(k);
+				UnityEngine.Transform child = transform2.GetChild(0);
 				child.parent = transform;
 			}
 		}

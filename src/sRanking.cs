@@ -364,7 +364,7 @@ public class sRanking : SceneBase
 			// Tied ranks: rank_count only advances to the running position when the point value
 			// changes, so points 50, 50, 40 show ranks 1, 1, 3. The list is assumed to be sorted
 			// in descending order by the server.
-			if ( last_point != point )
+			if ( rank_counter == 1 || last_point != point )
 			{
 				rank_count = rank_counter;
 			}

@@ -449,8 +449,7 @@ public class gCardWindow : GadgetBase
 	}
 
 	/// <summary>
-	/// Expired combos are only reset when the count is above 1. A count of exactly 1 keeps its
-	/// stale end time, and LateUpdate's time check hides its effect anyway.
+	/// An expired combo is reset first, so the next ticket starts the count again at 1.
 	/// </summary>
 	ComboLevel GetComboLevel(bool isCalc)
 	{
@@ -459,7 +458,7 @@ public class gCardWindow : GadgetBase
 		// 有効期限になってしまったコンボ情報を修正
 		HeroinData heroin = Player.GetInstance().current_heroin;
 		int index = heroin.heroin_master_id;
-		if (mComboCount[index] > 1) {
+		if (mComboCount[index] > 0) {
 			System.DateTime now = DateUtil.DateTimeFromServerNow;
 			if (now > mComboEndTime[index]) {
 				mComboCount[index] = 0;

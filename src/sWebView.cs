@@ -86,13 +86,13 @@ public class sWebView : SceneBase
 			}
 			else
 			{
-				// Only "close" destroys the view, but any message ends the flow.
+				// Only "close" destroys the view and ends the flow.
 				if (x == "close")
 				{
 					webViewState.WebViewComponent.SetVisibility(false);
 					UnityEngine.Object.Destroy(webViewState.WebViewGameObject);
+					webViewState.IsDone = true;
 				}
-				webViewState.IsDone = true;
 			}
 			return;
 		});

@@ -425,7 +425,7 @@ public class ApiBuyTicket : NisekoiRequestBase
 		this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 
 		// エラーコードのデフォルト
-		int code = 200;
+		this.HttpStatus = 200;
 
 		// The body is parsed only when there is neither a transport error string nor an exception;
 		// if either is present, buildedResponseObject keeps whatever it held before this call.
@@ -514,7 +514,7 @@ public class ApiBuyTicket : NisekoiRequestBase
 		else {
 			// 999 marks a transport failure (a cancel, a timeout or an HTTP error), as opposed to
 			// the default of 200 used when the request got through.
-			code = 999;
+			this.HttpStatus = 999;
 
 			if (e != null && e is ApiCall.CancelException) {
 				this.requestStatus = NisekoiRequestStatus.CancelError;
@@ -531,15 +531,13 @@ public class ApiBuyTicket : NisekoiRequestBase
 				try {
 					parts = errorMessage.Split(' ');
 					// A status line such as "404 Not Found" splits on the first space, so parts[0]
-					// is "404" and code becomes 404. Text whose first word is not a number makes
-					// int.Parse throw; the catch keeps code at 999 and the status stays HttpError.
-					code = int.Parse(parts[0]);
+					// is "404" and HttpStatus becomes 404. Text whose first word is not a number makes
+					// int.Parse throw; the catch keeps HttpStatus at 999 and the status stays HttpError.
+					this.HttpStatus = int.Parse(parts[0]);
 				}
 				catch (System.Exception ex) {
 				}
 
-				// This logs the HttpStatus member, not the local code parsed above, so the number
-				// printed does not come from the error text.
 				Debug.LogError (("API WWW Error, http status " + this.HttpStatus));
 
 			}
@@ -677,7 +675,7 @@ public class ApiCostumeGet : NisekoiRequestBase
 		this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 
 		// エラーコードのデフォルト
-		int code = 200;
+		this.HttpStatus = 200;
 
 		if (string.IsNullOrEmpty(www.error) && e == null)
 		{
@@ -746,7 +744,7 @@ public class ApiCostumeGet : NisekoiRequestBase
 			Debug.Log ("statusCode: " + this.requestStatus);
 		}
 		else {
-			code = 999;
+			this.HttpStatus = 999;
 
 			if (e != null && e is ApiCall.CancelException) {
 				this.requestStatus = NisekoiRequestStatus.CancelError;
@@ -762,7 +760,7 @@ public class ApiCostumeGet : NisekoiRequestBase
 				string[] parts = null;
 				try {
 					parts = errorMessage.Split(' ');
-					code = int.Parse(parts[0]);
+					this.HttpStatus = int.Parse(parts[0]);
 				}
 				catch (System.Exception ex) {
 				}
@@ -896,7 +894,7 @@ public class ApiEquipCostume : NisekoiRequestBase
 		this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 
 		// エラーコードのデフォルト
-		int code = 200;
+		this.HttpStatus = 200;
 
 		if (string.IsNullOrEmpty(www.error) && e == null)
 		{
@@ -965,7 +963,7 @@ public class ApiEquipCostume : NisekoiRequestBase
 			Debug.Log ("statusCode: " + this.requestStatus);
 		}
 		else {
-			code = 999;
+			this.HttpStatus = 999;
 
 			if (e != null && e is ApiCall.CancelException) {
 				this.requestStatus = NisekoiRequestStatus.CancelError;
@@ -981,7 +979,7 @@ public class ApiEquipCostume : NisekoiRequestBase
 				string[] parts = null;
 				try {
 					parts = errorMessage.Split(' ');
-					code = int.Parse(parts[0]);
+					this.HttpStatus = int.Parse(parts[0]);
 				}
 				catch (System.Exception ex) {
 				}
@@ -1103,7 +1101,7 @@ public class ApiStatusUpdate : NisekoiRequestBase
 		this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 
 		// エラーコードのデフォルト
-		int code = 200;
+		this.HttpStatus = 200;
 
 		if (string.IsNullOrEmpty(www.error) && e == null)
 		{
@@ -1172,7 +1170,7 @@ public class ApiStatusUpdate : NisekoiRequestBase
 			Debug.Log ("statusCode: " + this.requestStatus);
 		}
 		else {
-			code = 999;
+			this.HttpStatus = 999;
 
 			if (e != null && e is ApiCall.CancelException) {
 				this.requestStatus = NisekoiRequestStatus.CancelError;
@@ -1188,7 +1186,7 @@ public class ApiStatusUpdate : NisekoiRequestBase
 				string[] parts = null;
 				try {
 					parts = errorMessage.Split(' ');
-					code = int.Parse(parts[0]);
+					this.HttpStatus = int.Parse(parts[0]);
 				}
 				catch (System.Exception ex) {
 				}
@@ -1314,7 +1312,7 @@ public class ApiDoTutorial : NisekoiRequestBase
 		this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 		
 		// エラーコードのデフォルト
-		int code = 200;
+		this.HttpStatus = 200;
 
 		if (string.IsNullOrEmpty(www.error) && e == null)
 		{
@@ -1383,7 +1381,7 @@ public class ApiDoTutorial : NisekoiRequestBase
 			Debug.Log ("statusCode: " + this.requestStatus);
 		}
 		else {
-			code = 999;
+			this.HttpStatus = 999;
 			
 			if (e != null && e is ApiCall.CancelException) {
 				this.requestStatus = NisekoiRequestStatus.CancelError;
@@ -1401,7 +1399,7 @@ public class ApiDoTutorial : NisekoiRequestBase
 				string[] parts = null;
 				try {
 					parts = errorMessage.Split(' ');
-					code = int.Parse(parts[0]);
+					this.HttpStatus = int.Parse(parts[0]);
 				}
 				catch (System.Exception ex) {
 				}
@@ -1518,7 +1516,7 @@ public class ApiGetRanking : NisekoiRequestBase
 		this.requestStatus = NisekoiRequestStatus.UnknownGameError;
 
 		// エラーコードのデフォルト
-		int code = 200;
+		this.HttpStatus = 200;
 
 		if (string.IsNullOrEmpty(www.error) && e == null)
 		{
@@ -1587,7 +1585,7 @@ public class ApiGetRanking : NisekoiRequestBase
 			Debug.Log ("statusCode: " + this.requestStatus);
 		}
 		else {
-			code = 999;
+			this.HttpStatus = 999;
 
 			if (e != null && e is ApiCall.CancelException) {
 				this.requestStatus = NisekoiRequestStatus.CancelError;
@@ -1603,7 +1601,7 @@ public class ApiGetRanking : NisekoiRequestBase
 				string[] parts = null;
 				try {
 					parts = errorMessage.Split(' ');
-					code = int.Parse(parts[0]);
+					this.HttpStatus = int.Parse(parts[0]);
 				}
 				catch (System.Exception ex) {
 				}

@@ -2,9 +2,9 @@
 // client reaches as its HTTP proxy (so it gets the absolute URL and answers from the path alone). Each POST under
 // /game/ gets a JSON reply: status 200 and server_time now, then the request's own fields for echo/, else the fields
 // of <RepliesFolder>/<api>.json where that file exists ("touch/do" and "ticket/do/" read touch_do.json and
-// ticket_do.json); a reply file may carry another status, and one that is not JSON is served as it is. A GET is
-// answered with the file of that path under FilesFolder (the asset bundles a game/init/ reply's resource_path points
-// at), else 404.
+// ticket_do.json); a reply file may carry another status (and an "http_status" that the reply is sent with), and one
+// that is not JSON is served as it is. A GET is answered with the file of that path under FilesFolder (the asset
+// bundles a game/init/ reply's resource_path points at), else 404.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -84,7 +84,8 @@ namespace StandInGameServer
 					{
 						string api = path.Substring("/game/".Length);
 						BeforeReply?.Invoke(api);
-						Write(stream, 200, "application/json", Encoding.UTF8.GetBytes(Reply(api, body)));
+						string reply = Reply(api, body, out int httpStatus);
+						Write(stream, httpStatus, "application/json", Encoding.UTF8.GetBytes(reply));
 					}
 					else
 					{
@@ -97,8 +98,9 @@ namespace StandInGameServer
 			}
 		}
 
-		string Reply(string api, byte[] body)
+		string Reply(string api, byte[] body, out int httpStatus)
 		{
+			httpStatus = 200;
 			var reply = new JsonObject { ["status"] = 200, ["message"] = "", ["server_time"] = DateTime.Now.ToString("yyyyMMddHHmmss") };
 			JsonNode fields = null;
 			if (api.Trim('/') == "echo") fields = JsonNode.Parse(body.Length > 0 ? Encoding.UTF8.GetString(body) : "{}");
@@ -115,6 +117,7 @@ namespace StandInGameServer
 			}
 			if (fields is JsonObject o)
 				foreach (KeyValuePair<string, JsonNode> kv in o) reply[kv.Key] = kv.Value?.DeepClone();
+			if (reply["http_status"] is JsonNode http) httpStatus = (int)http;
 			return reply.ToJsonString();
 		}
 
@@ -128,7 +131,7 @@ namespace StandInGameServer
 
 		static void Write(Stream s, int status, string type, byte[] body)
 		{
-			string head = "HTTP/1.1 " + status + (status == 200 ? " OK" : " Not Found") + "\r\nContent-Type: " + type
+			string head = "HTTP/1.1 " + status + (status == 200 ? " OK" : status == 404 ? " Not Found" : " Error") + "\r\nContent-Type: " + type
 				+ "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
 			byte[] h = Encoding.ASCII.GetBytes(head);
 			s.Write(h, 0, h.Length);

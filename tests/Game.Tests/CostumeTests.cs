@@ -135,6 +135,14 @@ namespace Game.Tests
 			run.Tap("grid/cos_0_0004/favoriteCheckBox");
 			Assert.NotNull(StandInPlayer.Session.Find("grid/cos_1_0004"));
 			Assert.False(CostumeFavorite.GetFavo(2)); // the exchange row of costume 4
+
+			// A fully collected row (costume 1 owned, no voice chained to it) takes its box too.
+			PlayerData.SetData(new HeroinCostumeData { heroin_costume_master_id = 1 });
+			run.Press("g_costume_get_window", "OnWindowClose").Menu("btn_6").Tap("grid/cos_1_0001/favoriteCheckBox");
+			Assert.True(CostumeFavorite.GetFavo(4));
+			run.Tap("grid/cos_0_0001/favoriteCheckBox");
+			Assert.False(CostumeFavorite.GetFavo(4));
+			Assert.NotNull(StandInPlayer.Session.Find("grid/cos_1_0001"));
 		}
 
 		static float Position(string cell) { return StandInPlayer.Session.Find("grid/" + cell).transform.localPosition.x; }

@@ -59,11 +59,21 @@ namespace Game.Tests
 
 		static int ItemCount(int id) { return Player.GetInstance().GetItemCount(id); }
 
+		static HeroinData Heroine(int id) { return (HeroinData)Player.GetInstance().heroins[id]; }
+
+		static bool MoodShown(int mood)
+		{
+			return StandInPlayer.Session.Find("g_character/bg/anchor/offset/" + gCharacter.MOOD_TYPE_NAMES[mood]).activeSelf;
+		}
+
 		[Fact]
 		public void ChosenHeroineIsShownAndKeptInConfigBytes()
 		{
 			var run = Home();
 			int first = Player.GetInstance().current_heroin_id, other = 3 - first;
+			// Each heroine keeps her own mood: the one left in love does not pass it on.
+			Heroine(first).mood_type = Mood.Love;
+			var moods = new[] { first, other }.ToDictionary(id => id, id => Heroine(id).mood_type);
 			foreach (int id in new[] { other, first })
 			{
 				run.Do("send g_under_buttons OnHeroine");
@@ -74,6 +84,26 @@ namespace Game.Tests
 				Assert.Equal(id, SavedHeroine());
 				Assert.Equal(MasterData.GetMaster<HeroinMaster>(id).fullname, Label("g_status/_heroinNameLabel"));
 				Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
+				Assert.Equal(moods, moods.ToDictionary(m => m.Key, m => Heroine(m.Key).mood_type));
+				Assert.True(MoodShown(moods[id]));
+			}
+		}
+
+		[Fact]
+		public void MoodFallsOneStepForEachDayWithoutPettingAndStaysThere()
+		{
+			var run = Home();
+			HeroinData heroine = Player.GetInstance().current_heroin;
+			// The masters give every mood a day (1440 minutes) before it falls.
+			foreach (var (hours, mood) in new[] { (10, Mood.Love), (25, Mood.Good), (49, Mood.Normal), (73, Mood.Anger) })
+			{
+				heroine.mood_type = Mood.Love;
+				heroine.last_fureai_date = DateUtil.DateTimeFromServerNow.AddHours(-hours).ToString(DateUtil.Format);
+				run.Do("frames 2");
+				Assert.Equal(mood, heroine.mood_type);
+				run.Do("wait 2");
+				Assert.Equal(mood, heroine.mood_type);
+				Assert.True(MoodShown(mood));
 			}
 		}
 

@@ -45,6 +45,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void NewsPageStaysUpOnAPageMessageOtherThanClose()
+		{
+			var run = ToNewsPage().Do("send __WebView__ CallFromJS open");
+			Assert.Equal("s_webview", StandInPlayer.Session.CurrentScene());
+			GameObject view = GameObject.Find("__WebView__");
+			Assert.True(view);
+			run.Do("send __WebView__ CallFromJS close");
+			Assert.False(view);
+			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
+		}
+
+		[Fact]
 		public void HomeScreenShowsTheCurrentHeroineFromTheMasters()
 		{
 			ToNewsPage();
@@ -144,14 +156,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void InlineEffectEndsWhenItsGadgetIsGone()
+		public void InlineEffectPlaysItsOutClipAndEndsWhenItsGadgetIsGone()
 		{
 			new GameRun().Home();
 			sMain main = UnityEngine.Object.FindObjectOfType<sMain>();
+			Animation clips = StandInPlayer.Session.Find(gInlineEffect.GADGET_SCENE_NAME).transform.Find("levelup").GetComponent<Animation>();
+			foreach (string clip in new[] { "levelup_in", "levelup_out" }) clips.AddClip(new AnimationClip { length = 0.3f }, clip);
 			bool ended = false;
 			main.StartCoroutine(Run(gInlineEffect.StartEffect(gInlineEffect.EffectType.LEVELUP, 0.5f), () => ended = true));
 			Assert.True(StepUntil(() => gInlineEffect.IsShowStableGadget));
 			Assert.False(ended);
+			Assert.True(StepUntil(() => clips.IsPlaying("levelup_out")));
 			Assert.True(StepUntil(() => ended));
 			Assert.False(gInlineEffect.IsValidGadget);
 		}

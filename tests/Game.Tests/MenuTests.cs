@@ -117,6 +117,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ARankingToppedByNoPointsShowsEveryRowAtTheFirstRank()
+		{
+			string zero = "{\"ranking\": [0, 0], \"total_point\": 0, \"your_point\": 0, \"your_rank\": 0}";
+			string week = "{" + string.Join(", ", Enumerable.Range(1, 5).Select(i => "\"heroin" + i + "\": " + zero)) + "}";
+			var run = RemoteToMenu("{\"this_week\": " + week + ", \"last_week\": " + week + "}").Do("send s_menu OnRanking");
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject row = Find("s_ranking/ranking/anchor/offset/E/scroll_area/grid/item_slotx_000" + i);
+				Assert.Equal("1位 PT", row.transform.Find("label_a").GetComponent<UILabel>().text);
+				Assert.Equal("ranking_bar_01", row.transform.Find("ranking_bar_01").GetComponent<UISprite>().spriteName);
+			}
+			Assert.Equal(0, run.CountLogged("[error]"));
+		}
+
+		[Fact]
 		public void RankingErrorShowsTheDialogThenGoesBackToTheMenu()
 		{
 			var run = RemoteToMenu("{\"status\": 1234}").Do("send s_menu OnRanking");

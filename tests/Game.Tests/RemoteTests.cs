@@ -197,6 +197,13 @@ namespace Game.Tests
 				Assert.Equal(c.update, c.req.IsUpdateRequest);
 				Assert.Equal(c.text, DialogMessage.NetworkError(c.req));
 			}
+			// Every request keeps the HTTP status of its error.
+			foreach (NisekoiRequestBase req in new NisekoiRequestBase[] { new ApiBuyTicket(), new ApiCostumeGet(), new ApiEquipCostume(),
+				new ApiStatusUpdate(), new ApiDoTutorial(), new ApiGetRanking() })
+			{
+				req.SetResponse(new WWWData { error = "500 Internal Server Error" }, null);
+				Assert.Equal("通信エラーが発生しました。\n(HttpError:500)", DialogMessage.NetworkError(req));
+			}
 			gDialog2btn.OpenNetworkErrorDialog(cases[0].req, null);
 			Engine.Frames(5);
 			Assert.Equal(DialogTitle.Maintenance, Label("g_dialog_2btn/_titleLabel"));

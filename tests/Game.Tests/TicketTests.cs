@@ -93,12 +93,15 @@ namespace Game.Tests
 		public void ActionMenuShowsOneCardPerTicketSortedByTheChosenStat()
 		{
 			var run = Home();
+			// The status panel's costume-get button shows only in the action menu.
+			GameObject cosget = StandInPlayer.Session.Find("g_status/_cosget_menu_button");
+			Assert.False(cosget.activeSelf);
 			var w = OpenCardWindow(run, "g_under_buttons", "OnAction");
 			Assert.Equal("s_action_menu", StandInPlayer.Session.CurrentScene());
 			Card[] cards = Cards(w);
 			Assert.Equal(30, cards.Length);
 			Assert.Equal(PlayerData.GetDatasToArray<TicketData>().Select(t => t.ticket_data_id).OrderBy(i => i), cards.Select(c => c.data.ticket_data_id).OrderBy(i => i));
-			Assert.True(GameObject.Find("g_status").GetComponent<gStatus>().CosgetButtonVisible);
+			Assert.True(cosget.activeSelf);
 			// The sort button cycles move → study → girls → move; the grid sorts by name, highest rank first.
 			var ranks = new Func<TicketMaster, int>[] { m => m.move_rank, m => m.study_rank, m => m.girls_rank };
 			int sort = Array.FindIndex(w.sortObject, b => b.activeSelf);
@@ -111,6 +114,9 @@ namespace Game.Tests
 				Assert.Equal(Cards(w).Max(c => ranks[sort](c.master)), ranks[sort](byName[0].master));
 				Assert.Equal(Cards(w).Min(c => ranks[sort](c.master)), ranks[sort](byName.Last().master));
 			}
+			run.Do("send g_under_buttons OnAction");
+			Assert.Equal("s_main", StandInPlayer.Session.CurrentScene());
+			Assert.False(cosget.activeSelf);
 		}
 
 		static void Dialog(GameRun run, string text, string answer)
@@ -343,6 +349,21 @@ namespace Game.Tests
 			Assert.Equal(new[] { 0, 1, 2, 3 }, new[] { 2, 3, 6, 9 }.Select(n => (int)gCardWindow.CalcComboLevel(4, n)));
 			Assert.Equal(gCardWindow.ComboLevel.None, gCardWindow.CalcComboLevel(2, 15, DateTime.Now.AddMinutes(-1).ToString()));
 			Assert.Equal(gCardWindow.ComboLevel.UltraCombo, gCardWindow.CalcComboLevel(2, 15, DateTime.Now.AddMinutes(30).ToString()));
+		}
+
+		[Fact]
+		public void ATicketAfterTheCombosEndStartsTheCountAgain()
+		{
+			var run = Home();
+			var w = OpenCardWindow(run, "g_under_buttons", "OnAction");
+			Use(run, w, 1);
+			Assert.Equal(1, Heroine().combo_count);
+			// Two hours on by the game's clock (the server's time ahead of the request's), past the combo's hour.
+			UserData user = PlayerData.GetData<UserData>();
+			user.request_time = DateTime.Now;
+			user.server_time = user.request_time.AddHours(2);
+			Use(run, w, 46); // the same heroine type
+			Assert.Equal(1, Heroine().combo_count);
 		}
 
 		[Fact]

@@ -106,12 +106,18 @@ namespace Game.Tests
 			Assert.Equal(0, run.CountLogged("[error]"));
 		}
 
+		/// A ranking/get reply whose two weeks give every heroine the same scores, none of them the player's.
+		static string SameRankingEveryWeek(string scores)
+		{
+			string heroine = "{\"ranking\": [" + scores + "], \"total_point\": 0, \"your_point\": 0, \"your_rank\": 0}";
+			string week = "{" + string.Join(", ", Enumerable.Range(1, 5).Select(i => "\"heroin" + i + "\": " + heroine)) + "}";
+			return "{\"this_week\": " + week + ", \"last_week\": " + week + "}";
+		}
+
 		[Fact]
 		public void RankingHidesTheLastWeekButtonWhenLastWeekIsEmpty()
 		{
-			string empty = "{\"ranking\": [], \"total_point\": 0, \"your_point\": 0, \"your_rank\": 0}";
-			string week = "{" + string.Join(", ", Enumerable.Range(1, 5).Select(i => "\"heroin" + i + "\": " + empty)) + "}";
-			RemoteToMenu("{\"this_week\": " + week + ", \"last_week\": " + week + "}").Do("send s_menu OnRanking");
+			RemoteToMenu(SameRankingEveryWeek("")).Do("send s_menu OnRanking");
 			Assert.False(Find("s_ranking/ranking/anchor/offset/B/btn_1").activeSelf);
 			Assert.Equal("全体合計 PT: 0\nあなたの順位: - 位\nあなたの PT: 0", Label("s_ranking/ranking/anchor/offset/D/label_"));
 		}
@@ -119,9 +125,7 @@ namespace Game.Tests
 		[Fact]
 		public void ARankingToppedByNoPointsShowsEveryRowAtTheFirstRank()
 		{
-			string zero = "{\"ranking\": [0, 0], \"total_point\": 0, \"your_point\": 0, \"your_rank\": 0}";
-			string week = "{" + string.Join(", ", Enumerable.Range(1, 5).Select(i => "\"heroin" + i + "\": " + zero)) + "}";
-			var run = RemoteToMenu("{\"this_week\": " + week + ", \"last_week\": " + week + "}").Do("send s_menu OnRanking");
+			var run = RemoteToMenu(SameRankingEveryWeek("0, 0")).Do("send s_menu OnRanking");
 			for (int i = 0; i < 2; i++)
 			{
 				GameObject row = Find("s_ranking/ranking/anchor/offset/E/scroll_area/grid/item_slotx_000" + i);

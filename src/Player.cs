@@ -45,8 +45,8 @@ public class Player : AppBehaviour
                 obj.transform.localPosition = Vector3.zero;
                 obj.AddComponent(COMPONENT_NAME);
                 UnityEngine.Object.DontDestroyOnLoad(obj);
-                _instance = obj.GetComponent<Player>();
             }
+            _instance = obj.GetComponent<Player>();
         }
         return _instance;
     }

@@ -200,8 +200,6 @@ public class DataManager
 		// ユーザーデータ
 		UserData uds = null;
 		string path = "PlayerDataTest.bytes";
-		// A successful load only affects the log. The UserData below is created and set in every
-		// case.
 		if (PlayerData.Load(path))
 		{
 			Debug.Log("playerdata load sccess! path=" + path);
@@ -210,16 +208,16 @@ public class DataManager
 		if (uds == null)
 		{
 			Debug.Log("playerdata create");
+			// Fresh defaults only when no saved UserData was loaded; DateTime.MinValue marks times as unset.
+			uds = new UserData();
+			uds.player_id = 0;
+			uds.device_id = null;
+			uds.tutorial_flag = 0x0;
+			uds.loginbonusflag = 0x0;
+			uds.server_time = DateTime.MinValue;
+			uds.request_time = DateTime.MinValue;
+			PlayerData.SetData<UserData>(uds);
 		}
-		// Always replaced with fresh defaults; DateTime.MinValue marks times as unset.
-		uds = new UserData();
-		uds.player_id = 0;
-		uds.device_id = null;
-		uds.tutorial_flag = 0x0;
-		uds.loginbonusflag = 0x0;
-		uds.server_time = DateTime.MinValue;
-		uds.request_time = DateTime.MinValue;
-		PlayerData.SetData<UserData>(uds);
 		
 		//--------------------------------------------
 		// 初期値(ローカルデータによる設定)

@@ -59,6 +59,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PlayerObjectAlreadyInTheSceneIsTheOneTheGameUses()
+		{
+			new GameRun();
+			Player placed = new GameObject(Player.OBJ_NAME).AddComponent<Player>();
+			Assert.Same(placed, Player.GetInstance());
+			Assert.Single(Engine.Roots(), go => go.name == Player.OBJ_NAME);
+		}
+
+		[Fact]
 		public void SecondSceneChangeInTheSameFrameIsDroppedWithAWarning()
 		{
 			new GameRun().Home();
